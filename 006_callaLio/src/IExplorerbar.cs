@@ -1,0 +1,9 @@
+namespace callaLio
+{
+	/// <summary>
+	/// エクスプローラバーのパネルとして表示するプラグインを示すインターフェイス
+	/// </summary>
+	public interface IExplorerbar
+	{
+	}
+}
