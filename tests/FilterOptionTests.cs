@@ -44,3 +44,39 @@ namespace fub.Tests
 		}
 	}
 }
+
+namespace fub.Tests
+{
+	public class GroupOptionTests
+	{
+		[Fact]
+		public void Group_options_written_to_group_xml_come_back()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "fub-group-" + Path.GetRandomFileName() + ".xml");
+			try {
+				CGroupOption store = new CGroupOption(path);
+				Assert.Null(store.LoadGroupOption());
+				GroupOption go = new GroupOption();
+				go.Caption = "仕事";
+				go.Fixed = go.OpenStartup = true;
+				go.StartupType = GroupOption.STARTUP_FILE;
+				go.FilePath = "/tmp/list.dat";
+				go.Filter.AlwaysLock = true;
+				go.Filter.Download = 0x10;
+				store.SaveGroupOption(new[] { go }, false);
+				store.SaveGroupOption(new[] { new GroupOption() }, true);
+
+				GroupOption[] back = store.LoadGroupOption();
+				Assert.Equal(2, back.Length);
+				Assert.Equal("仕事", back[0].Caption);
+				Assert.True(back[0].Fixed && back[0].OpenStartup && back[0].Filter.AlwaysLock);
+				Assert.Equal(GroupOption.STARTUP_FILE, back[0].StartupType);
+				Assert.Equal("/tmp/list.dat", back[0].FilePath);
+				Assert.Equal(0x10u, back[0].Filter.Download);
+				Assert.Equal("untitled", back[1].Caption);
+			} finally {
+				File.Delete(path);
+			}
+		}
+	}
+}
