@@ -1,0 +1,155 @@
+/* Stand-in for shlwapi, wininet and urlmon: URL escaping, offline state, and downloads by file copy or plain HTTP. */
+#define _GNU_SOURCE
+#include "winapi.h"
+#include <netdb.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <strings.h>
+#include <sys/socket.h>
+#include <unistd.h>
+
+/* The characters UrlEscape escapes with no flags (besides controls and U+0080-U+00FF). */
+static int unsafe(unsigned c)
+{
+	return c <= 0x20 || (c >= 0x7F && c <= 0xFF) || (c < 0x80 && strchr("<>\"{}|\\^[]`&", (int)c));
+}
+
+/*
+ * UrlEscape with flags 0, as the wide-character version works: escapes up to the first '?' or
+ * '#', leaves characters above U+00FF as they are (here: their UTF-8 bytes), and in http(s) URLs
+ * turns backslashes into slashes. *len is the buffer size in, the length written (or needed) out.
+ */
+WINAPI_EXPORT HRESULT UrlEscape(const char *url, char *out, int *len, int flags)
+{
+	const unsigned char *s = (const unsigned char *)url;
+	int http = url && (strncasecmp(url, "http:", 5) == 0 || strncasecmp(url, "https:", 6) == 0);
+	int need = 0, stop = 0, n, i;
+	char next[8];
+
+	if (!url || !out || !len || *len <= 0) return E_INVALIDARG;
+	while (*s) {
+		unsigned c = *s;
+		int bytes = 1;
+		if (c >= 0xC0 && (s[1] & 0xC0) == 0x80) {
+			bytes = c >= 0xF0 ? 4 : c >= 0xE0 ? 3 : 2;
+			c = bytes == 2 ? ((c & 0x1F) << 6) | (s[1] & 0x3F) : 0x100;
+		}
+		if (c == '?' || c == '#') stop = 1;
+		if (c == '\\' && http && !stop) c = '/';
+		if (unsafe(c) && !stop) {
+			n = snprintf(next, sizeof(next), "%%%02X", c);
+		} else {
+			for (n = 0; n < bytes; n++) next[n] = c == '/' ? '/' : (char)s[n];
+		}
+		for (i = 0; i < n; i++, need++)
+			if (need < *len) out[need] = next[i];
+		s += bytes;
+	}
+	if (need < *len) {
+		out[need] = 0;
+		*len = need;
+		return S_OK;
+	}
+	*len = need + 1;
+	return E_POINTER;
+}
+
+/* No browser cookie store to read. */
+WINAPI_EXPORT BOOL InternetGetCookie(const char *url, const char *name, char *data, int *size)
+{
+	return 0;
+}
+
+/* INTERNET_OPTION_CONNECTED_STATE (50): the program's offline mode, kept for the process. */
+typedef struct { int state, flags; } CONNECTED_INFO;
+static int connected_state = 1;
+
+WINAPI_EXPORT BOOL InternetSetOption(int handle, int option, const CONNECTED_INFO *info, int size)
+{
+	if (option != 50 || !info || size < (int)sizeof(*info)) return 0;
+	connected_state = info->state;
+	return 1;
+}
+
+WINAPI_EXPORT BOOL InternetQueryOption(int handle, int option, int *buf, int *size)
+{
+	if (option != 50 || !buf || !size || *size < (int)sizeof(int)) return 0;
+	*buf = connected_state;
+	*size = sizeof(int);
+	return 1;
+}
+
+/* No session options (such as the user agent) to hand out. */
+WINAPI_EXPORT HRESULT UrlMkGetSessionOption(int option, char *buf, int len, int *needed, int reserved)
+{
+	if (buf && len > 0) buf[0] = 0;
+	if (needed) *needed = 0;
+	return E_INVALIDARG;
+}
+
+/* Internet Explorer feature switches have nothing to change here. */
+WINAPI_EXPORT HRESULT CoInternetSetFeatureEnabled(int feature, int flags, BOOL enable)
+{
+	return S_OK;
+}
+
+/* Body of an HTTP/1.0 GET; 0 when the server answered 200. */
+static int http_get(const char *url, FILE *out)
+{
+	char host[256] = "", port[8] = "80", buf[8192], *p;
+	const char *h = url + 7, *path = strchr(h, '/'), *colon;
+	struct addrinfo hints = { .ai_socktype = SOCK_STREAM }, *ai;
+	size_t hl = path ? (size_t)(path - h) : strlen(h);
+	int fd = -1, status = 0, in_body = 0;
+	ssize_t n;
+	FILE *in;
+
+	if ((colon = memchr(h, ':', hl)) != NULL) {
+		snprintf(port, sizeof(port), "%.*s", (int)(h + hl - colon - 1), colon + 1);
+		hl = colon - h;
+	}
+	snprintf(host, sizeof(host), "%.*s", (int)hl, h);
+	if (getaddrinfo(host, port, &hints, &ai) != 0) return -1;
+	if ((fd = socket(ai->ai_family, ai->ai_socktype, ai->ai_protocol)) >= 0 && connect(fd, ai->ai_addr, ai->ai_addrlen) != 0) {
+		close(fd);
+		fd = -1;
+	}
+	freeaddrinfo(ai);
+	if (fd < 0 || !(in = fdopen(fd, "r+"))) return -1;
+	fprintf(in, "GET %s HTTP/1.0\r\nHost: %s\r\nConnection: close\r\n\r\n", path ? path : "/", host);
+	fflush(in);
+	if (fgets(buf, sizeof(buf), in) && (p = strchr(buf, ' ')) != NULL) status = atoi(p + 1);
+	while (!in_body && fgets(buf, sizeof(buf), in))
+		in_body = buf[0] == '\r' || buf[0] == '\n';
+	while (status == 200 && (n = fread(buf, 1, sizeof(buf), in)) > 0)
+		fwrite(buf, 1, n, out);
+	fclose(in);
+	return status == 200 ? 0 : -1;
+}
+
+/* Saves a file: or http: URL (or a local path) to a file; S_OK on success. */
+WINAPI_EXPORT HRESULT URLDownloadToFile(void *caller, const char *url, const char *file, int reserved, void *callback)
+{
+	char *dest = unix_path(file), *src = NULL, buf[8192];
+	FILE *out, *in;
+	size_t n;
+	int r = -1;
+
+	if (!url || !(out = fopen(dest, "wb"))) { free(dest); return E_FAIL; }
+	if (strncasecmp(url, "http://", 7) == 0) {
+		r = http_get(url, out);
+	} else {
+		src = unix_path(strncasecmp(url, "file://", 7) == 0 ? url + 7 : url);
+		if ((in = fopen(src, "rb")) != NULL) {
+			while ((n = fread(buf, 1, sizeof(buf), in)) > 0) fwrite(buf, 1, n, out);
+			r = ferror(in) ? -1 : 0;
+			fclose(in);
+		}
+	}
+	if (fclose(out) != 0) r = -1;
+	if (r != 0) remove(dest);
+	free(dest);
+	free(src);
+	return r == 0 ? S_OK : E_FAIL;
+}

@@ -1,0 +1,173 @@
+/* Stand-in for user32, imm32, uxtheme, ole32, shell32 and shdocvw: the answers of a desktop with no Windows services. */
+#define _GNU_SOURCE
+#include "winapi.h"
+#include <string.h>
+#include <sys/syscall.h>
+#include <unistd.h>
+
+/* Hooks are accepted and never called. */
+WINAPI_EXPORT int SetWindowsHookEx(int id, void *proc, void *instance, int thread)
+{
+	static int next_hook;
+	return proc ? ++next_hook : 0;
+}
+
+WINAPI_EXPORT BOOL UnhookWindowsHookEx(int hook)
+{
+	return hook != 0;
+}
+
+WINAPI_EXPORT int CallNextHookEx(int hook, int code, intptr_t wparam, intptr_t lparam)
+{
+	return 0;
+}
+
+/* Hot keys register and never fire. */
+WINAPI_EXPORT BOOL RegisterHotKey(void *hwnd, int id, int modifiers, int vk)
+{
+	return 1;
+}
+
+WINAPI_EXPORT BOOL UnregisterHotKey(void *hwnd, int id)
+{
+	return 1;
+}
+
+/* No key is seen pressed. */
+WINAPI_EXPORT short GetKeyState(int vk)
+{
+	return 0;
+}
+
+/* MAPVK_VK_TO_CHAR (2) on a US layout: the unshifted character of a virtual key, 0 for none. */
+WINAPI_EXPORT int MapVirtualKey(int code, int type)
+{
+	static const char oem[] = ";=,-./`", oem2[] = "[\\]'";
+	if (type != 2) return 0;
+	if ((code >= '0' && code <= '9') || (code >= 'A' && code <= 'Z')) return code;
+	if (code >= 0x60 && code <= 0x69) return '0' + code - 0x60;
+	switch (code) {
+	case 0x08: case 0x09: case 0x0D: case 0x1B: case 0x20: return code;
+	case 0x6A: return '*';
+	case 0x6B: return '+';
+	case 0x6D: return '-';
+	case 0x6E: return '.';
+	case 0x6F: return '/';
+	}
+	if (code >= 0xBA && code <= 0xC0) return oem[code - 0xBA];
+	if (code >= 0xDB && code <= 0xDE) return oem2[code - 0xDB];
+	return 0;
+}
+
+WINAPI_EXPORT BOOL MessageBeep(int type)
+{
+	return 1;
+}
+
+/* The foreground window is the one last brought forward through SetForegroundWindow. */
+static void *foreground;
+
+WINAPI_EXPORT void *GetForegroundWindow(void)
+{
+	return foreground;
+}
+
+WINAPI_EXPORT BOOL SetForegroundWindow(void *hwnd)
+{
+	foreground = hwnd;
+	return hwnd != NULL;
+}
+
+/* Every window of the program belongs to its UI thread. */
+WINAPI_EXPORT intptr_t GetWindowThreadProcessId(void *hwnd, int *pid)
+{
+	if (!hwnd) return 0;
+	if (pid) *pid = getpid();
+	return (intptr_t)syscall(SYS_gettid);
+}
+
+WINAPI_EXPORT BOOL AttachThreadInput(intptr_t from, intptr_t to, int attach)
+{
+	return from != 0 && to != 0;
+}
+
+/* There is no Windows message queue to post or send to. */
+WINAPI_EXPORT BOOL PostMessage(void *hwnd, int msg, int wparam, int lparam)
+{
+	return 0;
+}
+
+WINAPI_EXPORT intptr_t SendMessage(void *hwnd, int msg, intptr_t wparam, intptr_t lparam)
+{
+	return 0;
+}
+
+/* A broadcast reaches no other window, so it is done at once. */
+WINAPI_EXPORT intptr_t SendMessageTimeout(int hwnd, int msg, int wparam, const char *lparam, int flags, int timeout, int *result)
+{
+	if (result) *result = 0;
+	return 1;
+}
+
+/* No input method: windows have no input context. */
+WINAPI_EXPORT void *ImmGetContext(void *hwnd)
+{
+	return NULL;
+}
+
+WINAPI_EXPORT BOOL ImmReleaseContext(void *hwnd, void *imc)
+{
+	return 1;
+}
+
+WINAPI_EXPORT BOOL ImmSetOpenStatus(void *imc, BOOL open)
+{
+	return imc != NULL;
+}
+
+/* No visual style is active, so the callers take their unthemed path. */
+WINAPI_EXPORT int IsThemeActive(void)
+{
+	return 0;
+}
+
+WINAPI_EXPORT void *OpenThemeData(void *hwnd, const void *classes)
+{
+	return NULL;
+}
+
+WINAPI_EXPORT void CloseThemeData(void *theme)
+{
+}
+
+WINAPI_EXPORT void DrawThemeParentBackground(void *hwnd, void *hdc, void *rect)
+{
+}
+
+WINAPI_EXPORT void DrawThemeBackground(void *theme, void *hdc, int part, int state, void *rect, void *clip)
+{
+}
+
+/* No OLE object can draw itself into a device context here. */
+WINAPI_EXPORT HRESULT OleDraw(void *unknown, int aspect, void *hdc, void *bounds)
+{
+	return E_NOTIMPL;
+}
+
+/* No shell icons: the structure comes back empty. */
+WINAPI_EXPORT intptr_t SHGetFileInfo(const char *path, unsigned attributes, void *info, unsigned size, unsigned flags)
+{
+	if (info) memset(info, 0, size);
+	return 0;
+}
+
+/* Internet Explorer's download and favorites dialogs are not there. */
+WINAPI_EXPORT HRESULT DoFileDownload(const void *file)
+{
+	return E_NOTIMPL;
+}
+
+WINAPI_EXPORT BOOL DoOrganizeFavDlg(void *hwnd, const char *root)
+{
+	return 0;
+}
