@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
 using Microsoft.Win32;
-using binaryDynamics;
 using callaLio;
 namespace fub
 {

@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Collections;
 using SHDocVw;
 
-using WBBase;
 using Microsoft.Win32;
 
 namespace fub
