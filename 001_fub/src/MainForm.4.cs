@@ -12,6 +12,7 @@ namespace fub
 	using System.Windows.Forms;
 	using System.Xml;
 	using System.Xml.XPath;
+	using callaLio;
 
 	public partial class MainForm : System.Windows.Forms.Form
 	{

@@ -14,6 +14,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using System.Xml;
 using Microsoft.Win32;
+using callaLio;
 
 namespace fub {
 	public partial class MainForm : System.Windows.Forms.Form {

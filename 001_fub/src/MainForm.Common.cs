@@ -10,6 +10,7 @@ using SHDocVw;
 
 using WBBase;
 using Microsoft.Win32;
+using callaLio;
 
 namespace fub
 {

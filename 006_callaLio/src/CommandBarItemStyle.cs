@@ -8,6 +8,6 @@ namespace callaLio
 		/// <summary>
 		/// Numbering starts at 1, so a default (zero) value matches no named style.
 		/// </summary>
-		Command = 1, Separator, DropDown,
+		Command = 1, Separator, DropDown, DropDownButton, SplitButton,
 	};
 }

@@ -66,6 +66,9 @@ namespace callaLio
 			TIS_SELECTED	= 3,
 			TIS_DISABLED	= 4,
 			TIS_FOCUSED		= 5,
+			Normal			= TIS_NORMAL,
+			Hot				= TIS_HOT,
+			PressedSelected	= TIS_SELECTED,
 		}
 
 		public enum ThemeTabParts {
@@ -79,6 +82,9 @@ namespace callaLio
 			TABP_TOPTABITEMBOTHEDGE	= 8,
 			TABP_PANE				= 9,
 			TABP_BODY				= 10,
+			TabItemTopEdge			= TABP_TOPTABITEM,
+			TabBackgroundTopHorizontal = TABP_PANE,
+			TabBodyLeft				= TABP_BODY,
 		}
 
 		public enum ThemeRebarParts {
@@ -87,6 +93,8 @@ namespace callaLio
 			RP_BAND = 3,
 			RP_CHEVRON = 4,
 			RP_CHEVRONVERT = 5,
+			RP_BACKGROUND = 6,
+			Band = RP_BAND,
 		}
 
 		public enum ThemeToolbarParts {
