@@ -9,6 +9,7 @@ using System.Collections;
 using SHDocVw;
 
 using Microsoft.Win32;
+using callaLio;
 
 namespace fub
 {
