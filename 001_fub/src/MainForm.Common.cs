@@ -8,8 +8,8 @@ using System.Reflection;
 using System.Collections;
 using SHDocVw;
 
-using WBBase;
 using Microsoft.Win32;
+using callaLio;
 
 namespace fub
 {
