@@ -685,7 +685,7 @@ tc.InsertTabsWithoutCheck((string[])strList.ToArray(typeof(string)), noselected)
 							// The body element is a COM object obtained above. It is released here
 							// whether or not the zoom succeeded.
 							if(act!=null)
-								System.Runtime.InteropServices.Marshal.ReleaseComObject(act);
+								Marshal.ReleaseComObject(act);
 						}
 						break;
 					}

@@ -11,7 +11,7 @@ using System.Runtime.CompilerServices;
 using System.Reflection;
 using System.Xml.XPath;
 using fubhtml;
-using Common;
+using static fub.Common;
 
 using Microsoft.Win32;
 

@@ -87,6 +87,7 @@ namespace callaLio
 			RP_BAND = 3,
 			RP_CHEVRON = 4,
 			RP_CHEVRONVERT = 5,
+			RP_BACKGROUND = 6,
 		}
 
 		public enum ThemeToolbarParts {

@@ -72,6 +72,108 @@ namespace AxSHDocVw {
         }
     }
 
+    public class DWebBrowserEvents2_BeforeNavigate2Event {
+        public object pDisp;
+        public object uRL;
+        public object flags;
+        public object targetFrameName;
+        public object postData;
+        public object headers;
+        public bool cancel;
+
+        public DWebBrowserEvents2_BeforeNavigate2Event(object pDisp, object uRL, object flags, object targetFrameName, object postData, object headers, bool cancel) {
+            this.pDisp = pDisp;
+            this.uRL = uRL;
+            this.flags = flags;
+            this.targetFrameName = targetFrameName;
+            this.postData = postData;
+            this.headers = headers;
+            this.cancel = cancel;
+        }
+    }
+
+    public class DWebBrowserEvents2_NavigateComplete2Event {
+        public object pDisp;
+        public object uRL;
+
+        public DWebBrowserEvents2_NavigateComplete2Event(object pDisp, object uRL) {
+            this.pDisp = pDisp;
+            this.uRL = uRL;
+        }
+    }
+
+    public class DWebBrowserEvents2_DocumentCompleteEvent {
+        public object pDisp;
+        public object uRL;
+
+        public DWebBrowserEvents2_DocumentCompleteEvent(object pDisp, object uRL) {
+            this.pDisp = pDisp;
+            this.uRL = uRL;
+        }
+    }
+
+    public class DWebBrowserEvents2_NewWindow2Event {
+        public object ppDisp;
+        public bool cancel;
+
+        public DWebBrowserEvents2_NewWindow2Event(object ppDisp, bool cancel) {
+            this.ppDisp = ppDisp;
+            this.cancel = cancel;
+        }
+    }
+
+    public class DWebBrowserEvents2_NewWindow3Event {
+        public object ppDisp;
+        public bool cancel;
+        public uint dwFlags;
+        public string bstrUrlContext;
+        public string bstrUrl;
+
+        public DWebBrowserEvents2_NewWindow3Event(object ppDisp, bool cancel, uint dwFlags, string bstrUrlContext, string bstrUrl) {
+            this.ppDisp = ppDisp;
+            this.cancel = cancel;
+            this.dwFlags = dwFlags;
+            this.bstrUrlContext = bstrUrlContext;
+            this.bstrUrl = bstrUrl;
+        }
+    }
+
+    public class DWebBrowserEvents2_CommandStateChangeEvent {
+        public int command;
+        public bool enable;
+
+        public DWebBrowserEvents2_CommandStateChangeEvent(int command, bool enable) {
+            this.command = command;
+            this.enable = enable;
+        }
+    }
+
+    public class DWebBrowserEvents2_ProgressChangeEvent {
+        public int progress;
+        public int progressMax;
+
+        public DWebBrowserEvents2_ProgressChangeEvent(int progress, int progressMax) {
+            this.progress = progress;
+            this.progressMax = progressMax;
+        }
+    }
+
+    public delegate void DWebBrowserEvents2_BeforeNavigate2EventHandler(object sender, DWebBrowserEvents2_BeforeNavigate2Event e);
+    public delegate void DWebBrowserEvents2_NavigateComplete2EventHandler(object sender, DWebBrowserEvents2_NavigateComplete2Event e);
+    public delegate void DWebBrowserEvents2_DocumentCompleteEventHandler(object sender, DWebBrowserEvents2_DocumentCompleteEvent e);
+    public delegate void DWebBrowserEvents2_NewWindow2EventHandler(object sender, DWebBrowserEvents2_NewWindow2Event e);
+    public delegate void DWebBrowserEvents2_NewWindow3EventHandler(object sender, DWebBrowserEvents2_NewWindow3Event e);
+    public delegate void DWebBrowserEvents2_CommandStateChangeEventHandler(object sender, DWebBrowserEvents2_CommandStateChangeEvent e);
+    public delegate void DWebBrowserEvents2_ProgressChangeEventHandler(object sender, DWebBrowserEvents2_ProgressChangeEvent e);
+    public delegate void DWebBrowserEvents2_TitleChangeEventHandler(object sender, DWebBrowserEvents2_TitleChangeEvent e);
+    public delegate void DWebBrowserEvents2_StatusTextChangeEventHandler(object sender, DWebBrowserEvents2_StatusTextChangeEvent e);
+    public delegate void DWebBrowserEvents2_SetSecureLockIconEventHandler(object sender, DWebBrowserEvents2_SetSecureLockIconEvent e);
+    public delegate void DWebBrowserEvents2_WindowSetHeightEventHandler(object sender, DWebBrowserEvents2_WindowSetHeightEvent e);
+    public delegate void DWebBrowserEvents2_WindowSetWidthEventHandler(object sender, DWebBrowserEvents2_WindowSetWidthEvent e);
+    public delegate void DWebBrowserEvents2_WindowSetTopEventHandler(object sender, DWebBrowserEvents2_WindowSetTopEvent e);
+    public delegate void DWebBrowserEvents2_WindowSetLeftEventHandler(object sender, DWebBrowserEvents2_WindowSetLeftEvent e);
+    public delegate void DWebBrowserEvents2_WindowSetResizableEventHandler(object sender, DWebBrowserEvents2_WindowSetResizableEvent e);
+
     /// <summary>
     /// Event sink for the browser's DWebBrowserEvents2 interface. Events with a body are raised
     /// again on the parent control. Events with an empty body are accepted and dropped, so the

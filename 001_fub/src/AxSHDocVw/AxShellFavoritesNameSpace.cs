@@ -109,6 +109,8 @@ namespace AxSHDocVw {
 		}
 	}
 	
+	public delegate void DShellFavoritesNameSpaceEvents_FavoritesSelectionChangeEventHandler(object sender, DShellFavoritesNameSpaceEvents_FavoritesSelectionChangeEvent e);
+
 	/// <summary>
 	/// Holds the selection event arguments exactly as the control passed them, with no conversion
 	/// of the handle, date string or offline flag.

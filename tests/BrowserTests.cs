@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using AxSHDocVw;
+using callaLio;
+using Xunit;
+
+namespace fub.Tests
+{
+	public class BrowserTests : IDisposable
+	{
+		readonly string dir = Path.Combine(Path.GetTempPath(), "fub-page-" + Path.GetRandomFileName());
+		readonly string path;
+		readonly Form form = new Form();
+		readonly AxWebBrowser wb = new AxWebBrowser();
+		readonly List<string> events = new List<string>();
+
+		public BrowserTests()
+		{
+			Directory.CreateDirectory(dir);
+			path = Path.Combine(dir, "page.html");
+			File.WriteAllText(path, "<html><head><title>Test &amp; page</title></head><body><p>Hello browser world</p>"
+				+ "<a href='docs/manual.pdf'>the manual</a> <a href='next.html'>next page</a> <a href='report.PDF'>a report</a></body></html>");
+			form.Controls.Add(wb);
+			form.Show();
+			wb.NavigateComplete2 += delegate(object s, DWebBrowserEvents2_NavigateComplete2Event e) { events.Add("NavigateComplete2 " + e.uRL); };
+			wb.TitleChange += delegate(object s, DWebBrowserEvents2_TitleChangeEvent e) { events.Add("TitleChange " + e.text); };
+			wb.DocumentComplete += delegate(object s, DWebBrowserEvents2_DocumentCompleteEvent e) { events.Add("DocumentComplete " + e.uRL); };
+			object none = null;
+			wb.Navigate(path, ref none, ref none, ref none, ref none);
+			for (int i = 0; i < 500 && !events.Any(x => x.StartsWith("DocumentComplete")); i++) {
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(10);
+			}
+		}
+
+		public void Dispose()
+		{
+			form.Dispose();
+			Directory.Delete(dir, true);
+		}
+
+		static object Field(object o, string name)
+		{
+			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+		}
+
+		static object Call(object o, string name, params object[] args)
+		{
+			return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+		}
+
+		/// <summary>Answers the plug-in's host requests with this page, as one tab.</summary>
+		void Host(PluginBase p)
+		{
+			p.PluginHandler += delegate(object sender, PluginEvent e) {
+				switch (e.command) {
+					case "GetTabDocument": e.result = wb.Document; break;
+					case "GetTabCount": e.result = 1; break;
+					case "GetActiveTabIndex": e.result = 0; break;
+					case "GetTabID": e.result = "tab0"; break;
+				}
+			};
+		}
+
+		[Fact]
+		public void Navigating_to_a_file_raises_the_page_events_through_the_multicaster()
+		{
+			string url = new Uri(path).AbsoluteUri;
+			Assert.Equal(new[] { "NavigateComplete2 " + url, "TitleChange Test & page", "DocumentComplete " + url }, events);
+			Assert.Equal(url, wb.LocationURL);
+		}
+
+		[Fact]
+		public void LinkSearchbar_lists_the_links_whose_address_ends_with_the_pattern()
+		{
+			LinkSearchbar bar = new LinkSearchbar();
+			Host(bar);
+			((ComboBox)Field(bar, "cmbFilter")).Text = ".pdf";
+			Call(bar, "btnSearch_Click", null, EventArgs.Empty);
+			ListView list = (ListView)Field(bar, "lvResult");
+			string baseUrl = new Uri(dir + "/").AbsoluteUri;
+			Assert.Equal(new[] { baseUrl + "docs/manual.pdf", baseUrl + "report.PDF" },
+				list.Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text).OrderBy(u => u, StringComparer.Ordinal));
+		}
+
+		[Fact]
+		public void LinkGrepbar_marks_and_lists_the_links_whose_text_matches()
+		{
+			LinkGrepbar bar = new LinkGrepbar();
+			Host(bar);
+			((TextBox)Field(bar, "txtGrep")).Text = "MANUAL";
+			Assert.True((bool)Call(bar, "GrepStart"));
+			Assert.Equal("1 件見つかりました", ((Label)Field(bar, "lblGrep")).Text);
+			fubhtml.IHTMLElement mark = ((fubhtml.IHTMLDocument3)wb.Document).getElementById("fubGrep0");
+			Assert.Equal("A", mark.parentElement.tagName);
+			Assert.Equal("the manual", mark.innerText);
+		}
+	}
+}
