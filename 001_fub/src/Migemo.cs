@@ -55,9 +55,9 @@ namespace fub
             try
             {
                 int len = 0;
-                while (Marshal.ReadByte(result, len) != 0) len++;
+                while (System.Runtime.InteropServices.Marshal.ReadByte(result, len) != 0) len++;
                 byte[] bytes = new byte[len];
-                Marshal.Copy(result, bytes, 0, len);
+                System.Runtime.InteropServices.Marshal.Copy(result, bytes, 0, len);
                 return _encoding.GetString(bytes);
             }
             finally
