@@ -24,6 +24,8 @@ namespace fub.Tests
 			path = Path.Combine(dir, "page.html");
 			File.WriteAllText(path, "<html><head><title>Test &amp; page</title></head><body><p>Hello browser world</p>"
 				+ "<a href='docs/manual.pdf'>the manual</a> <a href='next.html'>next page</a> <a href='report.PDF'>a report</a></body></html>");
+			Config.Instance.ConfigFilePath = dir;
+			Config.Instance.Read();
 			form.Controls.Add(wb);
 			form.Show();
 			wb.NavigateComplete2 += delegate(object s, DWebBrowserEvents2_NavigateComplete2Event e) { events.Add("NavigateComplete2 " + e.uRL); };
@@ -72,6 +74,35 @@ namespace fub.Tests
 			string url = new Uri(path).AbsoluteUri;
 			Assert.Equal(new[] { "NavigateComplete2 " + url, "TitleChange Test & page", "DocumentComplete " + url }, events);
 			Assert.Equal(url, wb.LocationURL);
+		}
+
+		fubhtml.IHTMLDocument2 Doc { get { return (fubhtml.IHTMLDocument2)wb.Document; } }
+
+		[Fact]
+		public void PageSearch_selects_a_word_on_the_page_and_misses_an_absent_one()
+		{
+			Assert.True(HtmlFunctions.PageSearch(Doc, "browser", true));
+			Assert.Equal("browser", ((fubhtml.IHTMLTxtRange)Doc.selection.createRange()).text);
+			Assert.False(HtmlFunctions.PageSearch(Doc, "absent", true));
+		}
+
+		[Fact]
+		public void HighlightKeyword_counts_the_marks_and_ClearHighlight_removes_them()
+		{
+			string text = Doc.body.innerText;
+			Assert.Equal(2, HtmlFunctions.HighlightKeyword(Doc, "browser manual"));
+			fubhtml.IDocumentSelector selector = (fubhtml.IDocumentSelector)Doc;
+			Assert.Equal(2, selector.querySelectorAll("b.fubHighlight").length);
+			HtmlFunctions.ClearHighlight(Doc);
+			Assert.Equal(0, selector.querySelectorAll("b.fubHighlight").length);
+			Assert.Equal(text, Doc.body.innerText);
+		}
+
+		[Fact]
+		public void GetLink_returns_the_links_matching_a_wildcard_or_a_part_of_the_address()
+		{
+			string baseUrl = new Uri(dir + "/").AbsoluteUri;
+			Assert.Equal(new[] { baseUrl + "docs/manual.pdf", baseUrl + "next.html" }, HtmlFunctions.GetLink(Doc, "*.pdf; next"));
 		}
 
 		[Fact]
