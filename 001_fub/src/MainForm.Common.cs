@@ -590,6 +590,183 @@ namespace fub
         }
 
         /// <summary>
+        /// Answers the requests that PluginBase sends. A tab is named by nothing (the active tab),
+        /// its index in the active group, or its ID (GetHashString) in any group.
+        /// </summary>
+        private void plugin_PluginHandler(object sender, callaLio.PluginEvent e)
+        {
+            object[] args = e.arags;
+            object arg0 = (args != null && 0 < args.Length) ? args[0] : null;
+            BrowserTabControl btc = groupTab.ActiveTabControl;
+            BrowserTabPage tab = PluginTab(btc, arg0);
+            switch (e.command)
+            {
+                case "GetConfigPath":
+                    e.result = Config.Instance.ConfigFilePath;
+                    break;
+                case "GetTabCount":
+                    e.result = btc.TabPages.Count;
+                    break;
+                case "GetActiveTabIndex":
+                    e.result = btc.SelectedIndex;
+                    break;
+                case "GetTabID":
+                    e.result = (tab == null) ? null : tab.GetHashString();
+                    break;
+                case "GetTabTitle":
+                    e.result = (tab == null) ? null : tab.Title;
+                    break;
+                case "GetTabURL":
+                    e.result = (tab == null) ? null : tab.URL;
+                    break;
+                case "GetTabDocument":
+                    e.result = (tab == null) ? null : tab.getDocument();
+                    break;
+                case "GetWebBrowser":
+                    e.result = (tab == null) ? null : tab.wb;
+                    break;
+                case "SetActiveTab":
+                    if (tab != null)
+                    {
+                        tab.Selected = true;
+                    }
+                    break;
+                case "OpenTab":
+                    {
+                        bool activate = (1 < args.Length) ? (bool)args[1] : Config.Instance.TabOption.ActiveNewTab;
+                        BrowserTabPage page = btc.InsertTab((string)arg0, false, activate);
+                        e.result = (page == null) ? null : page.GetHashString();
+                    }
+                    break;
+                case "OpenTabs":
+                    if (_groupMode && 1 < args.Length)
+                    {
+                        groupTab.OpenGroup((string)args[1], (string[])arg0, Config.Instance.TabOption.ActiveFavorites, false, Config.Instance.GroupTabOption.GroupTabInsertPosition == 0);
+                    }
+                    else
+                    {
+                        btc.InsertTabs((string[])arg0, false, Config.Instance.TabOption.ActiveFavorites);
+                    }
+                    break;
+                case "OpenTabsForWebSearch":
+                    {
+                        // The same targets as a web search dropped on the window: a new group
+                        // named after the word, the group flagged WebSearchOpen, or the active one.
+                        bool select_active = true;
+                        if (_groupMode && Config.Instance.GroupTabOption.NewGroupWebSearch)
+                        {
+                            btc = groupTab.OpenGroup(Common.IsNull((string)args[1]) ? "untitled" : (string)args[1], true, Config.Instance.GroupTabOption.GroupTabInsertPosition == 0);
+                        }
+                        else if (_groupMode)
+                        {
+                            for (int i = 0; i < groupTab.TabPages.Count; i++)
+                            {
+                                if (groupTab.GetGroupOption(i).WebSearchOpen)
+                                {
+                                    btc = groupTab.GetTabControl(i);
+                                    select_active = (groupTab.SelectedIndex == i);
+                                    groupTab.SelectedIndex = i;
+                                    break;
+                                }
+                            }
+                        }
+                        btc.InsertTabsWithoutCheck((string[])arg0, select_active);
+                    }
+                    break;
+                case "SetStatusText":
+                    SetStatusText((string)arg0);
+                    break;
+                case "GetFrameDocument":
+                    e.result = HtmlFunctions.GetFrameDocument((fubhtml.IHTMLDocument2)arg0, (int)args[1]);
+                    break;
+                case "SelectRange":
+                    HtmlFunctions.SelectRange((fubhtml.IHTMLDocument2)arg0, (fubhtml.IHTMLTxtRange)args[1]);
+                    break;
+                case "GetActiveFrameDocument":
+                    e.result = groupTab.ActiveFrameDocument;
+                    break;
+                case "GetSelectedHTML":
+                    e.result = btc.GetSelectedHtml();
+                    break;
+                case "GetSelectedText":
+                    e.result = groupTab.GetSelectedText();
+                    break;
+                case "MigemoQuery":
+                    e.result = (Config.Instance.migemo == null) ? arg0 : Config.Instance.migemo.Query((string)arg0);
+                    break;
+                case "PageSearch":
+                    e.result = groupTab.PageSearch((string)arg0, (bool)args[1]);
+                    break;
+                case "HighlightKeyword":
+                    e.result = groupTab.HighlightKeyword((string)arg0);
+                    break;
+                case "ClearHighlight":
+                    if (tab != null)
+                    {
+                        HtmlFunctions.ClearHighlight(tab.getDocument());
+                    }
+                    break;
+                case "SetPageSearchKeyword":
+                    m_LastWord = (string)arg0;
+                    break;
+                case "ClearSelection":
+                    if (tab != null)
+                    {
+                        tab.ClearSelection(false);
+                    }
+                    break;
+                case "PageScrollCursorPoint":
+                    if (btc.ActiveTab != null)
+                    {
+                        HtmlFunctions.ScrollPage(btc.ActiveTab.getDocument(), btc.ActiveTab.wb.PointToClient(Cursor.Position), (bool)arg0);
+                    }
+                    break;
+                case "ZoomCursorPoint":
+                    MenuItem_Click((bool)arg0 ? "ZoomIn" : "ZoomOut", EventArgs.Empty);
+                    break;
+                case "ExecCommand":
+                    MenuItem_Click(arg0, EventArgs.Empty);
+                    break;
+                case "IsGroupMode":
+                    e.result = _groupMode;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// The tab a plug-in request names: null for the active tab, an index in the active
+        /// group, or a tab ID in any group.
+        /// </summary>
+        private BrowserTabPage PluginTab(BrowserTabControl btc, object key)
+        {
+            if (btc == null)
+            {
+                return null;
+            }
+            if (key == null)
+            {
+                return btc.ActiveTab;
+            }
+            if (key is int)
+            {
+                int index = (int)key;
+                return (0 <= index && index < btc.TabPages.Count) ? btc.TabFromIndex(index) : null;
+            }
+            if (key is string)
+            {
+                for (int i = 0; i < groupTab.TabPages.Count; i++)
+                {
+                    BrowserTabPage tab = groupTab.GetTabControl(i).TabFromID((string)key);
+                    if (tab != null)
+                    {
+                        return tab;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Adds bands in saved order. Without saved settings the order is Toolbar, Filterbar,
         /// Addressbar, Linkbar; Filterbar has false for the third setting, where the others have
         /// true.

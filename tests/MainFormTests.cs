@@ -1,0 +1,123 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using Microsoft.CSharp;
+using Xunit;
+
+namespace fub.Tests
+{
+	/// <summary>
+	/// The program as Main starts it, in a program folder of its own (links to bin/) with a
+	/// profile folder the test makes: a small driver calls MainForm.Main with the page on the
+	/// command line, then works the window from a timer and prints what it sees.
+	/// </summary>
+	public class MainFormTests : IDisposable
+	{
+		readonly string dir = Path.Combine(Path.GetTempPath(), "fub-main-" + Path.GetRandomFileName());
+
+		const string Driver = @"
+using System; using System.Collections; using System.Reflection; using System.Windows.Forms;
+static class D {
+	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+	static object Get(object o, string name) { return o.GetType().GetField(name, Any) != null ? o.GetType().GetField(name, Any).GetValue(o) : o.GetType().GetProperty(name, Any).GetValue(o, null); }
+	static object Call(object o, string name, params object[] a) { return o.GetType().GetMethod(name, Any).Invoke(o, a); }
+	static object Plugin(Form f, string id) { foreach (object p in (IEnumerable)Get(f, ""plugins"")) if ((string)Get(p, ""ID"") == id) return Get(p, ""Plugin""); return null; }
+	static int step, ticks;
+	[STAThread] static void Main(string[] args) {
+		Type main = Assembly.LoadFrom(Application.StartupPath + ""/fub.exe"").GetType(""fub.MainForm"");
+		Timer t = new Timer(); t.Interval = 100;
+		t.Tick += delegate {
+			if (++ticks > 300) { Console.WriteLine(""timeout\t"" + step); Environment.Exit(2); }
+			if (Application.OpenForms.Count == 0 || !main.IsInstanceOfType(Application.OpenForms[0])) return;
+			Form f = Application.OpenForms[0];
+			object tabs = Get(Get(f, ""groupTab""), ""ActiveTabControl"");
+			object tab = Get(tabs, ""ActiveTab"");
+			int count = (int)Get(Get(tabs, ""TabPages""), ""Count"");
+			if ((bool)Get(Get(tab, ""wb""), ""Busy"")) return;
+			switch (step++) {
+			case 0: Console.WriteLine(""start\t"" + Get(tab, ""URL"") + ""\t"" + count); Call(f, ""MenuItem_Click"", ""OpenBlank"", EventArgs.Empty); break;
+			case 1: Console.WriteLine(""newtab\t"" + count); Call(f, ""MenuItem_Click"", ""CloseTab"", EventArgs.Empty); break;
+			case 2: {
+				Console.WriteLine(""closetab\t"" + count + ""\t"" + Get(tab, ""URL""));
+				object links = Plugin(f, ""LinkSearchbar"");
+				((ComboBox)Get(links, ""cmbFilter"")).Text = "".pdf"";
+				Call(links, ""btnSearch_Click"", links, EventArgs.Empty);
+				foreach (ListViewItem i in ((ListView)Get(links, ""lvResult"")).Items) Console.WriteLine(""link\t"" + i.SubItems[2].Text);
+				object search = Plugin(f, ""Searchbar"");
+				((ComboBox)Get(search, ""cmbKeyword"")).Text = ""fub"";
+				Call(search, ""WebSearch"");
+				break; }
+			default: Console.WriteLine(""websearch\t"" + count + ""\t"" + Get(tab, ""URL"")); Console.Out.Flush(); Environment.Exit(0); break;
+			}
+		};
+		t.Start();
+		main.GetMethod(""Main"", Any).Invoke(null, new object[] { args });
+	}
+}";
+
+		public MainFormTests()
+		{
+			Directory.CreateDirectory(dir);
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(dir, true);
+		}
+
+		static void Run(string file, string args)
+		{
+			using (Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false })) {
+				p.WaitForExit();
+			}
+		}
+
+		[Fact]
+		public void Program_starts_with_the_page_given_and_answers_menu_commands_and_plug_in_requests()
+		{
+			string bin = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "bin"));
+			string prog = Path.Combine(dir, "prog");
+			Directory.CreateDirectory(prog);
+			Run("cp", "-rs \"" + bin + "/.\" \"" + prog + "\"");
+			// The profile folder: <program>\default, with a local search engine first.
+			Directory.CreateDirectory(Path.Combine(prog, "default"));
+			string results = new Uri(Path.Combine(dir, "results.html")).AbsoluteUri + "?q=";
+			File.WriteAllText(Path.Combine(prog, "default", "search.xml"),
+				"<Search><Engine Caption=\"local\"><![CDATA[" + results + "]]></Engine><Engine Caption=\"other\">" + results + "</Engine></Search>");
+			string page = Path.Combine(dir, "page.html");
+			File.WriteAllText(page, "<html><head><title>page</title></head><body>" +
+				"<a href='doc/manual.pdf'>manual</a> <a href='next.html'>next</a></body></html>");
+
+			CompilerParameters cp = new CompilerParameters(new[] { "System.dll", "System.Windows.Forms.dll" }, Path.Combine(prog, "driver.exe"));
+			cp.GenerateExecutable = true;
+			CompilerResults cr = new CSharpCodeProvider().CompileAssemblyFromSource(cp, Driver);
+			Assert.Empty(cr.Errors);
+
+			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + cp.OutputAssembly + "\" \"" + page + "\"");
+			psi.UseShellExecute = false;
+			psi.RedirectStandardOutput = true;
+			List<string[]> lines = new List<string[]>();
+			using (Process p = Process.Start(psi)) {
+				string line;
+				while ((line = p.StandardOutput.ReadLine()) != null)
+					lines.Add(line.Split('\t'));
+				p.WaitForExit();
+				Assert.True(0 == p.ExitCode, string.Join("\n", lines.ConvertAll(l => string.Join(" ", l))));
+			}
+
+			string url = new Uri(page).AbsoluteUri;
+			// A first start makes no other profile folder; the page opens in its tab.
+			Assert.False(Directory.Exists(Path.Combine(prog, Environment.UserName)));
+			Assert.Equal(new[] { "start", url }, new[] { lines[0][0], lines[0][1] });
+			int count = int.Parse(lines[0][2]);
+			Assert.Equal(new[] { "newtab", (count + 1).ToString() }, lines[1]);
+			Assert.Equal(new[] { "closetab", count.ToString(), url }, lines[2]);
+			// LinkSearchbar reads the active page through the host.
+			Assert.Equal(new[] { "link", new Uri(new Uri(url), "doc/manual.pdf").AbsoluteUri }, lines[3]);
+			// Searchbar's web search opens the engine's address in a new tab.
+			Assert.Equal(new[] { "websearch", (count + 1).ToString(), results + "fub" }, lines[4]);
+		}
+	}
+}
