@@ -37,7 +37,10 @@ static class D {
 			int count = (int)Get(Get(tabs, ""TabPages""), ""Count"");
 			if ((bool)Get(Get(tab, ""wb""), ""Busy"")) return;
 			switch (step++) {
-			case 0: Console.WriteLine(""start\t"" + Get(tab, ""URL"") + ""\t"" + count); Call(f, ""MenuItem_Click"", ""OpenBlank"", EventArgs.Empty); break;
+			case 0:
+				Console.WriteLine(""start\t"" + Get(tab, ""URL"") + ""\t"" + count);
+				Console.WriteLine(""bars\t"" + ((Control)Get(f, ""pnlRebar"")).Height + ""\t"" + ((Control)Get(f, ""reBar"")).Height);
+				Call(f, ""MenuItem_Click"", ""OpenBlank"", EventArgs.Empty); break;
 			case 1: Console.WriteLine(""newtab\t"" + count); Call(f, ""MenuItem_Click"", ""CloseTab"", EventArgs.Empty); break;
 			case 2: {
 				Console.WriteLine(""closetab\t"" + count + ""\t"" + Get(tab, ""URL""));
@@ -80,7 +83,8 @@ static class D {
 			string bin = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "bin"));
 			string prog = Path.Combine(dir, "prog");
 			Directory.CreateDirectory(prog);
-			Run("cp", "-rs \"" + bin + "/.\" \"" + prog + "\"");
+			// The build's files only, not a profile folder a start of bin/fub.exe made there.
+			Run("sh", "-c \"cp -s '" + bin + "'/* '" + prog + "' 2>/dev/null; cp -rs '" + bin + "/Plugins' '" + bin + "/dict' '" + prog + "'\"");
 			// The profile folder: <program>\default, with a local search engine first.
 			Directory.CreateDirectory(Path.Combine(prog, "default"));
 			string results = new Uri(Path.Combine(dir, "results.html")).AbsoluteUri + "?q=";
@@ -112,6 +116,9 @@ static class D {
 			Assert.False(Directory.Exists(Path.Combine(prog, Environment.UserName)));
 			Assert.Equal(new[] { "start", url }, new[] { lines[0][0], lines[0][1] });
 			int count = int.Parse(lines[0][2]);
+			// The panel of the toolbars takes the rows' height, so every bar shows.
+			Assert.Equal(lines[1][2], lines[1][1]);
+			lines.RemoveAt(1);
 			Assert.Equal(new[] { "newtab", (count + 1).ToString() }, lines[1]);
 			Assert.Equal(new[] { "closetab", count.ToString(), url }, lines[2]);
 			// LinkSearchbar reads the active page through the host.

@@ -87,8 +87,16 @@ namespace callaLio
 				row.Add(band);
 			}
 			top += PlaceRow(row, top);
-			if (Height != top)
+			// Like a native rebar, it takes its height once its window exists, so the owner's
+			// Resize handler, subscribed after the bands are added, sees it.
+			if (IsHandleCreated && Height != top)
 				Height = top;
+		}
+
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			base.OnHandleCreated(e);
+			PerformLayout();
 		}
 
 		/// <summary>
