@@ -103,7 +103,8 @@ namespace fub.Tests
 			btc.SaveUrlList(list);
 
 			BrowserTabControl other = groupTab.OpenGroup("list", true, true);
-			other.OpenUrlLists(new[] { list });
+			// A list not saved yet (a snapshot before the first one) opens nothing.
+			other.OpenUrlLists(new[] { Path.Combine(dir, "none.dat"), list });
 			Wait(() => Urls(other).SequenceEqual(Urls(btc)));
 		}
 

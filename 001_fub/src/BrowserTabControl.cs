@@ -667,6 +667,10 @@ namespace fub
 		private string[] ReadUrlList(string path)
 		{
 			ArrayList urls	= new ArrayList();
+			// 無いリスト（まだ保存していないスナップショットなど）は空
+			if(!File.Exists(path)){
+				return new string[0];
+			}
 			using(StreamReader sr = new StreamReader(path, Encoding.GetEncoding("sjis"))){
 				string line;
 				while(null != (line = sr.ReadLine())){
