@@ -40,6 +40,9 @@ static class D {
 			case 0:
 				Console.WriteLine(""start\t"" + Get(tab, ""URL"") + ""\t"" + count);
 				Console.WriteLine(""bars\t"" + ((Control)Get(f, ""pnlRebar"")).Height + ""\t"" + ((Control)Get(f, ""reBar"")).Height);
+				object bands = Get(Get(f, ""reBar""), ""Bands""), panels = Get(Get(f, ""explorerBar""), ""PanelButtons"");
+				for (int i = 0; i < (int)Get(bands, ""Count""); i++) Console.WriteLine(""band\t"" + Call(bands, ""GetID"", i));
+				foreach (object p in (IEnumerable)panels) Console.WriteLine(""panel\t"" + Get(p, ""ID""));
 				Call(f, ""MenuItem_Click"", ""OpenBlank"", EventArgs.Empty); break;
 			case 1: Console.WriteLine(""newtab\t"" + count); Call(f, ""MenuItem_Click"", ""CloseTab"", EventArgs.Empty); break;
 			case 2: {
@@ -118,7 +121,13 @@ static class D {
 			int count = int.Parse(lines[0][2]);
 			// The panel of the toolbars takes the rows' height, so every bar shows.
 			Assert.Equal(lines[1][2], lines[1][1]);
-			lines.RemoveAt(1);
+			// Toolbar plug-ins become bands, explorer-bar plug-ins panels.
+			List<string> bands = lines.FindAll(l => l[0] == "band").ConvertAll(l => l[1]);
+			List<string> panels = lines.FindAll(l => l[0] == "panel").ConvertAll(l => l[1]);
+			Assert.Subset(new HashSet<string>(bands), new HashSet<string> { "Searchbar", "RSSbar" });
+			Assert.Subset(new HashSet<string>(panels), new HashSet<string> { "LinkSearchbar", "Historybar", "LinkGrepbar" });
+			Assert.Empty(bands.FindAll(panels.Contains));
+			lines.RemoveAll(l => l[0] == "bars" || l[0] == "band" || l[0] == "panel");
 			Assert.Equal(new[] { "newtab", (count + 1).ToString() }, lines[1]);
 			Assert.Equal(new[] { "closetab", count.ToString(), url }, lines[2]);
 			// LinkSearchbar reads the active page through the host.
