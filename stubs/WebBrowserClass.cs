@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -92,7 +93,7 @@ namespace SHDocVw
             MethodInvoker load = delegate
             {
                 if (id != pending) return;
-                Show(address);
+                if (Show(address)) Record(address);
                 if (step == 0)
                 {
                     history.RemoveRange(current + 1, history.Count - current - 1);
@@ -126,9 +127,10 @@ namespace SHDocVw
             return "http://" + url;
         }
 
-        /// <summary>Builds the document and shows it; a page that cannot be had shows why.</summary>
-        void Show(string address)
+        /// <summary>Builds the document and shows it; a page that cannot be had shows why (false).</summary>
+        bool Show(string address)
         {
+            bool shown = !address.StartsWith("about:");
             string html = "", charset = "utf-8";
             try
             {
@@ -149,9 +151,30 @@ namespace SHDocVw
             catch (Exception e)
             {
                 html = "<html><body><p>" + HTMLDocumentClass.Escape(e.Message) + "</p></body></html>";
+                shown = false;
             }
             document = new HTMLDocumentClass(address, html, charset, delegate(string url) { Go(url, null, null, null, null, 0); });
             text.Text = LocationName + "\r\n\r\n" + document.PlainText();
+            return shown;
+        }
+
+        [ComImport, Guid("3C374A41-BAE4-11CF-BF7D-00AA006946EE"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+        interface IUrlHistoryStg
+        {
+            [PreserveSig] int AddUrl([MarshalAs(UnmanagedType.LPWStr)] string url, [MarshalAs(UnmanagedType.LPWStr)] string title, int flags);
+        }
+
+        [DllImport("ole32.dll")]
+        static extern int CoCreateInstance(ref Guid clsid, IntPtr outer, int context, ref Guid iid, [MarshalAs(UnmanagedType.Interface)] out IUrlHistoryStg store);
+
+        /// <summary>Adds the page shown to IE's history (the CUrlHistory class) as a top-level visit, as IE does.</summary>
+        void Record(string address)
+        {
+            Guid clsid = new Guid("3c374a40-bae4-11cf-bf7d-00aa006946ee"), iid = typeof(IUrlHistoryStg).GUID;
+            IUrlHistoryStg store;
+            if (CoCreateInstance(ref clsid, IntPtr.Zero, 1, ref iid, out store) != 0) return;
+            store.AddUrl(address, document.title, 2);
+            Marshal.ReleaseComObject(store);
         }
 
         /// <summary>Text in the charset the server or the page's meta declares; a byte order mark wins.</summary>

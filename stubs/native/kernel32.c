@@ -225,9 +225,6 @@ WINAPI_EXPORT BOOL FreeLibrary(int module)
 typedef struct { uint32_t low, high; } FILETIME;
 typedef struct { uint16_t wYear, wMonth, wDayOfWeek, wDay, wHour, wMinute, wSecond, wMilliseconds; } SYSTEMTIME;
 
-/* FILETIME counts 100 ns units since 1601-01-01 UTC. */
-#define EPOCH_1601 11644473600LL
-
 WINAPI_EXPORT BOOL FileTimeToSystemTime(const FILETIME *ft, SYSTEMTIME *st)
 {
 	uint64_t t = ((uint64_t)ft->high << 32) | ft->low;

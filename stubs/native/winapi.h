@@ -15,6 +15,9 @@ typedef int32_t HRESULT;
 #define E_POINTER ((HRESULT)0x80004003)
 #define E_INVALIDARG ((HRESULT)0x80070057)
 
+/* FILETIME counts 100 ns units since 1601-01-01 UTC. */
+#define EPOCH_1601 11644473600LL
+
 /* Copy of a Windows path with its backslashes turned into slashes; free() it. */
 char *unix_path(const char *path);
 

@@ -438,7 +438,7 @@ namespace callaLio
 			}
 
 			DateTime dtVisit;
-			UrlHistory UrlHistoryManager = new UrlHistory();
+			UrlHistoryClass UrlHistoryManager = new UrlHistoryClass();
 			UrlHistory.IUrlHistoryStg mUrlHistoryStg  = (UrlHistory.IUrlHistoryStg)UrlHistoryManager;
 			UrlHistory.STATURL pmSTATURL = new UrlHistory.STATURL();
 			UrlHistory.IEnumSTATURL enumUrl;
@@ -748,7 +748,7 @@ namespace callaLio
 
 		private void cmnDelete_Click(object sender, System.EventArgs e)
 		{
-			UrlHistory UrlHistoryManager = new UrlHistory();
+			UrlHistoryClass UrlHistoryManager = new UrlHistoryClass();
 			UrlHistory.IUrlHistoryStg mUrlHistoryStg  = (UrlHistory.IUrlHistoryStg)UrlHistoryManager;
 
 			//削除

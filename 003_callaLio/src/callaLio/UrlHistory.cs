@@ -8,6 +8,14 @@ namespace callaLio
     /// </summary> 
     [ComImport,
     Guid("3c374a40-bae4-11cf-bf7d-00aa006946ee")]
+    internal class UrlHistoryClass
+    {
+    }
+
+    /// <summary>
+    /// The declarations for the COM class above. They are not in it, as Mono makes every method of
+    /// a ComImport class a COM call (the DllImports below too).
+    /// </summary>
     internal class UrlHistory
     {
         /// <summary>
@@ -31,6 +39,7 @@ namespace callaLio
         /// <summary>Enumerator that list url visited
         /// </summary> 
         [ComVisible(true),
+        ComImport,
         InterfaceType(ComInterfaceType.InterfaceIsIUnknown),
         Guid("3C374A42-BAE4-11CF-BF7D-00AA006946EE")]
         public interface IEnumSTATURL
@@ -45,7 +54,7 @@ namespace callaLio
             int Next(
                 [In, MarshalAs(UnmanagedType.U4)]
                 UInt32 celt,
-                [In, Out]
+                [In, Out, MarshalAs(UnmanagedType.LPStruct)]
                 UrlHistory.STATURL rgelt,
                 [In, Out]
                 UInt32 pceltFetched);
@@ -88,6 +97,7 @@ namespace callaLio
         /// interfaces are called by slot and not by name.
         /// </summary>
         [ComVisible(true),
+        ComImport,
         InterfaceType(ComInterfaceType.InterfaceIsIUnknown),
         Guid("3C374A41-BAE4-11CF-BF7D-00AA006946EE")]
         public interface IUrlHistoryStg
