@@ -150,5 +150,19 @@ namespace fub.Tests
 			Assert.Equal(own, tab.wb.DownloadControl);
 			Assert.Null(tab.matchedFilterURL);
 		}
+
+		[Fact]
+		public void The_favorites_tab_shows_the_favorite_selected_in_its_tree()
+		{
+			Directory.CreateDirectory(Path.Combine(dir, "Favorites"));
+			File.WriteAllText(Path.Combine(dir, "Favorites", "b.url"), "[InternetShortcut]\r\nURL=" + Url("b") + "\r\n");
+			BrowserTabControl btc = OpenABC();
+			btc.OpenFavoritesTab();
+			BrowserTabPage tab = btc.ActiveTab;
+			Assert.True(tab.isFavoritesTab);
+			TreeView tree = tab.Controls.OfType<TreeView>().Single();
+			tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "b");
+			Wait(() => Url("b") == tab.URL);
+		}
 	}
 }

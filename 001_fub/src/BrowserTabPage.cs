@@ -398,14 +398,20 @@ namespace fub
 		// ページ
 		/////////////////////////////////////////////////
 		// お気に入りの整理：左のお気に入りで選んだページを右に表示する
+		// IE のお気に入りコントロールは AxHost（AxShellFavoritesNameSpace）で Mono では表示できないので、
+		// その代わり（stubs）に、メインフォームと同じお気に入りフォルダを見せる。
 		internal void ShowFavorites()
 		{
-			AxShellFavoritesNameSpace fav = new AxShellFavoritesNameSpace();
+			string folder = Config.Instance.ConfigFilePath + @"\Favorites";
+			if(!Directory.Exists(folder)){
+				folder = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
+			}
+			SHDocVw.ShellFavoritesNameSpace fav = new SHDocVw.ShellFavoritesNameSpace(folder);
 			fav.Dock = DockStyle.Left;
 			fav.Width = 250;
-			fav.FavoritesSelectionChange += delegate(object sender, DShellFavoritesNameSpaceEvents_FavoritesSelectionChangeEvent e){
-				if(!Common.IsNull(e.strUrl)){
-					Navigate(e.strUrl);
+			fav.FavoritesSelectionChange += delegate(object sender, EventArgs e){
+				if(!Common.IsNull(fav.SelectedUrl)){
+					Navigate(fav.SelectedUrl);
 				}
 			};
 			Controls.Add(fav);
