@@ -3,7 +3,6 @@ using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
-using System.Text.RegularExpressions;
 using Microsoft.CSharp;
 using Microsoft.Win32;
 using Xunit;
@@ -52,17 +51,6 @@ namespace fub.Tests
 				Registry.CurrentUser.DeleteSubKeyTree(key, false);
 				Directory.Delete(fav, true);
 			}
-		}
-
-		[Fact]
-		public void User_script_wildcards_match_urls_as_LoadScripts_converts_them()
-		{
-			// LoadScripts (MainForm, not in the build yet) joins @include/@exclude wildcards this way.
-			Regex include = new Regex(Common.Wildcard2Regex("http://*.example.com/*") + "|" + Common.Wildcard2Regex("http://localhost/?"));
-			Assert.Matches(include, "http://www.example.com/news");
-			Assert.Matches(include, "http://localhost/a");
-			Assert.DoesNotMatch(include, "http://example.com.evil/");
-			Assert.DoesNotMatch(include, "http://localhost/ab");
 		}
 
 		[Fact]

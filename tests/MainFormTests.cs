@@ -39,6 +39,7 @@ static class D {
 			switch (step++) {
 			case 0:
 				Console.WriteLine(""start\t"" + Get(tab, ""URL"") + ""\t"" + count);
+				Console.WriteLine(""scripts\t"" + Get(tab, ""MatchedScriptNames""));
 				Console.WriteLine(""bars\t"" + ((Control)Get(f, ""pnlRebar"")).Height + ""\t"" + ((Control)Get(f, ""reBar"")).Height);
 				object bands = Get(Get(f, ""reBar""), ""Bands""), panels = Get(Get(f, ""explorerBar""), ""PanelButtons"");
 				for (int i = 0; i < (int)Get(bands, ""Count""); i++) Console.WriteLine(""band\t"" + Call(bands, ""GetID"", i));
@@ -93,6 +94,13 @@ static class D {
 			string results = new Uri(Path.Combine(dir, "results.html")).AbsoluteUri + "?q=";
 			File.WriteAllText(Path.Combine(prog, "default", "search.xml"),
 				"<Search><Engine Caption=\"local\"><![CDATA[" + results + "]]></Engine><Engine Caption=\"other\">" + results + "</Engine></Search>");
+			// User scripts, matched as LoadScripts reads their headers: the page is in the first's
+			// @include and in the second's @exclude.
+			Directory.CreateDirectory(Path.Combine(prog, "default", "Scripts"));
+			File.WriteAllText(Path.Combine(prog, "default", "Scripts", "a.user.js"),
+				"// ==UserScript==\n// @name included\n// @include file://*/page.html\n// @exclude *next.html\n// ==/UserScript==\n");
+			File.WriteAllText(Path.Combine(prog, "default", "Scripts", "b.user.js"),
+				"// ==UserScript==\n// @name excluded\n// @include file://*\n// @exclude */page.html\n// ==/UserScript==\n");
 			string page = Path.Combine(dir, "page.html");
 			File.WriteAllText(page, "<html><head><title>page</title></head><body>" +
 				"<a href='doc/manual.pdf'>manual</a> <a href='next.html'>next</a></body></html>");
@@ -119,15 +127,17 @@ static class D {
 			Assert.False(Directory.Exists(Path.Combine(prog, Environment.UserName)));
 			Assert.Equal(new[] { "start", url }, new[] { lines[0][0], lines[0][1] });
 			int count = int.Parse(lines[0][2]);
+			Assert.Equal(new[] { "scripts", "included" }, lines.Find(l => l[0] == "scripts"));
 			// The panel of the toolbars takes the rows' height, so every bar shows.
-			Assert.Equal(lines[1][2], lines[1][1]);
+			string[] bars = lines.Find(l => l[0] == "bars");
+			Assert.Equal(bars[2], bars[1]);
 			// Toolbar plug-ins become bands, explorer-bar plug-ins panels.
 			List<string> bands = lines.FindAll(l => l[0] == "band").ConvertAll(l => l[1]);
 			List<string> panels = lines.FindAll(l => l[0] == "panel").ConvertAll(l => l[1]);
 			Assert.Subset(new HashSet<string>(bands), new HashSet<string> { "Searchbar", "RSSbar" });
 			Assert.Subset(new HashSet<string>(panels), new HashSet<string> { "LinkSearchbar", "Historybar", "LinkGrepbar" });
 			Assert.Empty(bands.FindAll(panels.Contains));
-			lines.RemoveAll(l => l[0] == "bars" || l[0] == "band" || l[0] == "panel");
+			lines.RemoveAll(l => l[0] == "scripts" || l[0] == "bars" || l[0] == "band" || l[0] == "panel");
 			Assert.Equal(new[] { "newtab", (count + 1).ToString() }, lines[1]);
 			Assert.Equal(new[] { "closetab", count.ToString(), url }, lines[2]);
 			// LinkSearchbar reads the active page through the host.
