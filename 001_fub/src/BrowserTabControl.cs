@@ -483,11 +483,7 @@ namespace fub
 				return;
 			}
 			RemoveTab(tp, true);
-			if(0 == this.TabPages.Count){
-				InsertTab("about:blank", false, false);
-			}else{
-				OnTabCountChange();
-			}
+			OnTabsClosed();
 		}
 
 		public void CloseOtherTab(int index)
@@ -522,11 +518,7 @@ namespace fub
 					RemoveTab(TabFromIndex(i), true);
 				}
 			}
-			if(0 == this.TabPages.Count){
-				InsertTab("about:blank", false, false);
-			}else{
-				OnTabCountChange();
-			}
+			OnTabsClosed();
 		}
 
 		// 全部閉じて空のタブを一つ残す
@@ -535,8 +527,17 @@ namespace fub
 			for(int i=this.TabPages.Count-1; 0<=i; i--){
 				RemoveTab(TabFromIndex(i), true);
 			}
-			OnTabCountChange();
-			InsertTab("about:blank", false, false);
+			OnTabsClosed();
+		}
+
+		// 閉じた後、空になったら空のタブを一つ開く（その挿入でタブ数の変化を知らせる）
+		private void OnTabsClosed()
+		{
+			if(0 == this.TabPages.Count){
+				InsertTab("about:blank", false, false);
+			}else{
+				OnTabCountChange();
+			}
 		}
 
 		// 閉じたリストに加えずに全部取り除く
