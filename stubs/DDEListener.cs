@@ -1,4 +1,4 @@
-// Stand-in for the DDE server of the WWW_ topics (Windows DDE, absent here): ListWindows and GetWindowInfo answer the two requests through the handlers.
+// Stand-in for the DDE server of the WWW_ topics (Windows DDE, absent here): it keeps the handlers the host subscribes; no request reaches them.
 using System;
 
 namespace fub
@@ -10,22 +10,6 @@ namespace fub
 	{
 		public event WWW_ListWindowsHandler WWW_ListWindows;
 		public event WWW_GetWindowInfoHandler WWW_GetWindowInfo;
-
-		/// <summary>WWW_ListWindows の要求: ウィンドウ ID の一覧</summary>
-		public int[] ListWindows()
-		{
-			int[] windowlist = null;
-			if (WWW_ListWindows != null) WWW_ListWindows(out windowlist);
-			return windowlist;
-		}
-
-		/// <summary>WWW_GetWindowInfo の要求: id (-1 は現在のタブ) の URL とタイトル</summary>
-		public bool GetWindowInfo(int id, out string title, out string url)
-		{
-			title = null; url = null;
-			if (WWW_GetWindowInfo != null) WWW_GetWindowInfo(out title, out url, id);
-			return url != null;
-		}
 
 		public void Dispose()
 		{

@@ -20,8 +20,7 @@ namespace fub.Tests
 			Directory.CreateDirectory(dir);
 			foreach (string name in new[] { "a", "b", "c", "match" })
 				File.WriteAllText(Page(name), "<html><head><title>" + name + "</title></head><body><a href='c.html'>c</a></body></html>");
-			Config.Instance.ConfigFilePath = dir;
-			Config.Instance.Read();
+			Reflect.ReadConfig(dir);
 			groupTab = new GroupTabControl();
 			groupTab.Dock = DockStyle.Fill;
 			form.Controls.Add(groupTab);
@@ -30,7 +29,7 @@ namespace fub.Tests
 
 		public void Dispose()
 		{
-			Config.Instance.MatchingFilter = null;
+			Reflect.Set(Reflect.Config, "MatchingFilter", null);
 			form.Dispose();
 			Directory.Delete(dir, true);
 		}
@@ -134,7 +133,7 @@ namespace fub.Tests
 			rule.MetaRefresh = rule.UseTarget = true;
 			rule.Download = (uint)DownloadFilter.Image;
 			rule.UserAgent = "matched";
-			Config.Instance.MatchingFilter = new[] { rule };
+			Reflect.Set(Reflect.Config, "MatchingFilter", new[] { rule });
 
 			BrowserTabControl btc = OpenABC();
 			BrowserTabPage tab = btc.ActiveTab;
@@ -163,6 +162,20 @@ namespace fub.Tests
 			TreeView tree = tab.Controls.OfType<TreeView>().Single();
 			tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "b");
 			Wait(() => Url("b") == tab.URL);
+		}
+
+		[Fact]
+		public void A_group_made_at_run_time_filters_as_one_read_from_group_xml_and_its_tab_shows_a_new_caption()
+		{
+			BrowserTabControl btc = groupTab.OpenBlankGroup("untitled", true, true);
+			// As MainForm does after the group's settings dialog.
+			GroupOption option = btc.GroupOption;
+			option.Caption = "  news ";
+			option.Fixed = true;
+			btc.GroupOption = option;
+			Assert.Equal("news", groupTab.TabPages[groupTab.TabPages.Count - 1].Title);
+			FilterOption filter = btc.GetFilter();
+			Assert.True(filter.MetaRefresh && filter.UseTarget);
 		}
 	}
 }

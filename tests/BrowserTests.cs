@@ -24,8 +24,7 @@ namespace fub.Tests
 			path = Path.Combine(dir, "page.html");
 			File.WriteAllText(path, "<html><head><title>Test &amp; page</title></head><body><p>Hello browser world</p>"
 				+ "<a href='docs/manual.pdf'>the manual</a> <a href='next.html'>next page</a> <a href='report.PDF'>a report</a></body></html>");
-			Config.Instance.ConfigFilePath = dir;
-			Config.Instance.Read();
+			Reflect.ReadConfig(dir);
 			form.Controls.Add(wb);
 			form.Show();
 			wb.NavigateComplete2 += delegate(object s, DWebBrowserEvents2_NavigateComplete2Event e) { events.Add("NavigateComplete2 " + e.uRL); };
@@ -43,16 +42,6 @@ namespace fub.Tests
 		{
 			form.Dispose();
 			Directory.Delete(dir, true);
-		}
-
-		static object Field(object o, string name)
-		{
-			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-		}
-
-		static object Call(object o, string name, params object[] args)
-		{
-			return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
 		}
 
 		/// <summary>Answers the plug-in's host requests with this page, as one tab.</summary>
@@ -110,9 +99,9 @@ namespace fub.Tests
 		{
 			LinkSearchbar bar = new LinkSearchbar();
 			Host(bar);
-			((ComboBox)Field(bar, "cmbFilter")).Text = ".pdf";
-			Call(bar, "btnSearch_Click", null, EventArgs.Empty);
-			ListView list = (ListView)Field(bar, "lvResult");
+			((ComboBox)Reflect.Get(bar, "cmbFilter")).Text = ".pdf";
+			Reflect.Call(bar, "btnSearch_Click", null, EventArgs.Empty);
+			ListView list = (ListView)Reflect.Get(bar, "lvResult");
 			string baseUrl = new Uri(dir + "/").AbsoluteUri;
 			Assert.Equal(new[] { baseUrl + "docs/manual.pdf", baseUrl + "report.PDF" },
 				list.Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text).OrderBy(u => u, StringComparer.Ordinal));
@@ -123,9 +112,9 @@ namespace fub.Tests
 		{
 			LinkGrepbar bar = new LinkGrepbar();
 			Host(bar);
-			((TextBox)Field(bar, "txtGrep")).Text = "MANUAL";
-			Assert.True((bool)Call(bar, "GrepStart"));
-			Assert.Equal("1 件見つかりました", ((Label)Field(bar, "lblGrep")).Text);
+			((TextBox)Reflect.Get(bar, "txtGrep")).Text = "MANUAL";
+			Assert.True((bool)Reflect.Call(bar, "GrepStart"));
+			Assert.Equal("1 件見つかりました", ((Label)Reflect.Get(bar, "lblGrep")).Text);
 			fubhtml.IHTMLElement mark = ((fubhtml.IHTMLDocument3)wb.Document).getElementById("fubGrep0");
 			Assert.Equal("A", mark.parentElement.tagName);
 			Assert.Equal("the manual", mark.innerText);

@@ -36,7 +36,7 @@ namespace fub.Tests
 				Assert.False(((ToolStripButton)strip.Items[2]).Checked);
 
 				bar.TrackDropDownChild(menu.Items);
-				ToolStripItemCollection shown = bar.dropDownMenu.Items;
+				ToolStripItemCollection shown = ((ContextMenuStrip)Reflect.Get(bar, "dropDownMenu")).Items;
 				Assert.Equal(3, shown.Count);
 				Assert.Equal("新しいタブ(&T)", shown[0].Text);
 				Assert.IsType<ToolStripSeparator>(shown[1]);

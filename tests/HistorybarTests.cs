@@ -38,7 +38,7 @@ namespace fub.Tests
 		}
 
 		[Fact]
-		public void A_page_the_browser_showed_is_listed_in_the_history_and_deleted_from_it()
+		public void Pages_the_browser_showed_are_listed_newest_first_and_deleted_from_the_history()
 		{
 			// The bar lists http addresses only, so the page comes from a server on this machine.
 			TcpListener server = new TcpListener(IPAddress.Loopback, 0);
@@ -75,6 +75,13 @@ namespace fub.Tests
 			Call(bar, "cmnDelete_Click");
 			Call(bar, "mnRefresh_Click");
 			Assert.Empty(bar.listView.Items);
+
+			// The newest visit comes first, also when the low half of its time is 2^31 or more.
+			long high = DateTime.UtcNow.ToFileTimeUtc() & ~0xFFFFFFFFL;
+			File.WriteAllText(Path.Combine(dir, "libwinapi", "urlhistory"),
+				(high | 0x7FFFFFF0L) + "\t2\thttp://localhost/earlier\tearlier\n" + (high | 0x80000010L) + "\t2\thttp://localhost/later\tlater\n");
+			Call(bar, "mnRefresh_Click");
+			Assert.Equal(new[] { "later", "earlier" }, bar.listView.Items.Cast<ListViewItem>().Select(i => i.Text));
 		}
 	}
 }

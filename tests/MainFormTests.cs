@@ -24,12 +24,13 @@ static class D {
 	static object Get(object o, string name) { return o.GetType().GetField(name, Any) != null ? o.GetType().GetField(name, Any).GetValue(o) : o.GetType().GetProperty(name, Any).GetValue(o, null); }
 	static object Call(object o, string name, params object[] a) { return o.GetType().GetMethod(name, Any).Invoke(o, a); }
 	static object Plugin(Form f, string id) { foreach (object p in (IEnumerable)Get(f, ""plugins"")) if ((string)Get(p, ""ID"") == id) return Get(p, ""Plugin""); return null; }
-	static int step, ticks;
+	static int step;
+	// Ends a run that hangs, as in an error dialog of the program.
+	public static System.Threading.Timer Watchdog = new System.Threading.Timer(delegate { Console.WriteLine(""timeout\t"" + step); Environment.Exit(2); }, null, 60000, -1);
 	[STAThread] static void Main(string[] args) {
 		Type main = Assembly.LoadFrom(Application.StartupPath + ""/fub.exe"").GetType(""fub.MainForm"");
 		Timer t = new Timer(); t.Interval = 100;
 		t.Tick += delegate {
-			if (++ticks > 300) { Console.WriteLine(""timeout\t"" + step); Environment.Exit(2); }
 			if (Application.OpenForms.Count == 0 || !main.IsInstanceOfType(Application.OpenForms[0])) return;
 			Form f = Application.OpenForms[0];
 			object tabs = Get(Get(f, ""groupTab""), ""ActiveTabControl"");
@@ -56,10 +57,37 @@ static class D {
 				((ComboBox)Get(search, ""cmbKeyword"")).Text = ""fub"";
 				Call(search, ""WebSearch"");
 				break; }
-			default: Console.WriteLine(""websearch\t"" + count + ""\t"" + Get(tab, ""URL"")); Console.Out.Flush(); Environment.Exit(0); break;
+			case 3: {
+				Console.WriteLine(""websearch\t"" + count + ""\t"" + Get(tab, ""URL""));
+				Control rebar = (Control)Get(f, ""reBar"");
+				Console.WriteLine(""filterbar\t"" + (((System.Drawing.Rectangle)Call(rebar, ""GetBandRect"", 1)).Right <= rebar.ClientSize.Width));
+				Clipboard.Clear();
+				Call(f, ""MenuItem_Click"", ""OpenClipboard"", EventArgs.Empty);
+				Call(f, ""MenuItem_Click"", ""OperaKeyMode"", EventArgs.Empty);
+				KeyEventArgs key = new KeyEventArgs(Keys.D1);
+				Call(f, ""OnCheckInput"", f, key);
+				Console.WriteLine(""operakey\t"" + key.Handled + ""\t"" + (int)Get(Get(tabs, ""TabPages""), ""Count""));
+				Call(f, ""MenuItem_Click"", ""SearchKeyword"", EventArgs.Empty);
+				Console.WriteLine(""search\t"" + Call(Get(f, ""groupTab""), ""GetSelectedText""));
+				break; }
+			default: {
+				TreeView tree = (TreeView)Get(Get(f, ""_FavoritesBar""), ""tvFavorites"");
+				tree.SelectedNode = tree.Nodes[0];
+				Call(Get(f, ""_FavoritesBar""), ""tvFavorites_AfterLabelEdit"", tree, new NodeLabelEditEventArgs(tree.Nodes[0], ""b""));
+				Console.WriteLine(""renamed\t"" + tree.Nodes[0].Tag);
+				object items = Get(Get(f, ""btnFavorites""), ""Items"");
+				for (int i = 0; i < (int)Get(items, ""Count""); i++) if ((string)Get(Call(items, ""get_Item"", i), ""Text"") == ""b"") Console.WriteLine(""menu\t"" + Get(Call(items, ""get_Item"", i), ""Path""));
+				Console.Out.Flush(); Environment.Exit(0); break; }
 			}
 		};
 		t.Start();
+		// The page search's dialog is answered from a timer of its own, as the step's timer waits in it.
+		Timer answer = new Timer(); answer.Interval = 100;
+		answer.Tick += delegate {
+			foreach (Form d in Application.OpenForms) if (d.GetType().Name == ""ComboboxForm"" && d.Visible) {
+				((ComboBox)Get(d, ""cmbInput"")).Text = ""/manual""; d.DialogResult = DialogResult.OK; break; }
+		};
+		answer.Start();
 		main.GetMethod(""Main"", Any).Invoke(null, new object[] { args });
 	}
 }";
@@ -101,11 +129,13 @@ static class D {
 				"// ==UserScript==\n// @name included\n// @include file://*/page.html\n// @exclude *next.html\n// ==/UserScript==\n");
 			File.WriteAllText(Path.Combine(prog, "default", "Scripts", "b.user.js"),
 				"// ==UserScript==\n// @name excluded\n// @include file://*\n// @exclude */page.html\n// ==/UserScript==\n");
+			Directory.CreateDirectory(Path.Combine(prog, "default", "Favorites"));
+			File.WriteAllText(Path.Combine(prog, "default", "Favorites", "a.url"), "[InternetShortcut]\r\nURL=http://localhost/a\r\n");
 			string page = Path.Combine(dir, "page.html");
 			File.WriteAllText(page, "<html><head><title>page</title></head><body>" +
 				"<a href='doc/manual.pdf'>manual</a> <a href='next.html'>next</a></body></html>");
 
-			CompilerParameters cp = new CompilerParameters(new[] { "System.dll", "System.Windows.Forms.dll" }, Path.Combine(prog, "driver.exe"));
+			CompilerParameters cp = new CompilerParameters(new[] { "System.dll", "System.Drawing.dll", "System.Windows.Forms.dll" }, Path.Combine(prog, "driver.exe"));
 			cp.GenerateExecutable = true;
 			CompilerResults cr = new CSharpCodeProvider().CompileAssemblyFromSource(cp, Driver);
 			Assert.Empty(cr.Errors);
@@ -144,6 +174,16 @@ static class D {
 			Assert.Equal(new[] { "link", new Uri(new Uri(url), "doc/manual.pdf").AbsoluteUri }, lines[3]);
 			// Searchbar's web search opens the engine's address in a new tab.
 			Assert.Equal(new[] { "websearch", (count + 1).ToString(), results + "fub" }, lines[4]);
+			// The filter bar, on the toolbar's row, is in the window: the toolbar is narrowed for it.
+			Assert.Equal(new[] { "filterbar", "True" }, lines[5]);
+			// With an empty clipboard, OpenClipboard opens nothing; Opera keys work once the mode is on.
+			Assert.Equal(new[] { "operakey", "True", (count + 1).ToString() }, lines[6]);
+			// "/" picks incremental search for the rest of the keyword.
+			Assert.Equal(new[] { "search", "manual" }, lines[7]);
+			// A renamed favorite keeps the path form of the folder's other entries, in the tree and the menu.
+			string renamed = prog + "\\default\\Favorites\\b.url";
+			Assert.Equal(new[] { "renamed", renamed }, lines[8]);
+			Assert.Equal(new[] { "menu", renamed }, lines[9]);
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Windows.Forms;
 using callaLio;
 using Xunit;
 
@@ -46,6 +47,19 @@ namespace fub.Tests
 			return bar;
 		}
 
+		private static CommandBar Bar(RSSbar bar)
+		{
+			return (CommandBar)Reflect.Get(bar, "tbRSS");
+		}
+
+		/// <summary>An input of the settings form by name: a text box's text, else whether it is checked.</summary>
+		private static object Input(Form f, string name, object value = null)
+		{
+			Control c = f.Controls.Find(name, true)[0];
+			if (value != null) Reflect.Set(c, c is TextBox ? "Text" : "Checked", value);
+			return Reflect.Get(c, c is TextBox ? "Text" : "Checked");
+		}
+
 		private static bool[] Unread(CommandBarItem feed)
 		{
 			return Array.ConvertAll(((RSSInfo)feed.Memo).items.ToArray(), delegate(object o) { return ((RSSItem)o).unread; });
@@ -55,7 +69,7 @@ namespace fub.Tests
 		public void Feeds_of_both_formats_are_read_with_their_articles_unread()
 		{
 			RSSbar bar = Load();
-			CommandBarItem news = bar.tbRSS.Items[1], diary = bar.tbRSS.Items[2];
+			CommandBarItem news = Bar(bar).Items[1], diary = Bar(bar).Items[2];
 			Assert.Empty(asked);
 			Assert.Equal("ニュース", news.Text);
 			RSSInfo info = (RSSInfo)news.Memo;
@@ -79,18 +93,18 @@ namespace fub.Tests
 		public void Opening_articles_asks_the_host_and_leaves_them_read_after_an_update()
 		{
 			RSSbar bar = Load();
-			CommandBarItem news = bar.tbRSS.Items[1];
-			news.Items[3].PerformClick();
+			CommandBarItem news = Bar(bar).Items[1];
+			Reflect.Call(news.Items[3], "PerformClick");
 			Assert.Equal("OpenTab", asked[0].command);
 			Assert.Equal(new object[] { "http://localhost/2", true }, asked[0].arags);
 			Assert.False(news.Items[3].Checked);
 
 			WriteNews("<item><title>記事3</title><link>http://localhost/3</link></item>"
 				+ "<item><title>記事1</title><link>http://localhost/1</link></item><item><title>記事2</title><link>http://localhost/2</link></item>");
-			bar.CheckAll();
+			Reflect.Call(bar, "CheckAll");
 			Assert.Equal(new[] { true, true, false }, Unread(news));
 
-			news.Items[0].PerformClick();
+			Reflect.Call(news.Items[0], "PerformClick");
 			Assert.Equal("OpenTabs", asked[1].command);
 			Assert.Equal(new object[] { new[] { "http://localhost/3", "http://localhost/1" } }, asked[1].arags);
 			Assert.Equal(new[] { false, false, false }, Unread(news));
@@ -100,27 +114,27 @@ namespace fub.Tests
 		public void Settings_from_the_form_come_back_after_a_reload()
 		{
 			RSSbar bar = Load();
-			CSettingForm frm = bar.CreateSettingForm();
-			frm.chkCheckStartup.Checked = false;
-			frm.chkAutoCheck.Checked = true;
-			frm.txtInterval.Text = "45";
-			frm.rbUnread3.Checked = true;
-			frm.chkOpenGroup.Checked = true;
-			frm.txtMaxWidth.Text = "200";
-			frm.txtMaxLines.Text = "1";
-			bar.ApplySetting(frm);
-			Assert.Equal(3, bar.tbRSS.Items[1].Items.Count);
+			CSettingForm frm = (CSettingForm)Reflect.Call(bar, "CreateSettingForm");
+			Input(frm, "chkCheckStartup", false);
+			Input(frm, "chkAutoCheck", true);
+			Input(frm, "txtInterval", "45");
+			Input(frm, "rbUnread3", true);
+			Input(frm, "chkOpenGroup", true);
+			Input(frm, "txtMaxWidth", "200");
+			Input(frm, "txtMaxLines", "1");
+			Reflect.Call(bar, "ApplySetting", frm);
+			Assert.Equal(3, Bar(bar).Items[1].Items.Count);
 			// 以前の未読情報を破棄する: only the new article is unread after an update.
 			WriteNews("<item><title>記事3</title><link>http://localhost/3</link></item><item><title>記事1</title><link>http://localhost/1</link></item>");
-			bar.CheckAll();
-			Assert.Equal(new[] { true, false }, Unread(bar.tbRSS.Items[1]));
+			Reflect.Call(bar, "CheckAll");
+			Assert.Equal(new[] { true, false }, Unread(Bar(bar).Items[1]));
 
 			RSSbar again = Load();
-			Assert.Null(((RSSInfo)again.tbRSS.Items[1].Memo).items);
-			CSettingForm back = again.CreateSettingForm();
+			Assert.Null(((RSSInfo)Bar(again).Items[1].Memo).items);
+			CSettingForm back = (CSettingForm)Reflect.Call(again, "CreateSettingForm");
 			Assert.Equal(new object[] { false, true, "45", false, true, true, true, "200", "1" }, new object[] {
-				back.chkCheckStartup.Checked, back.chkAutoCheck.Checked, back.txtInterval.Text, back.rbUnread2.Checked,
-				back.rbUnread3.Checked, back.chkUseUnreadOpen.Checked, back.chkOpenGroup.Checked, back.txtMaxWidth.Text, back.txtMaxLines.Text });
+				Input(back, "chkCheckStartup"), Input(back, "chkAutoCheck"), Input(back, "txtInterval"), Input(back, "rbUnread2"),
+				Input(back, "rbUnread3"), Input(back, "chkUseUnreadOpen"), Input(back, "chkOpenGroup"), Input(back, "txtMaxWidth"), Input(back, "txtMaxLines") });
 		}
 	}
 }

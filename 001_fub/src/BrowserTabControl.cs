@@ -45,6 +45,9 @@ namespace fub
 			InitializeComponent();
 
 			_groupOption.Caption	= "untitled";
+			// group.xml の読み込みと同じ既定値
+			_groupOption.Filter.MetaRefresh	= true;
+			_groupOption.Filter.UseTarget	= true;
 			EnableMultiSelect		= true;
 			// 0:読み込み中 1:読み込み完了 2:未読 3:タブロック
 			ImageList				= new ImageList();
@@ -107,7 +110,16 @@ namespace fub
 		public GroupOption GroupOption
 		{
 			get { return _groupOption; }
-			set { _groupOption = value; }
+			set
+			{
+				// GroupTabControl.SetGroupOption と同じくキャプションを整え、グループのタブに反映する
+				_groupOption	= value;
+				_groupOption.Caption	= value.Caption.Trim();
+				if(Common.IsNull(_groupOption.Caption)){
+					_groupOption.Caption	= "untitled";
+				}
+				OnTabCountChange();
+			}
 		}
 		public string GroupCaption
 		{

@@ -15,7 +15,7 @@ namespace fub
 	/// ブラウザのタブ一つ分。CWebBrowser wb を持ち、タブのフィルタ、ロック、ポップアップ抑止、
 	/// URLマッチング、ユーザースクリプト、閉じたタブに残す戻る履歴を扱う。
 	/// </summary>
-	public partial class BrowserTabPage : Tab
+	public class BrowserTabPage : Tab
 	{
 		public event EventHandler UrlChange;
 		public event EventHandler ScriptError;
@@ -333,16 +333,17 @@ namespace fub
 			CheckMark = false;
 		}
 
-		// ポップアップは別ウィンドウ（UsePopupWindow、BrowserTabPage.2.cs）か新しいタブで開く
+		// ポップアップは別ウィンドウ（UsePopupWindow なら PopupForm）か新しいタブで開く
 		private void OpenPopup(string url)
 		{
-			bool opened = false;
-			OpenPopupWindow(url, ref opened);
-			if(!opened){
+			if(Config.Instance.GeneralOption.UsePopupWindow){
+				PopupForm popup = new PopupForm((MainForm)FindForm(), new CWebBrowser(_wb.DownloadControl));
+				popup.Show();
+				popup.wb.Navigate(url, null);
+			}else{
 				Owner.InsertTab(url, true, Config.Instance.TabOption.ActiveNewWindow);
 			}
 		}
-		partial void OpenPopupWindow(string url, ref bool opened);
 
 		private BrowserTabControl Owner
 		{

@@ -372,8 +372,8 @@ namespace fub
 			if(oldfile.EndsWith(@"\"))
 			{
 				oldfile=oldfile.TrimEnd(new char[]{'\\'});
-				string path=System.IO.Path.GetDirectoryName(oldfile);
-				path=System.IO.Path.GetDirectoryName(oldfile.TrimEnd(new char[]{'\\'}));
+				string path=oldfile.Substring(0,oldfile.LastIndexOf('\\'));
+				path=oldfile.Substring(0,oldfile.LastIndexOf('\\'));
 				path=path + @"\" + e.Label;
 
 				if(oldfile==path){e.CancelEdit=true;return;}
@@ -404,7 +404,7 @@ namespace fub
 			{
 				// The label edits only the base name, and the old extension is kept. For example
 				// "C:\Fav\a.url" renamed to "b" becomes "C:\Fav\b.url".
-				string path=System.IO.Path.GetDirectoryName(oldfile);
+				string path=oldfile.Substring(0,oldfile.LastIndexOf('\\'));
 				string ext=System.IO.Path.GetExtension(oldfile);
 				path=path + @"\" + e.Label;
 				// A label equal to the current name cancels the edit, so no Move runs and no

@@ -109,7 +109,7 @@ namespace fub
 					case "OpenClipboard":
 						{
 							System.Windows.Forms.IDataObject dobj = Clipboard.GetDataObject();
-							if(false == dobj.GetDataPresent(DataFormats.Text)){
+							if(null == dobj || false == dobj.GetDataPresent(DataFormats.Text)){
 								break;
 							}
 							string clipText = (string)(dobj.GetData(DataFormats.Text));
@@ -300,14 +300,14 @@ namespace fub
 						if(DialogResult.OK == ComboboxForm.Instance.ShowDialog(this)){
 							m_LastWord = ComboboxForm.Instance.InputText;
 
-							// A leading "/" switches to incremental search, run through migemo
-							// when it is configured. When nothing matches, the selection is
+							// A leading "/" switches to incremental search of the rest, run through
+							// migemo when it is configured. When nothing matches, the selection is
 							// cleared.
 							if(m_LastWord.StartsWith("/")){//漸増的検索
 								if(Config.Instance.migemo==null){
-									_lastQuery = m_LastWord;
+									_lastQuery = m_LastWord.Substring(1);
 								}else{
-									_lastQuery = Config.Instance.migemo.Query(m_LastWord);
+									_lastQuery = Config.Instance.migemo.Query(m_LastWord.Substring(1));
 								}
 								if(false == groupTab.IncrementalSearch(_lastQuery)){
 									groupTab.ActiveTab.ClearSelection(false);
@@ -430,7 +430,7 @@ namespace fub
 						if(!noselected){//選択なしなら
 							if(Config.Instance.SearchOption.ClipboardDefault){
 								System.Windows.Forms.IDataObject dobj = Clipboard.GetDataObject();
-								if(dobj.GetDataPresent(DataFormats.Text)){
+								if(null != dobj && dobj.GetDataPresent(DataFormats.Text)){
 									string clipText = (string)dobj.GetData(DataFormats.Text);
 									// Only clipboard text under 1024 characters is used, and only
 									// its first CRLF-terminated line.
@@ -1687,6 +1687,7 @@ tc.InsertTabsWithoutCheck((string[])strList.ToArray(typeof(string)), noselected)
 					}
 					case "OperaKeyMode":
 						Config.Instance.GeneralOption.UseOperaKey = !Config.Instance.GeneralOption.UseOperaKey;
+						LoadOperaKey();
 						if(mnOperaKeyMode!=null){
 							mnOperaKeyMode.Checked = Config.Instance.GeneralOption.UseOperaKey;
 						}

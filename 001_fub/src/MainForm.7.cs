@@ -1012,7 +1012,7 @@ namespace fub
 					break;
 				case 2: // paste tab
 					IDataObject dataObject = Clipboard.GetDataObject();
-					if (dataObject.GetDataPresent(DataFormats.Text))
+					if (dataObject != null && dataObject.GetDataPresent(DataFormats.Text))
 					{
 						String url = (String)dataObject.GetData(DataFormats.Text);
 						// Clipboard text of 10240 characters or more is ignored.

@@ -1,5 +1,3 @@
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("fub.Tests")]
-
 namespace callaLio
 {
 	using System;

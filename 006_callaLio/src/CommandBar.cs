@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("fub.Tests")]
 
 namespace callaLio
 {
@@ -31,7 +30,7 @@ namespace callaLio
 		/// <summary>
 		/// The drop-down menu opened last.
 		/// </summary>
-		internal ContextMenuStrip dropDownMenu;
+		private ContextMenuStrip dropDownMenu;
 
 		/// <summary>
 		/// The hint key and whether hint mode is on; kept here for the host's key handling.

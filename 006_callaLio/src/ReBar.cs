@@ -7,8 +7,9 @@ namespace callaLio
 {
 	/// <summary>
 	/// バンド（ツールバーなどのコントロール）を行に並べるリバー。Docked at the top of its parent,
-	/// it takes the height of its rows. A band starts a new row when it asks for a break; the last
-	/// band of a row takes the rest of the width.
+	/// it takes the height of its rows. A band starts a new row when it asks for a break; a band is
+	/// narrowed so the bands after it on its row keep their own width, and the last band of a row
+	/// takes the rest of the width.
 	/// </summary>
 	public class ReBar : Control
 	{
@@ -107,13 +108,20 @@ namespace callaLio
 			int height = 0;
 			foreach (ReBarBand band in row)
 				height = Math.Max(height, BandHeight(band.Control));
+			int[] widths = new int[row.Count];
+			int rest = 0;
+			for (int i = 0; i < row.Count; i++)
+				rest += widths[i] = (0 < row[i].Width) ? row[i].Width : GripperWidth + BandWidth(row[i].Control);
 			int left = 0;
 			for (int i = 0; i < row.Count; i++)
 			{
 				ReBarBand band = row[i];
-				int width = (0 < band.Width) ? band.Width : GripperWidth + BandWidth(band.Control);
+				int width = widths[i];
+				rest -= width;
 				if (i == row.Count - 1)
 					width = Math.Max(width, ClientSize.Width - left);
+				else // squeezed so the bands after it keep their own width
+					width = Math.Max(GripperWidth, Math.Min(width, ClientSize.Width - left - rest));
 				band.Bounds = new Rectangle(left, top, width, height);
 				int h = BandHeight(band.Control);
 				band.Control.Bounds = new Rectangle(left + GripperWidth, top + (height - h) / 2, width - GripperWidth, h);

@@ -500,9 +500,9 @@ namespace callaLio
 					}
 					// Each 32-bit half is padded to 10 digits, so plain string order matches time
 					// order: high 30000000 and low 5 give "00300000000000000005".
-					t = (ulong)pmSTATURL.ftLastVisited.dwHighDateTime;
+					t = (uint)pmSTATURL.ftLastVisited.dwHighDateTime;
 					sTime = t.ToString("0000000000");
-					t = (ulong)pmSTATURL.ftLastVisited.dwLowDateTime;
+					t = (uint)pmSTATURL.ftLastVisited.dwLowDateTime;
 					sTime += t.ToString("0000000000");
 					ListViewItem li = new ListViewItem(new String[] {Title, pmSTATURL.pwcsUrl, sTime});
 					string URL = pmSTATURL.pwcsUrl;
