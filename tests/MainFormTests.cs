@@ -18,15 +18,20 @@ namespace fub.Tests
 		readonly string dir = Path.Combine(Path.GetTempPath(), "fub-main-" + Path.GetRandomFileName());
 
 		const string Driver = @"
-using System; using System.Collections; using System.Reflection; using System.Windows.Forms;
+using System; using System.Collections; using System.Diagnostics; using System.IO; using System.Reflection; using System.Windows.Forms;
 static class D {
 	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 	static object Get(object o, string name) { return o.GetType().GetField(name, Any) != null ? o.GetType().GetField(name, Any).GetValue(o) : o.GetType().GetProperty(name, Any).GetValue(o, null); }
 	static object Call(object o, string name, params object[] a) { return o.GetType().GetMethod(name, Any).Invoke(o, a); }
 	static object Plugin(Form f, string id) { foreach (object p in (IEnumerable)Get(f, ""plugins"")) if ((string)Get(p, ""ID"") == id) return Get(p, ""Plugin""); return null; }
-	static int step, ticks;
+	static string Urls(object tabs, int count) { string s = """"; for (int i = 0; i < count; i++) s += ""\t"" + Get(Call(tabs, ""TabFromIndex"", i), ""URL""); return s; }
+	static void Run(string file, string args) { Process.Start(file, args).WaitForExit(); }
+	static int step, ticks, hotkey;
+	static Process other;
+	class HotKey : IMessageFilter { public bool PreFilterMessage(ref Message m) { if (m.Msg == 0x312) hotkey = (int)m.WParam; return false; } }
 	[STAThread] static void Main(string[] args) {
 		Type main = Assembly.LoadFrom(Application.StartupPath + ""/fub.exe"").GetType(""fub.MainForm"");
+		string arg = Environment.GetEnvironmentVariable(""ARG"");
 		Timer t = new Timer(); t.Interval = 100;
 		t.Tick += delegate {
 			if (++ticks > 300) { Console.WriteLine(""timeout\t"" + step); Environment.Exit(2); }
@@ -36,7 +41,93 @@ static class D {
 			object tab = Get(tabs, ""ActiveTab"");
 			int count = (int)Get(Get(tabs, ""TabPages""), ""Count"");
 			if ((bool)Get(Get(tab, ""wb""), ""Busy"")) return;
-			switch (step++) {
+			try {
+				switch (step++) {
+/*steps*/
+				default: Console.Out.Flush(); Environment.Exit(0); break;
+				}
+			} catch (Exception e) { Console.WriteLine(""error\t"" + e); Environment.Exit(3); }
+		};
+		t.Start();
+		main.GetMethod(""Main"", Any).Invoke(null, new object[] { args });
+	}
+}";
+
+		readonly string prog, profile;
+
+		public MainFormTests()
+		{
+			string bin = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "bin"));
+			prog = Path.Combine(dir, "prog");
+			profile = Path.Combine(prog, "default");
+			Directory.CreateDirectory(prog);
+			// The build's files only, not a profile folder a start of bin/fub.exe made there.
+			Run("sh", "-c \"cp -s '" + bin + "'/* '" + prog + "' 2>/dev/null; cp -rs '" + bin + "/Plugins' '" + bin + "/dict' '" + prog + "'\"");
+			// The profile folder: <program>\default.
+			Directory.CreateDirectory(profile);
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(dir, true);
+		}
+
+		static void Run(string file, string args)
+		{
+			using (Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false })) {
+				p.WaitForExit();
+			}
+		}
+
+		string Page(string name, string body)
+		{
+			string page = Path.Combine(dir, name);
+			File.WriteAllText(page, "<html><head><title>" + name + "</title></head><body>" + body + "</body></html>");
+			return page;
+		}
+
+		// Starts the program on the page through a driver whose timer takes the given steps once
+		// the window is up, and returns the lines it printed; arg is the steps' ARG.
+		List<string[]> Start(string steps, string page, string arg = null)
+		{
+			CompilerParameters cp = new CompilerParameters(new[] { "System.dll", "System.Windows.Forms.dll" }, Path.Combine(prog, "driver.exe"));
+			cp.GenerateExecutable = true;
+			cp.WarningLevel = 0;
+			CompilerResults cr = new CSharpCodeProvider().CompileAssemblyFromSource(cp, Driver.Replace("/*steps*/", steps));
+			Assert.Empty(cr.Errors);
+
+			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + cp.OutputAssembly + "\" \"" + page + "\"");
+			psi.UseShellExecute = false;
+			psi.RedirectStandardOutput = true;
+			psi.EnvironmentVariables["ARG"] = arg;
+			psi.EnvironmentVariables["XDG_DOWNLOAD_DIR"] = Path.Combine(dir, "downloads");
+			List<string[]> lines = new List<string[]>();
+			using (Process p = Process.Start(psi)) {
+				string line;
+				while ((line = p.StandardOutput.ReadLine()) != null)
+					lines.Add(line.Split('\t'));
+				p.WaitForExit();
+				Assert.True(0 == p.ExitCode, string.Join("\n", lines.ConvertAll(l => string.Join(" ", l))));
+			}
+			return lines;
+		}
+
+		[Fact]
+		public void Program_starts_with_the_page_given_and_answers_menu_commands_and_plug_in_requests()
+		{
+			// A local search engine first.
+			string results = new Uri(Path.Combine(dir, "results.html")).AbsoluteUri + "?q=";
+			File.WriteAllText(Path.Combine(profile, "search.xml"),
+				"<Search><Engine Caption=\"local\"><![CDATA[" + results + "]]></Engine><Engine Caption=\"other\">" + results + "</Engine></Search>");
+			// User scripts, matched as LoadScripts reads their headers: the page is in the first's
+			// @include and in the second's @exclude.
+			Directory.CreateDirectory(Path.Combine(profile, "Scripts"));
+			File.WriteAllText(Path.Combine(profile, "Scripts", "a.user.js"),
+				"// ==UserScript==\n// @name included\n// @include file://*/page.html\n// @exclude *next.html\n// ==/UserScript==\n");
+			File.WriteAllText(Path.Combine(profile, "Scripts", "b.user.js"),
+				"// ==UserScript==\n// @name excluded\n// @include file://*\n// @exclude */page.html\n// ==/UserScript==\n");
+			string page = Page("page.html", "<a href='doc/manual.pdf'>manual</a> <a href='next.html'>next</a>");
+			List<string[]> lines = Start(@"
 			case 0:
 				Console.WriteLine(""start\t"" + Get(tab, ""URL"") + ""\t"" + count);
 				Console.WriteLine(""scripts\t"" + Get(tab, ""MatchedScriptNames""));
@@ -56,71 +147,7 @@ static class D {
 				((ComboBox)Get(search, ""cmbKeyword"")).Text = ""fub"";
 				Call(search, ""WebSearch"");
 				break; }
-			default: Console.WriteLine(""websearch\t"" + count + ""\t"" + Get(tab, ""URL"")); Console.Out.Flush(); Environment.Exit(0); break;
-			}
-		};
-		t.Start();
-		main.GetMethod(""Main"", Any).Invoke(null, new object[] { args });
-	}
-}";
-
-		public MainFormTests()
-		{
-			Directory.CreateDirectory(dir);
-		}
-
-		public void Dispose()
-		{
-			Directory.Delete(dir, true);
-		}
-
-		static void Run(string file, string args)
-		{
-			using (Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false })) {
-				p.WaitForExit();
-			}
-		}
-
-		[Fact]
-		public void Program_starts_with_the_page_given_and_answers_menu_commands_and_plug_in_requests()
-		{
-			string bin = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "bin"));
-			string prog = Path.Combine(dir, "prog");
-			Directory.CreateDirectory(prog);
-			// The build's files only, not a profile folder a start of bin/fub.exe made there.
-			Run("sh", "-c \"cp -s '" + bin + "'/* '" + prog + "' 2>/dev/null; cp -rs '" + bin + "/Plugins' '" + bin + "/dict' '" + prog + "'\"");
-			// The profile folder: <program>\default, with a local search engine first.
-			Directory.CreateDirectory(Path.Combine(prog, "default"));
-			string results = new Uri(Path.Combine(dir, "results.html")).AbsoluteUri + "?q=";
-			File.WriteAllText(Path.Combine(prog, "default", "search.xml"),
-				"<Search><Engine Caption=\"local\"><![CDATA[" + results + "]]></Engine><Engine Caption=\"other\">" + results + "</Engine></Search>");
-			// User scripts, matched as LoadScripts reads their headers: the page is in the first's
-			// @include and in the second's @exclude.
-			Directory.CreateDirectory(Path.Combine(prog, "default", "Scripts"));
-			File.WriteAllText(Path.Combine(prog, "default", "Scripts", "a.user.js"),
-				"// ==UserScript==\n// @name included\n// @include file://*/page.html\n// @exclude *next.html\n// ==/UserScript==\n");
-			File.WriteAllText(Path.Combine(prog, "default", "Scripts", "b.user.js"),
-				"// ==UserScript==\n// @name excluded\n// @include file://*\n// @exclude */page.html\n// ==/UserScript==\n");
-			string page = Path.Combine(dir, "page.html");
-			File.WriteAllText(page, "<html><head><title>page</title></head><body>" +
-				"<a href='doc/manual.pdf'>manual</a> <a href='next.html'>next</a></body></html>");
-
-			CompilerParameters cp = new CompilerParameters(new[] { "System.dll", "System.Windows.Forms.dll" }, Path.Combine(prog, "driver.exe"));
-			cp.GenerateExecutable = true;
-			CompilerResults cr = new CSharpCodeProvider().CompileAssemblyFromSource(cp, Driver);
-			Assert.Empty(cr.Errors);
-
-			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + cp.OutputAssembly + "\" \"" + page + "\"");
-			psi.UseShellExecute = false;
-			psi.RedirectStandardOutput = true;
-			List<string[]> lines = new List<string[]>();
-			using (Process p = Process.Start(psi)) {
-				string line;
-				while ((line = p.StandardOutput.ReadLine()) != null)
-					lines.Add(line.Split('\t'));
-				p.WaitForExit();
-				Assert.True(0 == p.ExitCode, string.Join("\n", lines.ConvertAll(l => string.Join(" ", l))));
-			}
+			case 3: Console.WriteLine(""websearch\t"" + count + ""\t"" + Get(tab, ""URL"")); break;", page);
 
 			string url = new Uri(page).AbsoluteUri;
 			// A first start makes no other profile folder; the page opens in its tab.
@@ -144,6 +171,78 @@ static class D {
 			Assert.Equal(new[] { "link", new Uri(new Uri(url), "doc/manual.pdf").AbsoluteUri }, lines[3]);
 			// Searchbar's web search opens the engine's address in a new tab.
 			Assert.Equal(new[] { "websearch", (count + 1).ToString(), results + "fub" }, lines[4]);
+		}
+		[Fact]
+		public void A_second_start_hands_its_page_to_the_running_copy()
+		{
+			string other = Page("other.html", "other");
+			List<string[]> lines = Start(@"
+			case 0: other = Process.Start(""mono"", Application.StartupPath + ""/fub.exe "" + arg); break;
+			case 1:
+				if (!other.HasExited) { step--; break; }
+				Console.WriteLine(""tabs"" + Urls(tabs, count));
+				Console.WriteLine(""temp\t"" + Directory.GetFiles(Application.StartupPath + ""/~fub_TemporaryFiles"", ""*.TMP"").Length); break;", Page("page.html", "page"), other);
+			// SendMessage returns once the running copy has opened the page and deleted the file.
+			Assert.Contains(new Uri(other).AbsoluteUri, lines.Find(l => l[0] == "tabs"));
+			Assert.Equal(new[] { "temp", "0" }, lines.Find(l => l[0] == "temp"));
+		}
+
+		[Fact]
+		public void The_hot_key_of_the_options_reaches_the_main_window()
+		{
+			// Ctrl+Shift+F12.
+			File.WriteAllText(Path.Combine(profile, "config.xml"), "<FubConfig><GeneralOption><HotkeyMod>6</HotkeyMod><Hotkey>123</Hotkey></GeneralOption></FubConfig>");
+			List<string[]> lines = Start(@"
+			case 0: Application.AddMessageFilter(new HotKey()); Run(""xdotool"", ""key ctrl+shift+F12""); break;
+			case 1: Console.WriteLine(""hotkey\t"" + hotkey); break;", Page("page.html", "page"));
+			// WM_HOTKEY with MainForm's id.
+			Assert.Equal(new[] { "hotkey", "111" }, lines[0]);
+		}
+
+		[Fact]
+		public void Go_with_Shift_held_opens_the_address_in_a_new_tab()
+		{
+			string next = Page("next.html", "next");
+			List<string[]> lines = Start(@"
+			case 0:
+				((Control)Get(Get(f, ""tbAddress""), ""cmbAddress"")).Text = arg;
+				Run(""xdotool"", ""keydown shift"");
+				Call(Get(f, ""tbAddress""), ""btnGo_Click"", null, EventArgs.Empty);
+				Run(""xdotool"", ""keyup shift"");
+				Console.WriteLine(""count\t"" + count); break;
+			case 1: Console.WriteLine(""tabs"" + Urls(tabs, count)); break;", Page("page.html", "page"), next);
+			string[] tabs = lines.Find(l => l[0] == "tabs");
+			Assert.Equal(int.Parse(lines[0][1]) + 1, tabs.Length - 1);
+			Assert.Contains(new Uri(next).AbsoluteUri, tabs);
+		}
+
+		[Fact]
+		public void Script_and_shortcut_favorites_start_with_an_icon_in_the_menu_and_the_panel()
+		{
+			string page = Page("page.html", "page");
+			Directory.CreateDirectory(Path.Combine(profile, "Favorites"));
+			File.WriteAllText(Path.Combine(profile, "Favorites", "page.url"), "[InternetShortcut]\r\nURL=" + new Uri(page).AbsoluteUri + "\r\n");
+			File.WriteAllText(Path.Combine(profile, "Favorites", "tool.js"), "alert(1);");
+			File.WriteAllText(Path.Combine(profile, "Favorites", "shortcut.lnk"), "L");
+			List<string[]> lines = Start(@"
+			case 0:
+				object items = Get(Get(f, ""btnFavorites""), ""Items"");
+				for (int i = 0; i < (int)Get(items, ""Count""); i++) Console.WriteLine(""menu\t"" + Get(Call(items, ""get_Item"", i), ""Text""));
+				foreach (TreeNode n in ((TreeView)Get(Get(f, ""_FavoritesBar""), ""tvFavorites"")).Nodes) Console.WriteLine(""panel\t"" + n.Text + ""\t"" + n.ImageIndex); break;", page);
+			Assert.Subset(new HashSet<string>(lines.FindAll(l => l[0] == "menu").ConvertAll(l => l[1])), new HashSet<string> { "page", "tool.js", "shortcut" });
+			// Image slots 0 to 2 are the folder, URL and unknown images; a file's own icon comes after.
+			Assert.Subset(new HashSet<string>(lines.FindAll(l => l[0] == "panel").ConvertAll(l => l[1] + "\t" + l[2])), new HashSet<string> { "shortcut\t3", "tool.js\t4" });
+		}
+
+		[Fact]
+		public void Save_with_a_link_focused_downloads_it_into_the_download_folder()
+		{
+			Page("next.html", "next");
+			List<string[]> lines = Start(@"
+			case 0:
+				Call(Call(Call(tab, ""getDocument""), ""getElementById"", ""next""), ""focus"");
+				Call(f, ""MenuItem_Click"", ""SaveTab"", EventArgs.Empty); break;", Page("page.html", "<a id='next' href='next.html'>next</a>"));
+			Assert.Equal(File.ReadAllText(Path.Combine(dir, "next.html")), File.ReadAllText(Path.Combine(dir, "downloads", "next.html")));
 		}
 	}
 }

@@ -1,12 +1,14 @@
-/* Stand-in for shlwapi, wininet and urlmon: URL escaping, offline state, and downloads by file copy or plain HTTP. */
+/* Stand-in for shlwapi, wininet, urlmon and shdocvw's DoFileDownload: URL escaping, offline state, and downloads by file copy or plain HTTP. */
 #define _GNU_SOURCE
 #include "winapi.h"
+#include <ctype.h>
 #include <netdb.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <strings.h>
 #include <sys/socket.h>
+#include <sys/stat.h>
 #include <unistd.h>
 
 /* The characters UrlEscape escapes with no flags (besides controls and U+0080-U+00FF). */
@@ -152,4 +154,31 @@ WINAPI_EXPORT HRESULT URLDownloadToFile(void *caller, const char *url, const cha
 	free(dest);
 	free(src);
 	return r == 0 ? S_OK : E_FAIL;
+}
+
+/*
+ * Internet Explorer asks where to save; here the address goes at once into the download folder
+ * ($XDG_DOWNLOAD_DIR, else ~/Downloads), under the last part of its path, %XX decoded.
+ */
+WINAPI_EXPORT HRESULT DoFileDownload(const uint16_t *address)
+{
+	char *url = to_utf8(address), *dir = NULL, *dest = NULL, *d;
+	const char *downloads = getenv("XDG_DOWNLOAD_DIR"), *s, *end = url + strcspn(url, "?#"), *name = end;
+	HRESULT hr = E_INVALIDARG;
+	unsigned c;
+
+	while (name > url && name[-1] != '/' && name[-1] != '\\') name--;
+	if (downloads && *downloads) dir = strdup(downloads);
+	else if (asprintf(&dir, "%s/Downloads", getenv("HOME") ? getenv("HOME") : ".") < 0) dir = NULL;
+	if (name < end && dir && asprintf(&dest, "%s/%.*s", dir, (int)(end - name), name) >= 0) {
+		for (s = name, d = dest + strlen(dir) + 1; s < end; d++)
+			*d = (*s == '%' && isxdigit((unsigned char)s[1]) && isxdigit((unsigned char)s[2]) && sscanf(s + 1, "%2x", &c) == 1) ? (s += 3, (char)c) : *s++;
+		*d = 0;
+		mkdir(dir, 0755);
+		hr = URLDownloadToFile(NULL, url, dest, 0, NULL);
+	}
+	free(dest);
+	free(dir);
+	free(url);
+	return hr;
 }

@@ -43,7 +43,7 @@ static int is(const GUID *g, uint32_t first)
 }
 
 /* UTF-16 (the interfaces' strings) to UTF-8 (the file's); tabs and line breaks become spaces. */
-static char *to_utf8(const uint16_t *w)
+char *to_utf8(const uint16_t *w)
 {
 	size_t n = 0, i;
 	char *s, *p;

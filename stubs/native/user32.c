@@ -1,6 +1,7 @@
-/* Stand-in for user32, imm32, uxtheme, ole32, shell32 and shdocvw: the answers of a desktop with no Windows services. */
+/* Stand-in for user32, imm32, uxtheme, ole32, shell32 and shdocvw: the answers of a desktop with no Windows services (messages, hot keys and key state: x11.c). */
 #define _GNU_SOURCE
 #include "winapi.h"
+#include <dlfcn.h>
 #include <string.h>
 #include <sys/syscall.h>
 #include <unistd.h>
@@ -18,23 +19,6 @@ WINAPI_EXPORT BOOL UnhookWindowsHookEx(int hook)
 }
 
 WINAPI_EXPORT int CallNextHookEx(int hook, int code, intptr_t wparam, intptr_t lparam)
-{
-	return 0;
-}
-
-/* Hot keys register and never fire. */
-WINAPI_EXPORT BOOL RegisterHotKey(void *hwnd, int id, int modifiers, int vk)
-{
-	return 1;
-}
-
-WINAPI_EXPORT BOOL UnregisterHotKey(void *hwnd, int id)
-{
-	return 1;
-}
-
-/* No key is seen pressed. */
-WINAPI_EXPORT short GetKeyState(int vk)
 {
 	return 0;
 }
@@ -91,17 +75,6 @@ WINAPI_EXPORT BOOL AttachThreadInput(intptr_t from, intptr_t to, int attach)
 	return from != 0 && to != 0;
 }
 
-/* There is no Windows message queue to post or send to. */
-WINAPI_EXPORT BOOL PostMessage(void *hwnd, int msg, int wparam, int lparam)
-{
-	return 0;
-}
-
-WINAPI_EXPORT intptr_t SendMessage(void *hwnd, int msg, intptr_t wparam, intptr_t lparam)
-{
-	return 0;
-}
-
 /* A broadcast reaches no other window, so it is done at once. */
 WINAPI_EXPORT intptr_t SendMessageTimeout(int hwnd, int msg, int wparam, const char *lparam, int flags, int timeout, int *result)
 {
@@ -154,19 +127,32 @@ WINAPI_EXPORT HRESULT OleDraw(void *unknown, int aspect, void *hdc, void *bounds
 	return E_NOTIMPL;
 }
 
-/* No shell icons: the structure comes back empty. */
-WINAPI_EXPORT intptr_t SHGetFileInfo(const char *path, unsigned attributes, void *info, unsigned size, unsigned flags)
+/*
+ * No shell icons here: SHGFI_ICON (0x100) gives a blank 16x16 icon made by libgdiplus (an HICON
+ * there is a bitmap), which System.Drawing's Icon.FromHandle takes. It goes in hIcon, the
+ * structure's first field; the rest stays empty.
+ */
+WINAPI_EXPORT intptr_t SHGetFileInfo(const char *path, unsigned attributes, void **info, unsigned size, unsigned flags)
 {
-	if (info) memset(info, 0, size);
-	return 0;
+	static int (*from_scan0)(int, int, int, int, void *, void **), (*to_icon)(void *, void **), (*dispose)(void *);
+	void *gdiplus, *bitmap = NULL;
+
+	if (!info || size < sizeof(void *)) return 0;
+	memset(info, 0, size);
+	if (!(flags & 0x100)) return 1;
+	if (!from_scan0 && (gdiplus = dlopen("libgdiplus.so.0", RTLD_LAZY)) != NULL) {
+		to_icon = dlsym(gdiplus, "GdipCreateHICONFromBitmap");
+		dispose = dlsym(gdiplus, "GdipDisposeImage");
+		from_scan0 = dlsym(gdiplus, "GdipCreateBitmapFromScan0");
+	}
+	/* PixelFormat32bppARGB with no pixels given: a cleared, transparent bitmap. */
+	if (!from_scan0 || !to_icon || !dispose || from_scan0(16, 16, 0, 0x26200A, NULL, &bitmap) != 0) return 0;
+	to_icon(bitmap, info);
+	dispose(bitmap);
+	return *info != NULL;
 }
 
-/* Internet Explorer's download and favorites dialogs are not there. */
-WINAPI_EXPORT HRESULT DoFileDownload(const void *file)
-{
-	return E_NOTIMPL;
-}
-
+/* Internet Explorer's favorites dialog is not there. */
 WINAPI_EXPORT BOOL DoOrganizeFavDlg(void *hwnd, const char *root)
 {
 	return 0;

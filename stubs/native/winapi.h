@@ -21,4 +21,10 @@ typedef int32_t HRESULT;
 /* Copy of a Windows path with its backslashes turned into slashes; free() it. */
 char *unix_path(const char *path);
 
+/* UTF-16 to UTF-8, tabs and line breaks as spaces (urlhistory.c); free() it. */
+char *to_utf8(const uint16_t *w);
+
+/* MAPVK_VK_TO_CHAR (2): the unshifted character of a virtual key (user32.c). */
+int MapVirtualKey(int code, int type);
+
 #endif
