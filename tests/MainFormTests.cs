@@ -3,6 +3,8 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
+using Microsoft.Win32;
 using Microsoft.CSharp;
 using Xunit;
 
@@ -50,11 +52,14 @@ static class D {
 			} catch (Exception e) { Console.WriteLine(""error\t"" + e); Environment.Exit(3); }
 		};
 		t.Start();
-		// The page search's dialog is answered with ARG from a timer of its own, as the steps' timer waits in it.
+		// The page and tab search dialogs are answered with ARG from a timer of their own, as the steps' timer waits in them.
 		Timer answer = new Timer(); answer.Interval = 100;
 		answer.Tick += delegate {
-			foreach (Form d in Application.OpenForms) if (d.GetType().Name == ""ComboboxForm"" && d.Visible) {
-				((ComboBox)Get(d, ""cmbInput"")).Text = arg; d.DialogResult = DialogResult.OK; break; }
+			foreach (Form d in Application.OpenForms) if (d.Visible && (d.GetType().Name == ""ComboboxForm"" || d.GetType().Name == ""MigemoForm"")) {
+				((Control)Get(d, d.GetType().Name == ""MigemoForm"" ? ""txtInput"" : ""cmbInput"")).Text = arg;
+				ListBox results = d.GetType().Name == ""MigemoForm"" ? (ListBox)Get(d, ""lbResult"") : null;
+				if (results != null) { Console.WriteLine(""found\t"" + results.Items.Count); if (results.Items.Count > 0) results.SelectedIndex = 0; }
+				d.DialogResult = DialogResult.OK; break; }
 		};
 		answer.Start();
 		main.GetMethod(""Main"", Any).Invoke(null, new object[] { args });
@@ -285,6 +290,58 @@ static class D {
 				Call(Call(Call(tab, ""getDocument""), ""getElementById"", ""next""), ""focus"");
 				Call(f, ""MenuItem_Click"", ""SaveTab"", EventArgs.Empty); break;", Page("page.html", "<a id='next' href='next.html'>next</a>"));
 			Assert.Equal(File.ReadAllText(Path.Combine(dir, "next.html")), File.ReadAllText(Path.Combine(dir, "downloads", "next.html")));
+		}
+
+		[Fact]
+		public void The_tab_search_finds_a_tab_by_its_text_in_the_memory_database()
+		{
+			File.WriteAllText(Path.Combine(profile, "config.xml"), "<FubConfig><TabOption><MemoryTabDocument>true</MemoryTabDocument></TabOption></FubConfig>");
+			string page = Page("page.html", "全文検索");
+			List<string[]> lines = Start(@"
+			case 0: Call(f, ""MenuItem_Click"", ""OpenBlank"", EventArgs.Empty); Call(f, ""MenuItem_Click"", ""RightTab"", EventArgs.Empty); break;
+			case 1: Console.WriteLine(""before\t"" + Get(tab, ""URL"")); Call(f, ""MenuItem_Click"", ""SearchTabList"", EventArgs.Empty); break;
+			case 2: Console.WriteLine(""after\t"" + Get(tab, ""URL"")); break;", page, "kensaku");
+			// Migemo's pattern for the romaji finds the page's text in SQLite; the tab comes to the front.
+			Assert.NotEqual(new Uri(page).AbsoluteUri, lines.Find(l => l[0] == "before")[1]);
+			Assert.Equal(new[] { "found", "1" }, lines.Find(l => l[0] == "found"));
+			Assert.Equal(new[] { "after", new Uri(page).AbsoluteUri }, lines.Find(l => l[0] == "after"));
+		}
+
+		// An IE Order value: 20-byte header ending in the count, then entries led by their length.
+		static byte[] Order(params string[] names)
+		{
+			MemoryStream ms = new MemoryStream();
+			BinaryWriter w = new BinaryWriter(ms);
+			w.Write(8); w.Write(2); w.Write(0); w.Write(1); w.Write(names.Length);
+			foreach (string n in names) {
+				byte[] b = Encoding.Unicode.GetBytes(n + "\0");
+				w.Write(12 + b.Length); w.Write(0); w.Write(0); w.Write(b);
+			}
+			return ms.ToArray();
+		}
+
+		[Fact]
+		public void The_favorites_menu_follows_the_order_IE_saved()
+		{
+			File.WriteAllText(Path.Combine(profile, "config.xml"), "<FubConfig><FavoritesOption><UseOrder>true</UseOrder><AutoMnemonic>true</AutoMnemonic></FavoritesOption></FubConfig>");
+			Directory.CreateDirectory(Path.Combine(profile, "Favorites", "Links"));
+			File.WriteAllText(Path.Combine(profile, "Favorites", "b.url"), "[InternetShortcut]\r\nURL=http://localhost/b\r\n");
+			File.WriteAllText(Path.Combine(profile, "Favorites", "a&b.url"), "[InternetShortcut]\r\nURL=http://localhost/a\r\n");
+			const string key = @"Software\Microsoft\Windows\CurrentVersion\Explorer\MenuOrder\Favorites";
+			try {
+				using (RegistryKey k = Registry.CurrentUser.CreateSubKey(key)) {
+					k.SetValue("Order", Order("b.url", "a&b.url"), RegistryValueKind.Binary);
+				}
+				List<string[]> lines = Start(@"
+			case 0:
+				object items = Get(Get(f, ""btnFavorites""), ""Items"");
+				for (int i = 0; i < (int)Get(items, ""Count""); i++) Console.WriteLine(""menu\t"" + Get(Call(items, ""get_Item"", i), ""Text"")); break;", Page("page.html", "page"));
+				// The saved order with numbered access keys; what it does not name follows.
+				List<string> menu = lines.FindAll(l => l[0] == "menu").ConvertAll(l => l[1]);
+				Assert.Equal(new[] { "&1 b", "&2 a&&b", "&3 Links" }, menu.GetRange(menu.IndexOf("&1 b"), 3));
+			} finally {
+				Registry.CurrentUser.DeleteSubKeyTree(key, false);
+			}
 		}
 	}
 }

@@ -12,8 +12,6 @@ namespace fub.Tests
 		[Fact]
 		public void FTabControl_moves_closes_and_steps_through_its_tabs()
 		{
-			// Until uxtheme has a stand-in the first theme query throws; it then reports no theme.
-			try { bool theme = VisualStyleAPI.EnableTheme; } catch (Exception) { }
 			using (Form form = new Form())
 			{
 				FTabControl tabs = new FTabControl();
