@@ -18,15 +18,15 @@ namespace fubhtml
         IDisplayServices, IMarkupServices, IOleContainer, IEnumUnknown, mshtml.IHTMLDocument2
     {
         internal readonly HtmlDocument Html = new HtmlDocument();
-        internal readonly Action<string> Navigate;
+        internal readonly Action<string, bool> Navigate;
         internal HTMLElementClass Active;
         readonly Dictionary<HtmlNode, HTMLDOMNodeClass> nodes = new Dictionary<HtmlNode, HTMLDOMNodeClass>();
         readonly string address, encoding;
         readonly HTMLWindowClass window;
         readonly HTMLSelectionObjectClass sel;
 
-        /// <param name="navigate">what window.navigate and a link's click do; null for none</param>
-        public HTMLDocumentClass(string url, string html, string charset, Action<string> navigate)
+        /// <param name="navigate">what window.navigate and a link's click do (with true for a new window); null for none</param>
+        public HTMLDocumentClass(string url, string html, string charset, Action<string, bool> navigate)
         {
             address = url;
             encoding = charset;
@@ -396,14 +396,16 @@ namespace fubhtml
         public object children { get { return Doc.Elements(Node.ChildNodes); } }
         public string className { get { return Attr("class") ?? ""; } set { Node.SetAttributeValue("class", value); } }
 
-        /// <summary>No script runs; a link's click follows the link.</summary>
+        /// <summary>No script runs; a link's click follows the link, in a new window when its target names no frame of the page.</summary>
         public void click()
         {
-            if ((Node.Name == "a" || Node.Name == "area") && Attr("href") != null && Doc.Navigate != null) Doc.Navigate(Doc.Resolve(Attr("href")));
+            string t = Attr("target") ?? "";
+            bool blank = t != "" && !Regex.IsMatch(t, "^_(self|parent|top)$", RegexOptions.IgnoreCase) && !Doc.AllNodes.Any(n => (n.Name == "frame" || n.Name == "iframe") && n.GetAttributeValue("name", "") == t);
+            if ((Node.Name == "a" || Node.Name == "area") && Attr("href") != null && Doc.Navigate != null) Doc.Navigate(Doc.Resolve(Attr("href")), blank);
         }
 
         public object document { get { return Doc; } }
-        public object getAttribute(string strAttributeName, int lFlags) { return Attr(strAttributeName.ToLowerInvariant()); }
+        public object getAttribute(string strAttributeName, int lFlags) { string n = strAttributeName.ToLowerInvariant(); return Attr(n == "classname" ? "class" : n == "htmlfor" ? "for" : n); }
         public string id { get { return Attr("id") ?? ""; } set { Node.SetAttributeValue("id", value); } }
         public string innerHTML { get { return Node.InnerHtml; } set { Node.InnerHtml = value ?? ""; } }
         public string innerText { get { return Doc.TextOf(Node); } }
@@ -695,7 +697,7 @@ namespace fubhtml
         public FramesCollection frames { get { return this; } }
         public HTMLHistory history { get { return null; } }
         public string name { get; set; }
-        public void navigate(string url) { if (doc.Navigate != null) doc.Navigate(doc.Resolve(url)); }
+        public void navigate(string url) { if (doc.Navigate != null) doc.Navigate(doc.Resolve(url), false); }
         public HTMLNavigator navigator { get { return null; } }
         public object offscreenBuffering { get; set; }
         public object onbeforeunload { get; set; }

@@ -1,7 +1,9 @@
-// Stand-in for Internet Explorer's browser object: loads a file, an http(s) address on this machine or about:blank into the DOM stand-in, keeps the history, raises IE's events and shows the page as plain text.
+// Stand-in for Internet Explorer's browser object: loads a file, an http(s) address or about:blank into the DOM stand-in, keeps the history (and answers it as IE's travel log), raises IE's events, shows the page as plain text, saves it, zooms its text and drags its selection out.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -15,10 +17,12 @@ namespace SHDocVw
     {
         DWebBrowserEvents2 sink;
         readonly Panel view = new Panel();
-        readonly TextBox text = new TextBox();
-        readonly List<string> history = new List<string>();
+        readonly TextView text = new TextView();
+        readonly List<Entry> history = new List<Entry>();
         int current = -1;
+        int position = -1;      // where the back and forward requests so far lead
         int pending;
+        int zoom = 100, textSize = 2;
         HTMLDocumentClass document;
 
         public WebBrowserClass()
@@ -37,6 +41,12 @@ namespace SHDocVw
         /// <summary>Connects the event sink (one, as the control has).</summary>
         public void Advise(DWebBrowserEvents2 sink) { this.sink = sink; }
 
+        /// <summary>Raised as a drag of the page's selection starts, with what is dragged ("Text").</summary>
+        public event Action<string> DragStart { add { text.DragStart += value; } remove { text.DragStart -= value; } }
+
+        /// <summary>This object as IE's control hands it out: a COM object that answers IServiceProvider.</summary>
+        public object Ocx { get { return ComProxy.Wrap(this, "IServiceProvider"); } }
+
         public object Application { get { return this; } }
         public object Parent { get { return null; } }
         public object Document { get { return document; } }
@@ -49,39 +59,64 @@ namespace SHDocVw
 
         public void Navigate(string URL, ref object Flags, ref object TargetFrameName, ref object PostData, ref object Headers)
         {
-            Go(URL, Flags, TargetFrameName, PostData, Headers, 0);
+            Go(URL, Flags, TargetFrameName, PostData, Headers, -1);
         }
 
         public void Navigate2(ref object URL, ref object Flags, ref object TargetFrameName, ref object PostData, ref object Headers)
         {
-            Go(Convert.ToString(URL), Flags, TargetFrameName, PostData, Headers, 0);
+            Go(Convert.ToString(URL), Flags, TargetFrameName, PostData, Headers, -1);
         }
 
         /// <summary>Reloads the page in place; like IE, without navigation events.</summary>
         public void Refresh2(ref object Level)
         {
             if (current < 0) return;
-            Show(history[current]);
+            Show(history[current].Url, null);
         }
 
-        public void GoBack() { if (0 < current) Go(history[current - 1], null, null, null, null, -1); }
-        public void GoForward() { if (current < history.Count - 1) Go(history[current + 1], null, null, null, null, 1); }
+        public void GoBack() { if (0 < position) Go(history[position - 1].Url, null, null, null, null, position - 1); }
+        public void GoForward() { if (position < history.Count - 1) Go(history[position + 1].Url, null, null, null, null, position + 1); }
 
         public void Stop()
         {
             pending++;
+            position = current;
             Busy = false;
         }
 
-        /// <summary>Saving, printing and zoom need IE's renderer: the commands are accepted and do nothing.</summary>
-        public void ExecWB(OLECMDID cmdID, OLECMDEXECOPT cmdexecopt, ref object pvaIn, ref object pvaOut) { }
+        /// <summary>
+        /// SAVEAS asks for a file (SaveFileDialog, as IE asks) and writes the page's HTML there;
+        /// OPTICAL_ZOOM (a percent) and ZOOM (text size 0 to 4, 2 the default) size the view's
+        /// font. Page setup, printing and properties are IE's own dialogs: accepted, nothing done.
+        /// </summary>
+        public void ExecWB(OLECMDID cmdID, OLECMDEXECOPT cmdexecopt, ref object pvaIn, ref object pvaOut)
+        {
+            switch (cmdID)
+            {
+                case OLECMDID.OLECMDID_SAVEAS: if (document != null) Save(); return;
+                case OLECMDID.OLECMDID_OPTICAL_ZOOM: zoom = Convert.ToInt32(pvaIn); break;
+                case OLECMDID.OLECMDID_ZOOM: textSize = Convert.ToInt32(pvaIn); break;
+                default: return;
+            }
+            text.Font = new Font(Control.DefaultFont.FontFamily, Control.DefaultFont.Size * zoom / 100 * (0.7f + 0.15f * textSize));
+            view.PerformLayout();  // Mono sizes even a multiline box to one line on a new font
+        }
+
+        void Save()
+        {
+            using (SaveFileDialog dialog = new SaveFileDialog())
+            {
+                dialog.Filter = "Web ページ、HTML のみ (*.htm;*.html)|*.htm;*.html|すべてのファイル (*.*)|*.*";
+                if (dialog.ShowDialog(view) == DialogResult.OK) File.WriteAllText(dialog.FileName, document.Html.DocumentNode.OuterHtml, Encoding.GetEncoding(document.charset));
+            }
+        }
 
         /// <summary>
         /// BeforeNavigate2 is raised at once and may cancel; the page is loaded when the message
-        /// loop next runs (at once while the view has no window), then the rest in IE's order.
-        /// step: 0 a new entry, -1 back, 1 forward.
+        /// loop next runs, then the rest in IE's order.
+        /// at: the history entry to show, -1 for a new one.
         /// </summary>
-        void Go(string url, object flags, object target, object postData, object headers, int step)
+        void Go(string url, object flags, object target, object postData, object headers, int at)
         {
             string address = Address(url);
             object u = address;
@@ -89,46 +124,70 @@ namespace SHDocVw
             if (sink != null) sink.BeforeNavigate2(this, ref u, ref flags, ref target, ref postData, ref headers, ref cancel);
             if (cancel || address.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase)) return;
             int id = ++pending;
+            if (0 <= at) position = at;
             Busy = true;
             MethodInvoker load = delegate
             {
                 if (id != pending) return;
-                if (Show(address)) Record(address);
-                if (step == 0)
+                if (Show(address, headers)) Record(address);
+                if (at < 0)
                 {
                     history.RemoveRange(current + 1, history.Count - current - 1);
-                    history.Add(address);
+                    history.Add(new Entry { Url = address });
+                    at = history.Count - 1;
                 }
-                current += step == 0 ? 1 : step;
+                current = position = at;
+                history[current].Title = document.title;
                 Busy = false;
                 if (sink == null) return;
                 u = address;
                 sink.NavigateComplete2(this, ref u);
                 sink.TitleChange(LocationName);
-                sink.CommandStateChange((int)CommandStateChangeConstants.CSC_NAVIGATEBACK, 0 < current);
-                sink.CommandStateChange((int)CommandStateChangeConstants.CSC_NAVIGATEFORWARD, current < history.Count - 1);
+                CommandStates();
                 sink.ProgressChange(0, 0);
                 sink.StatusTextChange("");
                 u = address;
                 sink.DocumentComplete(this, ref u);
+                sink.ProgressChange(0, 0);
             };
-            if (view.IsHandleCreated) view.BeginInvoke(load);
-            else load();
+            Timer next = new Timer { Interval = 1 };
+            next.Tick += delegate { next.Dispose(); load(); };
+            next.Start();
         }
 
-        /// <summary>A path becomes a file: URL; an address without a scheme gets http://.</summary>
+        void CommandStates()
+        {
+            sink.CommandStateChange((int)CommandStateChangeConstants.CSC_NAVIGATEBACK, 0 < current);
+            sink.CommandStateChange((int)CommandStateChangeConstants.CSC_NAVIGATEFORWARD, current < history.Count - 1);
+        }
+
+        /// <summary>
+        /// A link to a new window: IE asks its host with NewWindow2, then NewWindow3; either may
+        /// cancel, or hand over a browser to load the page in.
+        /// </summary>
+        void NewWindow(string url)
+        {
+            object disp = null, none = null;
+            bool cancel = false;
+            if (sink == null) return;
+            sink.NewWindow2(ref disp, ref cancel);
+            if (!cancel) sink.NewWindow3(ref disp, ref cancel, 0, LocationURL, url);
+            if (!cancel && disp is IWebBrowser2) ((IWebBrowser2)disp).Navigate(url, ref none, ref none, ref none, ref none);
+        }
+
+        /// <summary>A path becomes a file: URL; an address whose scheme is not http, https or file gets http://, as IE.</summary>
         static string Address(string url)
         {
             url = url.Trim();
             Uri u;
             if (url.StartsWith("about:", StringComparison.OrdinalIgnoreCase) || url.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase)) return url;
             if (Path.IsPathRooted(url) && url.IndexOf("://") < 0) return new Uri(Path.GetFullPath(url)).AbsoluteUri;
-            if (Uri.TryCreate(url, UriKind.Absolute, out u)) return u.AbsoluteUri;
+            if (Uri.TryCreate(url, UriKind.Absolute, out u) && Regex.IsMatch(u.Scheme, "^(https?|file)$")) return u.AbsoluteUri;
             return "http://" + url;
         }
 
-        /// <summary>Builds the document and shows it; a page that cannot be had shows why (false).</summary>
-        bool Show(string address)
+        /// <summary>Builds the document and shows it; a page that cannot be had shows why (false). headers: "Name: value" lines to send.</summary>
+        bool Show(string address, object headers)
         {
             bool shown = !address.StartsWith("about:");
             string html = "", charset = "utf-8";
@@ -137,23 +196,23 @@ namespace SHDocVw
                 Uri u = address.StartsWith("about:") ? null : new Uri(address);
                 if (u == null) { }
                 else if (u.IsFile) html = Decode(File.ReadAllBytes(u.LocalPath), null, out charset);
-                else if ((u.Scheme == "http" || u.Scheme == "https") && (u.IsLoopback || string.Equals(u.Host, Dns.GetHostName(), StringComparison.OrdinalIgnoreCase)))
+                else
                 {
                     using (WebClient wc = new WebClient())
                     {
+                        foreach (string h in Convert.ToString(headers).Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries)) wc.Headers.Add(h);
                         byte[] data = wc.DownloadData(u);
                         Match m = Regex.Match(wc.ResponseHeaders["Content-Type"] ?? "", @"charset=([\w-]+)", RegexOptions.IgnoreCase);
                         html = Decode(data, m.Success ? m.Groups[1].Value : null, out charset);
                     }
                 }
-                else throw new WebException("Only pages on this machine can be shown: " + address);
             }
             catch (Exception e)
             {
                 html = "<html><body><p>" + HTMLDocumentClass.Escape(e.Message) + "</p></body></html>";
                 shown = false;
             }
-            document = new HTMLDocumentClass(address, html, charset, delegate(string url) { Go(url, null, null, null, null, 0); });
+            document = new HTMLDocumentClass(address, html, charset, delegate(string url, bool blank) { if (blank) NewWindow(url); else Go(url, null, null, null, null, -1); });
             text.Text = LocationName + "\r\n\r\n" + document.PlainText();
             return shown;
         }
@@ -175,6 +234,93 @@ namespace SHDocVw
             if (CoCreateInstance(ref clsid, IntPtr.Zero, 1, ref iid, out store) != 0) return;
             store.AddUrl(address, document.title, 2);
             Marshal.ReleaseComObject(store);
+        }
+
+        #region travel log
+        // IE's travel log (IServiceProvider, ITravelLogStg), as callers reach it by name through the proxy of Ocx.
+
+        class Entry
+        {
+            public string Url, Title;
+            public int GetTitle(out string title) { title = Title; return 0; }
+            public int GetURL(out string url) { url = Url; return 0; }
+        }
+
+        class Entries
+        {
+            public IEnumerator<Entry> List;
+
+            public int Next(uint count, out object entry, out uint fetched)
+            {
+                fetched = List.MoveNext() ? 1u : 0;
+                entry = fetched == 0 ? null : ComProxy.Wrap(List.Current, "ITravelLogEntry");
+                return fetched == 0 ? 1 : 0;
+            }
+        }
+
+        public int QueryService(ref Guid service, ref Guid riid, out object log)
+        {
+            log = riid == new Guid("7ebfdd80-ad18-11d3-a4c5-00c04f72d6b8") ? ComProxy.Wrap(this, "ITravelLogStg") : null;
+            return log == null ? unchecked((int)0x80004002) : 0;
+        }
+
+        /// <summary>flags: 0x10 the back entries, nearest first; 1 the current one; 0x20 the forward ones.</summary>
+        IEnumerable<Entry> Log(int flags)
+        {
+            return history.Take(current).Reverse().Where(e => (flags & 0x10) != 0)
+                .Concat(history.Skip(current).Take(1).Where(e => (flags & 1) != 0))
+                .Concat(history.Skip(current + 1).Where(e => (flags & 0x20) != 0)).ToList();
+        }
+
+        public int EnumEntries(int flags, out object list) { list = ComProxy.Wrap(new Entries { List = Log(flags).GetEnumerator() }, "IEnumTravelLogEntry"); return 0; }
+        public int GetCount(int flags, out int count) { count = Log(flags).Count(); return 0; }
+
+        /// <summary>A new entry before (prepend) or after the one given.</summary>
+        public int CreateEntry(string url, string title, object relativeTo, bool prepend, out object entry)
+        {
+            Entry e = new Entry { Url = url, Title = title };
+            int i = history.IndexOf((Entry)ComProxy.Target(relativeTo)) + (prepend ? 0 : 1);
+            history.Insert(i, e);
+            if (i <= current) { current++; position++; }
+            entry = ComProxy.Wrap(e, "ITravelLogEntry");
+            if (sink != null) CommandStates();
+            return 0;
+        }
+        #endregion
+
+        /// <summary>
+        /// The page's text. A drag of the selection (the left button pressed in it, then moved
+        /// out of the drag rectangle) is reported by DragStart and then started (DoDragDrop).
+        /// </summary>
+        class TextView : TextBox
+        {
+            public event Action<string> DragStart;
+            Rectangle from;
+
+            protected override void OnMouseDown(MouseEventArgs e)
+            {
+                int i = GetCharIndexFromPosition(e.Location);
+                Size s = SystemInformation.DragSize;
+                if (e.Button == MouseButtons.Left && SelectionStart <= i && i < SelectionStart + SelectionLength) from = new Rectangle(e.X - s.Width / 2, e.Y - s.Height / 2, s.Width, s.Height);
+                else base.OnMouseDown(e);
+            }
+
+            protected override void OnMouseMove(MouseEventArgs e)
+            {
+                if (from.IsEmpty) base.OnMouseMove(e);
+                if (from.IsEmpty || from.Contains(e.Location)) return;
+                from = Rectangle.Empty;
+                if (DragStart != null) DragStart("Text");
+                DoDragDrop(SelectedText, DragDropEffects.Copy);
+            }
+
+            /// <summary>A click in the selection, not dragged, puts the caret there.</summary>
+            protected override void OnMouseUp(MouseEventArgs e)
+            {
+                if (!from.IsEmpty) Select(GetCharIndexFromPosition(e.Location), 0);
+                from = Rectangle.Empty;
+                base.OnMouseUp(e);
+            }
         }
 
         /// <summary>Text in the charset the server or the page's meta declares; a byte order mark wins.</summary>

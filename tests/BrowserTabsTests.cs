@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using AxSHDocVw;
@@ -57,7 +60,7 @@ namespace fub.Tests
 
 		static string[] Urls(BrowserTabControl btc)
 		{
-			return Enumerable.Range(0, btc.TabPages.Count).Select(i => btc.TabFromIndex(i).URL).ToArray();
+			return Enumerable.Range(0, btc.TabPages.Count).Select(i => btc.TabFromIndex(i).wb.LocationURL).ToArray();
 		}
 
 		BrowserTabControl OpenABC()
@@ -109,16 +112,78 @@ namespace fub.Tests
 		}
 
 		[Fact]
-		public void A_blocked_popup_is_listed_and_opens_on_RestorePopup()
+		public void A_copied_tab_keeps_its_back_list_and_goes_back_two_pages_at_once()
 		{
 			BrowserTabControl btc = OpenABC();
+			BrowserTabPage tab = btc.TabFromIndex(0);
+			tab.Selected = true;
+			tab.Navigate(Page("b"));
+			Wait(() => Url("b") == tab.wb.LocationURL);
+			tab.Navigate(Page("c"));
+			Wait(() => Url("c") == tab.wb.LocationURL);
+			btc.CopyTab(true);
+			BrowserTabPage copy = btc.ActiveTab;
+			Assert.NotSame(tab, copy);
+			Wait(() => copy.EnabledBack);
+			string[] titles, urls;
+			Assert.True(TravelLog.GetBackList(copy.wb.GetOcx(), out titles, out urls));
+			Assert.Equal(new[] { "b", "a" }, titles);
+			Assert.Equal(new[] { Url("b"), Url("a") }, urls);
+
+			copy.GoHistory(-2);
+			Wait(() => Url("a") == copy.wb.LocationURL);
+			Assert.True(TravelLog.GetForwardList(copy.wb.GetOcx(), out titles, out urls));
+			Assert.Equal(new[] { "b", "c" }, titles);
+		}
+
+		[Fact]
+		public void An_address_without_a_scheme_is_fetched_from_another_host_with_the_filter_user_agent()
+		{
+			TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
+			proxy.Start();
+			string request = null;
+			proxy.BeginAcceptTcpClient(delegate(IAsyncResult ar) {
+				using (TcpClient client = proxy.EndAcceptTcpClient(ar)) {
+					proxy.Stop();
+					StreamReader r = new StreamReader(client.GetStream());
+					string text = "", line;
+					while ((line = r.ReadLine()) != "")
+						text += line + "\n";
+					request = text;
+					byte[] page = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Type: text/html\r\n\r\n<title>far</title>");
+					client.GetStream().Write(page, 0, page.Length);
+				}
+			}, null);
+			IWebProxy own = WebRequest.DefaultWebProxy;
+			// The other host is reached through a proxy on this machine.
+			WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint)proxy.LocalEndpoint).Port);
+			try {
+				BrowserTabPage tab = OpenABC().ActiveTab;
+				FilterOption fo = new FilterOption();
+				fo.UserAgent = "fub-test";
+				tab.FilterUpdate(fo);
+				tab.Navigate("far.invalid:81/p");
+				Wait(() => "far" == tab.Title);
+				Assert.StartsWith("GET http://far.invalid:81/p HTTP/1.1\n", request);
+				Assert.Contains("\nUser-Agent: fub-test\n", request);
+			} finally {
+				WebRequest.DefaultWebProxy = own;
+				proxy.Stop();
+			}
+		}
+
+		[Fact]
+		public void A_link_to_a_new_window_is_blocked_and_opens_on_RestorePopup()
+		{
+			File.WriteAllText(Page("popup"), "<a href='c.html' target='_blank'>c</a>");
+			BrowserTabControl btc = OpenABC();
 			BrowserTabPage tab = btc.ActiveTab;
+			tab.Navigate(Page("popup"));
+			Wait(() => Url("popup") == tab.wb.LocationURL);
 			tab.DeterPopup = 2;
-			object ppDisp = null;
-			bool cancel = false;
-			new AxWebBrowserEventMulticaster(tab.wb).NewWindow3(ref ppDisp, ref cancel, 0, tab.URL, Page("c"));
-			Assert.True(cancel);
-			Assert.Equal(new[] { Page("c") }, tab.GetPopupUrls());
+			foreach (IHTMLElement link in tab.getDocument().links)
+				link.click();
+			Assert.Equal(new[] { Url("c") }, tab.GetPopupUrls());
 			Assert.Equal(3, btc.TabPages.Count);
 
 			tab.RestorePopup(0);

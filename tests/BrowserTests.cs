@@ -23,7 +23,8 @@ namespace fub.Tests
 			Directory.CreateDirectory(dir);
 			path = Path.Combine(dir, "page.html");
 			File.WriteAllText(path, "<html><head><title>Test &amp; page</title></head><body><p>Hello browser world</p>"
-				+ "<a href='docs/manual.pdf'>the manual</a> <a href='next.html'>next page</a> <a href='report.PDF'>a report</a></body></html>");
+				+ "<a href='docs/manual.pdf'>the manual</a> <a href='next.html'>next page</a> <a href='report.PDF'>a report</a>"
+				+ "<div class='note'>a note</div><div>no note</div></body></html>");
 			Config.Instance.ConfigFilePath = dir;
 			Config.Instance.Read();
 			form.Controls.Add(wb);
@@ -116,6 +117,20 @@ namespace fub.Tests
 			string baseUrl = new Uri(dir + "/").AbsoluteUri;
 			Assert.Equal(new[] { baseUrl + "docs/manual.pdf", baseUrl + "report.PDF" },
 				list.Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text).OrderBy(u => u, StringComparer.Ordinal));
+		}
+
+		// What a user script hands to window.external.evaluate for the results.
+		public class Found : List<object>
+		{
+			public void push(object o) { Add(o); }
+		}
+
+		[Fact]
+		public void External_evaluate_finds_the_elements_of_a_class()
+		{
+			Found found = new Found();
+			new externalEx().evaluate("//div[@class='note']", Doc.body, 0, found);
+			Assert.Equal(new[] { "a note" }, found.Select(e => ((fubhtml.IHTMLElement)e).innerText));
 		}
 
 		[Fact]

@@ -18,15 +18,29 @@ namespace fub.Tests
 		readonly string dir = Path.Combine(Path.GetTempPath(), "fub-main-" + Path.GetRandomFileName());
 
 		const string Driver = @"
-using System; using System.Collections; using System.Reflection; using System.Windows.Forms;
+using System; using System.Collections; using System.Drawing; using System.IO; using System.Reflection; using System.Runtime.InteropServices; using System.Windows.Forms;
 static class D {
+	[DllImport(""libX11.so.6"")] static extern IntPtr XOpenDisplay(string name);
+	[DllImport(""libX11.so.6"")] static extern int XFlush(IntPtr display);
+	[DllImport(""libXtst.so.6"")] static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, ulong delay);
+	[DllImport(""libXtst.so.6"")] static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool press, ulong delay);
+	static readonly IntPtr x = XOpenDisplay(null);
+	// The pointer as a user moves it: to p, then the left button pressed (1), released (-1) or left alone (0).
+	static void Mouse(Point p, int button) {
+		XTestFakeMotionEvent(x, -1, p.X, p.Y, 0);
+		if (button != 0) XTestFakeButtonEvent(x, 1, button > 0, 0);
+		XFlush(x);
+	}
 	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 	static object Get(object o, string name) { return o.GetType().GetField(name, Any) != null ? o.GetType().GetField(name, Any).GetValue(o) : o.GetType().GetProperty(name, Any).GetValue(o, null); }
 	static object Call(object o, string name, params object[] a) { return o.GetType().GetMethod(name, Any).Invoke(o, a); }
 	static object Plugin(Form f, string id) { foreach (object p in (IEnumerable)Get(f, ""plugins"")) if ((string)Get(p, ""ID"") == id) return Get(p, ""Plugin""); return null; }
+	static void Name(Control c, string file) { foreach (Control k in c.Controls) { ComboBox b = k as ComboBox; if (b != null && b.DropDownStyle == ComboBoxStyle.DropDown) b.Text = file; Name(k, file); } }
 	static int step, ticks;
+	static Point row;
 	[STAThread] static void Main(string[] args) {
 		Type main = Assembly.LoadFrom(Application.StartupPath + ""/fub.exe"").GetType(""fub.MainForm"");
+		object drop = main.Assembly.GetType(""fub.DropTarget"").GetField(""Instance"").GetValue(null);
 		Timer t = new Timer(); t.Interval = 100;
 		t.Tick += delegate {
 			if (++ticks > 300) { Console.WriteLine(""timeout\t"" + step); Environment.Exit(2); }
@@ -36,10 +50,11 @@ static class D {
 			object tab = Get(tabs, ""ActiveTab"");
 			int count = (int)Get(Get(tabs, ""TabPages""), ""Count"");
 			if ((bool)Get(Get(tab, ""wb""), ""Busy"")) return;
+			TextBox view = (TextBox)((Control)Get(tab, ""wb"")).Controls[0].Controls[0];
 			switch (step++) {
 			case 0:
 				Console.WriteLine(""start\t"" + Get(tab, ""URL"") + ""\t"" + count);
-				Console.WriteLine(""scripts\t"" + Get(tab, ""MatchedScriptNames""));
+				Console.WriteLine(""scripts\t"" + Get(tab, ""MatchedScriptNames"") + ""\t"" + ((ToolStripItem)Get(f, ""pnlExecScripts"")).ToolTipText);
 				Console.WriteLine(""bars\t"" + ((Control)Get(f, ""pnlRebar"")).Height + ""\t"" + ((Control)Get(f, ""reBar"")).Height);
 				object bands = Get(Get(f, ""reBar""), ""Bands""), panels = Get(Get(f, ""explorerBar""), ""PanelButtons"");
 				for (int i = 0; i < (int)Get(bands, ""Count""); i++) Console.WriteLine(""band\t"" + Call(bands, ""GetID"", i));
@@ -56,7 +71,33 @@ static class D {
 				((ComboBox)Get(search, ""cmbKeyword"")).Text = ""fub"";
 				Call(search, ""WebSearch"");
 				break; }
-			default: Console.WriteLine(""websearch\t"" + count + ""\t"" + Get(tab, ""URL"")); Console.Out.Flush(); Environment.Exit(0); break;
+			case 3: Console.WriteLine(""websearch\t"" + count + ""\t"" + Get(tab, ""URL"")); Call(f, ""MenuItem_Click"", ""CloseTab"", EventArgs.Empty); break;
+			case 4: {
+				float size = view.Font.Size;
+				Call(f, ""MenuItem_Click"", ""ZoomIn"", EventArgs.Empty);
+				float zoom = view.Font.Size;
+				Call(f, ""MenuItem_Click"", ""FontSize0"", EventArgs.Empty);
+				Console.WriteLine(""zoom\t"" + size + ""\t"" + zoom + ""\t"" + view.Font.Size);
+				// The file name typed into the dialog that SaveTab opens, then its Save button.
+				Timer type = new Timer(); type.Interval = 500;
+				type.Tick += delegate { type.Dispose(); Form d = Application.OpenForms[1]; Name(d, Path.Combine(Path.GetDirectoryName(args[0]), ""saved.htm"")); d.AcceptButton.PerformClick(); };
+				type.Start();
+				Call(f, ""MenuItem_Click"", ""SaveTab"", EventArgs.Empty); break; }
+			case 5: {
+				// A word of the page selected, then dragged out of it.
+				int at = view.Text.IndexOf(""manual"");
+				view.Select(at, 6);
+				Point p = view.PointToScreen(view.GetPositionFromCharIndex(at + 2));
+				p.Offset(0, view.Font.Height / 2);
+				Mouse(p, 1); Mouse(p + new Size(20, 20), 0); break; }
+			case 6: {
+				TreeView rows = (TreeView)Get(drop, ""tvDrop"");
+				Console.WriteLine(""drop\t"" + ((Control)drop).Visible + ""\t"" + rows.Nodes[0].Text + ""\t"" + rows.Nodes.Count);
+				row = rows.PointToScreen(new Point(rows.Nodes[0].Bounds.X + 5, rows.Nodes[0].Bounds.Y + rows.Nodes[0].Bounds.Height / 2));
+				Mouse(row, 0); break; }
+			case 7: Mouse(row + new Size(2, 0), 0); break;
+			case 8: Mouse(row + new Size(2, 0), -1); break;
+			default: Console.WriteLine(""dropped\t"" + count + ""\t"" + Get(tab, ""URL"")); Console.Out.Flush(); Environment.Exit(0); break;
 			}
 		};
 		t.Start();
@@ -105,7 +146,7 @@ static class D {
 			File.WriteAllText(page, "<html><head><title>page</title></head><body>" +
 				"<a href='doc/manual.pdf'>manual</a> <a href='next.html'>next</a></body></html>");
 
-			CompilerParameters cp = new CompilerParameters(new[] { "System.dll", "System.Windows.Forms.dll" }, Path.Combine(prog, "driver.exe"));
+			CompilerParameters cp = new CompilerParameters(new[] { "System.dll", "System.Drawing.dll", "System.Windows.Forms.dll" }, Path.Combine(prog, "driver.exe"));
 			cp.GenerateExecutable = true;
 			CompilerResults cr = new CSharpCodeProvider().CompileAssemblyFromSource(cp, Driver);
 			Assert.Empty(cr.Errors);
@@ -127,7 +168,8 @@ static class D {
 			Assert.False(Directory.Exists(Path.Combine(prog, Environment.UserName)));
 			Assert.Equal(new[] { "start", url }, new[] { lines[0][0], lines[0][1] });
 			int count = int.Parse(lines[0][2]);
-			Assert.Equal(new[] { "scripts", "included" }, lines.Find(l => l[0] == "scripts"));
+			// The status bar names the page's user scripts once the page is complete.
+			Assert.Equal(new[] { "scripts", "included", "included" }, lines.Find(l => l[0] == "scripts"));
 			// The panel of the toolbars takes the rows' height, so every bar shows.
 			string[] bars = lines.Find(l => l[0] == "bars");
 			Assert.Equal(bars[2], bars[1]);
@@ -144,6 +186,14 @@ static class D {
 			Assert.Equal(new[] { "link", new Uri(new Uri(url), "doc/manual.pdf").AbsoluteUri }, lines[3]);
 			// Searchbar's web search opens the engine's address in a new tab.
 			Assert.Equal(new[] { "websearch", (count + 1).ToString(), results + "fub" }, lines[4]);
+			// Zoom (120%) and the smallest text size scale the page's font; SaveTab writes the page.
+			double size = double.Parse(lines[5][1]);
+			Assert.Equal(size * 1.2, double.Parse(lines[5][2]), 1);
+			Assert.Equal(size * 1.2 * 0.7, double.Parse(lines[5][3]), 1);
+			Assert.Contains("<title>page</title>", File.ReadAllText(Path.Combine(dir, "saved.htm")));
+			// A word dragged from the page shows the drop menu; dropped on its first engine, it is searched.
+			Assert.Equal(new[] { "drop", "True", "local", "3" }, lines[6]);
+			Assert.Equal(new[] { "dropped", (count + 1).ToString(), results + "manual" }, lines[7]);
 		}
 	}
 }

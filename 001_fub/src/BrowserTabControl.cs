@@ -861,6 +861,7 @@ namespace fub
 			tp.UrlChange				+= new EventHandler(OnUrlChange);
 			tp.DocumentComplete			+= new EventHandler(OnDocumentComplete);
 			tp.UpdateScripts			+= new EventHandler(OnUpdateScripts);
+			tp.ElementDrag				+= new Common.fubRequestDataEventHandler(OnElementDrag);
 		}
 
 		public void RemoveTabPageEvents(BrowserTabPage tp)
@@ -875,6 +876,7 @@ namespace fub
 			tp.UrlChange				-= new EventHandler(OnUrlChange);
 			tp.DocumentComplete			-= new EventHandler(OnDocumentComplete);
 			tp.UpdateScripts			-= new EventHandler(OnUpdateScripts);
+			tp.ElementDrag				-= new Common.fubRequestDataEventHandler(OnElementDrag);
 		}
 
 		// アクティブタブのブラウザか
@@ -923,6 +925,13 @@ namespace fub
 		{
 			if(this.ScriptError != null && IsActive(sender)){
 				this.ScriptError.Invoke(this, e);
+			}
+		}
+
+		private void OnElementDrag(object sender, Common.fubRequestDataEvent e)
+		{
+			if(this.ElementDrag != null && IsActive(sender)){
+				this.ElementDrag.Invoke(this, e);
 			}
 		}
 

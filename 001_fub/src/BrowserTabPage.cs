@@ -21,6 +21,7 @@ namespace fub
 		public event EventHandler ScriptError;
 		public event EventHandler DocumentComplete;
 		public event EventHandler UpdateScripts;
+		public event Common.fubRequestDataEventHandler ElementDrag;
 
 		private CWebBrowser _wb;
 		private string _parentID;			// このタブを開いたタブ
@@ -58,6 +59,7 @@ namespace fub
 			_wb.SetSecureLockIcon	+= new DWebBrowserEvents2_SetSecureLockIconEventHandler(OnSetSecureLockIcon);
 			_wb.NewWindow3			+= new DWebBrowserEvents2_NewWindow3EventHandler(OnNewWindow3);
 			_wb.ScriptError			+= new EventHandler(OnScriptError);
+			_wb.ElementDrag			+= new Common.fubRequestDataEventHandler(OnElementDrag);
 			Controls.Add(_wb);
 			((ISupportInitialize)_wb).EndInit();
 			_wb.Initialize();
@@ -610,6 +612,14 @@ namespace fub
 		{
 			if(ScriptError != null){
 				ScriptError(this, e);
+			}
+		}
+
+		// ページからのドラッグの開始
+		private void OnElementDrag(object sender, Common.fubRequestDataEvent e)
+		{
+			if(ElementDrag != null){
+				ElementDrag(this, e);
 			}
 		}
 	}

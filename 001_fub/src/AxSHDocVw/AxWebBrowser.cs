@@ -6,7 +6,7 @@ namespace AxSHDocVw {
     /// <summary>
     /// The browser control. It holds the browser object of stubs (SHDocVw.WebBrowserClass), shows
     /// its view and takes its events through an AxWebBrowserEventMulticaster. It is a plain
-    /// Control: an AxHost cannot be shown under Mono.
+    /// Control: an AxHost cannot be shown under Mono. A drag out of the page raises ElementDrag.
     /// </summary>
     public class AxWebBrowser : Control, ISupportInitialize {
         private SHDocVw.WebBrowserClass ocx;
@@ -14,6 +14,7 @@ namespace AxSHDocVw {
         public AxWebBrowser() {
             ocx = new SHDocVw.WebBrowserClass();
             ocx.Advise(new AxWebBrowserEventMulticaster(this));
+            ocx.DragStart += delegate(string data) { if (ElementDrag != null) ElementDrag(this, new fub.Common.fubRequestDataEvent(data)); };
             ocx.View.Dock = DockStyle.Fill;
             Controls.Add(ocx.View);
         }
@@ -61,10 +62,10 @@ namespace AxSHDocVw {
         }
 
         /// <summary>
-        /// There is no ActiveX object behind this control, so this is null.
+        /// The browser object as a COM object; it answers IServiceProvider (the travel log).
         /// </summary>
         public object GetOcx() {
-            return null;
+            return ocx.Ocx;
         }
 
         public void BeginInit() {
@@ -88,6 +89,7 @@ namespace AxSHDocVw {
         public event DWebBrowserEvents2_WindowSetTopEventHandler WindowSetTop;
         public event DWebBrowserEvents2_WindowSetLeftEventHandler WindowSetLeft;
         public event DWebBrowserEvents2_WindowSetResizableEventHandler WindowSetResizable;
+        public event fub.Common.fubRequestDataEventHandler ElementDrag;
 
         internal void RaiseOnBeforeNavigate2(object sender, DWebBrowserEvents2_BeforeNavigate2Event e) {
             if (BeforeNavigate2 != null) BeforeNavigate2(sender, e);
