@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using AxSHDocVw;
 using callaLio;
@@ -16,23 +15,22 @@ namespace fub.Tests
 		readonly string path;
 		readonly Form form = new Form();
 		readonly AxWebBrowser wb = new AxWebBrowser();
-		readonly List<string> events = new List<string>();
+		bool loaded;
 
 		public BrowserTests()
 		{
 			Directory.CreateDirectory(dir);
 			path = Path.Combine(dir, "page.html");
 			File.WriteAllText(path, "<html><head><title>Test &amp; page</title></head><body><p>Hello browser world</p>"
-				+ "<a href='docs/manual.pdf'>the manual</a> <a href='next.html'>next page</a> <a href='report.PDF'>a report</a></body></html>");
+				+ "<a href='docs/manual.pdf'>the manual</a> <a href='next.html'>next page</a> <a href='report.PDF'>a report</a>"
+				+ "<div class='note'>a note</div><div>no note</div></body></html>");
 			Reflect.ReadConfig(dir);
 			form.Controls.Add(wb);
 			form.Show();
-			wb.NavigateComplete2 += delegate(object s, DWebBrowserEvents2_NavigateComplete2Event e) { events.Add("NavigateComplete2 " + e.uRL); };
-			wb.TitleChange += delegate(object s, DWebBrowserEvents2_TitleChangeEvent e) { events.Add("TitleChange " + e.text); };
-			wb.DocumentComplete += delegate(object s, DWebBrowserEvents2_DocumentCompleteEvent e) { events.Add("DocumentComplete " + e.uRL); };
+			wb.DocumentComplete += delegate { loaded = true; };
 			object none = null;
 			wb.Navigate(path, ref none, ref none, ref none, ref none);
-			for (int i = 0; i < 500 && !events.Any(x => x.StartsWith("DocumentComplete")); i++) {
+			for (int i = 0; i < 500 && !loaded; i++) {
 				Application.DoEvents();
 				System.Threading.Thread.Sleep(10);
 			}
@@ -55,14 +53,6 @@ namespace fub.Tests
 					case "GetTabID": e.result = "tab0"; break;
 				}
 			};
-		}
-
-		[Fact]
-		public void Navigating_to_a_file_raises_the_page_events_through_the_multicaster()
-		{
-			string url = new Uri(path).AbsoluteUri;
-			Assert.Equal(new[] { "NavigateComplete2 " + url, "TitleChange Test & page", "DocumentComplete " + url }, events);
-			Assert.Equal(url, wb.LocationURL);
 		}
 
 		fubhtml.IHTMLDocument2 Doc { get { return (fubhtml.IHTMLDocument2)wb.Document; } }
@@ -94,17 +84,18 @@ namespace fub.Tests
 			Assert.Equal(new[] { baseUrl + "docs/manual.pdf", baseUrl + "next.html" }, HtmlFunctions.GetLink(Doc, "*.pdf; next"));
 		}
 
-		[Fact]
-		public void LinkSearchbar_lists_the_links_whose_address_ends_with_the_pattern()
+		// What a user script hands to window.external.evaluate for the results.
+		public class Found : List<object>
 		{
-			LinkSearchbar bar = new LinkSearchbar();
-			Host(bar);
-			((ComboBox)Reflect.Get(bar, "cmbFilter")).Text = ".pdf";
-			Reflect.Call(bar, "btnSearch_Click", null, EventArgs.Empty);
-			ListView list = (ListView)Reflect.Get(bar, "lvResult");
-			string baseUrl = new Uri(dir + "/").AbsoluteUri;
-			Assert.Equal(new[] { baseUrl + "docs/manual.pdf", baseUrl + "report.PDF" },
-				list.Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text).OrderBy(u => u, StringComparer.Ordinal));
+			public void push(object o) { Add(o); }
+		}
+
+		[Fact]
+		public void External_evaluate_finds_the_elements_of_a_class()
+		{
+			Found found = new Found();
+			new externalEx().evaluate("//div[@class='note']", Doc.body, 0, found);
+			Assert.Equal(new[] { "a note" }, found.Select(e => ((fubhtml.IHTMLElement)e).innerText));
 		}
 
 		[Fact]

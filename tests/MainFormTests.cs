@@ -20,14 +20,27 @@ namespace fub.Tests
 		readonly string dir = Path.Combine(Path.GetTempPath(), "fub-main-" + Path.GetRandomFileName());
 
 		const string Driver = @"
-using System; using System.Collections; using System.Diagnostics; using System.IO; using System.Reflection; using System.Windows.Forms;
+using System; using System.Collections; using System.Diagnostics; using System.Drawing; using System.IO; using System.Reflection; using System.Runtime.InteropServices; using System.Windows.Forms;
 static class D {
+	[DllImport(""libX11.so.6"")] static extern IntPtr XOpenDisplay(string name);
+	[DllImport(""libX11.so.6"")] static extern int XFlush(IntPtr display);
+	[DllImport(""libXtst.so.6"")] static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, ulong delay);
+	[DllImport(""libXtst.so.6"")] static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool press, ulong delay);
+	static readonly IntPtr x = XOpenDisplay(null);
+	// The pointer as a user moves it: to p, then the left button pressed (1), released (-1) or left alone (0).
+	static void Mouse(Point p, int button) {
+		XTestFakeMotionEvent(x, -1, p.X, p.Y, 0);
+		if (button != 0) XTestFakeButtonEvent(x, 1, button > 0, 0);
+		XFlush(x);
+	}
 	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 	static object Get(object o, string name) { return o.GetType().GetField(name, Any) != null ? o.GetType().GetField(name, Any).GetValue(o) : o.GetType().GetProperty(name, Any).GetValue(o, null); }
 	static object Call(object o, string name, params object[] a) { return o.GetType().GetMethod(name, Any).Invoke(o, a); }
 	static object Plugin(Form f, string id) { foreach (object p in (IEnumerable)Get(f, ""plugins"")) if ((string)Get(p, ""ID"") == id) return Get(p, ""Plugin""); return null; }
 	static string Urls(object tabs, int count) { string s = """"; for (int i = 0; i < count; i++) s += ""\t"" + Get(Call(tabs, ""TabFromIndex"", i), ""URL""); return s; }
 	static void Run(string file, string args) { Process.Start(file, args).WaitForExit(); }
+	static void Name(Control c, string file) { foreach (Control k in c.Controls) { ComboBox b = k as ComboBox; if (b != null && b.DropDownStyle == ComboBoxStyle.DropDown) b.Text = file; Name(k, file); } }
+	static Point row;
 	static int step, hotkey;
 	// Ends a run that hangs, as in a dialog nobody answers.
 	public static System.Threading.Timer Watchdog = new System.Threading.Timer(delegate { Console.WriteLine(""timeout\t"" + step); Environment.Exit(2); }, null, 60000, -1);
@@ -36,6 +49,7 @@ static class D {
 	[STAThread] static void Main(string[] args) {
 		Type main = Assembly.LoadFrom(Application.StartupPath + ""/fub.exe"").GetType(""fub.MainForm"");
 		string arg = Environment.GetEnvironmentVariable(""ARG"");
+		object drop = main.Assembly.GetType(""fub.DropTarget"").GetField(""Instance"").GetValue(null);
 		Timer t = new Timer(); t.Interval = 100;
 		t.Tick += delegate {
 			if (Application.OpenForms.Count == 0 || !main.IsInstanceOfType(Application.OpenForms[0])) return;
@@ -44,6 +58,7 @@ static class D {
 			object tab = Get(tabs, ""ActiveTab"");
 			int count = (int)Get(Get(tabs, ""TabPages""), ""Count"");
 			if ((bool)Get(Get(tab, ""wb""), ""Busy"")) return;
+			TextBox view = (TextBox)((Control)Get(tab, ""wb"")).Controls[0].Controls[0];
 			try {
 				switch (step++) {
 /*steps*/
@@ -145,7 +160,7 @@ static class D {
 			List<string[]> lines = Start(@"
 			case 0:
 				Console.WriteLine(""start\t"" + Get(tab, ""URL"") + ""\t"" + count);
-				Console.WriteLine(""scripts\t"" + Get(tab, ""MatchedScriptNames""));
+				Console.WriteLine(""scripts\t"" + Get(tab, ""MatchedScriptNames"") + ""\t"" + ((ToolStripItem)Get(f, ""pnlExecScripts"")).ToolTipText);
 				Console.WriteLine(""bars\t"" + ((Control)Get(f, ""pnlRebar"")).Height + ""\t"" + ((Control)Get(f, ""reBar"")).Height);
 				object bands = Get(Get(f, ""reBar""), ""Bands""), panels = Get(Get(f, ""explorerBar""), ""PanelButtons"");
 				for (int i = 0; i < (int)Get(bands, ""Count""); i++) Console.WriteLine(""band\t"" + Call(bands, ""GetID"", i));
@@ -162,8 +177,34 @@ static class D {
 				((ComboBox)Get(search, ""cmbKeyword"")).Text = ""fub"";
 				Call(search, ""WebSearch"");
 				break; }
-			case 3: {
-				Console.WriteLine(""websearch\t"" + count + ""\t"" + Get(tab, ""URL""));
+			case 3: Console.WriteLine(""websearch\t"" + count + ""\t"" + Get(tab, ""URL"")); Call(f, ""MenuItem_Click"", ""CloseTab"", EventArgs.Empty); break;
+			case 4: {
+				float size = view.Font.Size;
+				Call(f, ""MenuItem_Click"", ""ZoomIn"", EventArgs.Empty);
+				float zoom = view.Font.Size;
+				Call(f, ""MenuItem_Click"", ""FontSize0"", EventArgs.Empty);
+				Console.WriteLine(""zoom\t"" + size + ""\t"" + zoom + ""\t"" + view.Font.Size);
+				// The file name typed into the dialog that SaveTab opens, then its Save button.
+				Timer type = new Timer(); type.Interval = 500;
+				type.Tick += delegate { type.Dispose(); Form d = Application.OpenForms[1]; Name(d, Path.Combine(Path.GetDirectoryName(args[0]), ""saved.htm"")); d.AcceptButton.PerformClick(); };
+				type.Start();
+				Call(f, ""MenuItem_Click"", ""SaveTab"", EventArgs.Empty); break; }
+			case 5: {
+				// A word of the page selected, then dragged out of it.
+				int at = view.Text.IndexOf(""manual"");
+				view.Select(at, 6);
+				Point p = view.PointToScreen(view.GetPositionFromCharIndex(at + 2));
+				p.Offset(0, view.Font.Height / 2);
+				Mouse(p, 1); Mouse(p + new Size(20, 20), 0); break; }
+			case 6: {
+				TreeView rows = (TreeView)Get(drop, ""tvDrop"");
+				Console.WriteLine(""drop\t"" + ((Control)drop).Visible + ""\t"" + rows.Nodes[0].Text + ""\t"" + rows.Nodes.Count);
+				row = rows.PointToScreen(new Point(rows.Nodes[0].Bounds.X + 5, rows.Nodes[0].Bounds.Y + rows.Nodes[0].Bounds.Height / 2));
+				Mouse(row, 0); break; }
+			case 7: Mouse(row + new Size(2, 0), 0); break;
+			case 8: Mouse(row + new Size(2, 0), -1); break;
+			case 9: {
+				Console.WriteLine(""dropped\t"" + count + ""\t"" + Get(tab, ""URL""));
 				Control rebar = (Control)Get(f, ""reBar"");
 				Console.WriteLine(""filterbar\t"" + (((System.Drawing.Rectangle)Call(rebar, ""GetBandRect"", 1)).Right <= rebar.ClientSize.Width));
 				Clipboard.Clear();
@@ -173,10 +214,10 @@ static class D {
 				Call(f, ""OnCheckInput"", f, key);
 				Console.WriteLine(""operakey\t"" + key.Handled + ""\t"" + (int)Get(Get(tabs, ""TabPages""), ""Count""));
 				break; }
-			case 4:
+			case 10:
 				Call(f, ""MenuItem_Click"", ""SearchKeyword"", EventArgs.Empty);
 				Console.WriteLine(""search\t"" + Call(Get(f, ""groupTab""), ""GetSelectedText"")); break;
-			case 5: {
+			case 11: {
 				TreeView tree = (TreeView)Get(Get(f, ""_FavoritesBar""), ""tvFavorites"");
 				tree.SelectedNode = tree.Nodes[0];
 				Call(Get(f, ""_FavoritesBar""), ""tvFavorites_AfterLabelEdit"", tree, new NodeLabelEditEventArgs(tree.Nodes[0], ""b""));
@@ -190,7 +231,8 @@ static class D {
 			Assert.False(Directory.Exists(Path.Combine(prog, Environment.UserName)));
 			Assert.Equal(new[] { "start", url }, new[] { lines[0][0], lines[0][1] });
 			int count = int.Parse(lines[0][2]);
-			Assert.Equal(new[] { "scripts", "included" }, lines.Find(l => l[0] == "scripts"));
+			// The status bar names the page's user scripts once the page is complete.
+			Assert.Equal(new[] { "scripts", "included", "included" }, lines.Find(l => l[0] == "scripts"));
 			// The panel of the toolbars takes the rows' height, so every bar shows.
 			string[] bars = lines.Find(l => l[0] == "bars");
 			Assert.Equal(bars[2], bars[1]);
@@ -207,16 +249,24 @@ static class D {
 			Assert.Equal(new[] { "link", new Uri(new Uri(url), "doc/manual.pdf").AbsoluteUri }, lines[3]);
 			// Searchbar's web search opens the engine's address in a new tab.
 			Assert.Equal(new[] { "websearch", (count + 1).ToString(), results + "fub" }, lines[4]);
+			// Zoom (120%) and the smallest text size scale the page's font; SaveTab writes the page.
+			double size = double.Parse(lines[5][1]);
+			Assert.Equal(size * 1.2, double.Parse(lines[5][2]), 1);
+			Assert.Equal(size * 1.2 * 0.7, double.Parse(lines[5][3]), 1);
+			Assert.Contains("<title>page.html</title>", File.ReadAllText(Path.Combine(dir, "saved.htm")));
+			// A word dragged from the page shows the drop menu; dropped on its first engine, it is searched.
+			Assert.Equal(new[] { "drop", "True", "local", "3" }, lines[6]);
+			Assert.Equal(new[] { "dropped", (count + 1).ToString(), results + "manual" }, lines[7]);
 			// The filter bar, on the toolbar's row, is in the window: the toolbar is narrowed for it.
-			Assert.Equal(new[] { "filterbar", "True" }, lines[5]);
+			Assert.Equal(new[] { "filterbar", "True" }, lines[8]);
 			// With an empty clipboard, OpenClipboard opens nothing; Opera keys work once the mode is on.
-			Assert.Equal(new[] { "operakey", "True", (count + 1).ToString() }, lines[6]);
+			Assert.Equal(new[] { "operakey", "True", (count + 1).ToString() }, lines[9]);
 			// "/" picks incremental search for the rest of the keyword.
-			Assert.Equal(new[] { "search", "manual" }, lines[7]);
+			Assert.Equal(new[] { "search", "manual" }, lines[10]);
 			// A renamed favorite keeps the path form of the folder's other entries, in the tree and the menu.
 			string renamed = prog + "\\default\\Favorites\\b.url";
-			Assert.Equal(new[] { "renamed", renamed }, lines[8]);
-			Assert.Equal(new[] { "menu", renamed }, lines[9]);
+			Assert.Equal(new[] { "renamed", renamed }, lines[11]);
+			Assert.Equal(new[] { "menu", renamed }, lines[12]);
 		}
 
 		[Fact]
