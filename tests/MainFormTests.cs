@@ -174,7 +174,7 @@ static class D {
 				Call(links, ""btnSearch_Click"", links, EventArgs.Empty);
 				foreach (ListViewItem i in ((ListView)Get(links, ""lvResult"")).Items) Console.WriteLine(""link\t"" + i.SubItems[2].Text);
 				object search = Plugin(f, ""Searchbar"");
-				((ComboBox)Get(search, ""cmbKeyword"")).Text = ""fub"";
+				((ComboBox)Get(search, ""cmbKeyword"")).Text = ""fub a&b"";
 				Call(search, ""WebSearch"");
 				break; }
 			case 3: Console.WriteLine(""websearch\t"" + count + ""\t"" + Get(tab, ""URL"")); Call(f, ""MenuItem_Click"", ""CloseTab"", EventArgs.Empty); break;
@@ -247,8 +247,8 @@ static class D {
 			Assert.Equal(new[] { "closetab", count.ToString(), url }, lines[2]);
 			// LinkSearchbar reads the active page through the host.
 			Assert.Equal(new[] { "link", new Uri(new Uri(url), "doc/manual.pdf").AbsoluteUri }, lines[3]);
-			// Searchbar's web search opens the engine's address in a new tab.
-			Assert.Equal(new[] { "websearch", (count + 1).ToString(), results + "fub" }, lines[4]);
+			// Searchbar's web search opens the engine's address with the escaped keyword in a new tab.
+			Assert.Equal(new[] { "websearch", (count + 1).ToString(), results + "fub%20a%26b" }, lines[4]);
 			// Zoom (120%) and the smallest text size scale the page's font; SaveTab writes the page.
 			double size = double.Parse(lines[5][1]);
 			Assert.Equal(size * 1.2, double.Parse(lines[5][2]), 1);
