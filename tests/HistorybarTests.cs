@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -30,11 +29,6 @@ namespace fub.Tests
 			form.Dispose();
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
 			if (Directory.Exists(dir)) Directory.Delete(dir, true);
-		}
-
-		static void Call(object o, string name)
-		{
-			o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new object[] { null, EventArgs.Empty });
 		}
 
 		[Fact]
@@ -68,19 +62,19 @@ namespace fub.Tests
 
 			HistoryBar bar = new HistoryBar();
 			form.Controls.Add(bar);
-			Call(bar, "mnRefresh_Click");
+			Reflect.Call(bar, "mnRefresh_Click", null, EventArgs.Empty);
 			ListViewItem item = bar.listView.Items.Cast<ListViewItem>().Single();
 			Assert.Equal(new[] { "Visited page", url }, new[] { item.Text, item.SubItems[1].Text });
 			item.Selected = true;
-			Call(bar, "cmnDelete_Click");
-			Call(bar, "mnRefresh_Click");
+			Reflect.Call(bar, "cmnDelete_Click", null, EventArgs.Empty);
+			Reflect.Call(bar, "mnRefresh_Click", null, EventArgs.Empty);
 			Assert.Empty(bar.listView.Items);
 
 			// The newest visit comes first, also when the low half of its time is 2^31 or more.
 			long high = DateTime.UtcNow.ToFileTimeUtc() & ~0xFFFFFFFFL;
 			File.WriteAllText(Path.Combine(dir, "libwinapi", "urlhistory"),
 				(high | 0x7FFFFFF0L) + "\t2\thttp://localhost/earlier\tearlier\n" + (high | 0x80000010L) + "\t2\thttp://localhost/later\tlater\n");
-			Call(bar, "mnRefresh_Click");
+			Reflect.Call(bar, "mnRefresh_Click", null, EventArgs.Empty);
 			Assert.Equal(new[] { "later", "earlier" }, bar.listView.Items.Cast<ListViewItem>().Select(i => i.Text));
 		}
 	}
