@@ -64,8 +64,10 @@ namespace fub.Tests
 				form.Show();
 				TextBox address = new TextBox();
 				rebar.Bands.Add(new CommandBar(), "Toolbar", -1, true, true);
-				rebar.Bands.Add(address, "Addressbar", -1, true, true);
+				// A width saved from a wider window: the last band of the row gives way to the window.
+				rebar.Bands.Add(address, "Addressbar", 3000, true, true);
 				int height = rebar.Height;
+				Assert.Equal(rebar.ClientSize.Width, rebar.GetBandRect(1).Right);
 
 				rebar.HideBand("Addressbar");
 				Assert.False(address.Visible);

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -63,8 +64,7 @@ namespace fub.Tests
 				go.FilePath = "/tmp/list.dat";
 				go.Filter.AlwaysLock = true;
 				go.Filter.Download = 0x10;
-				store.SaveGroupOption(new[] { go }, false);
-				store.SaveGroupOption(new[] { new GroupOption() }, true);
+				store.SaveGroupOption(new[] { go, new GroupOption() }, false);
 
 				GroupOption[] back = store.LoadGroupOption();
 				Assert.Equal(2, back.Length);
@@ -74,6 +74,9 @@ namespace fub.Tests
 				Assert.Equal("/tmp/list.dat", back[0].FilePath);
 				Assert.Equal(0x10u, back[0].Filter.Download);
 				Assert.Equal("untitled", back[1].Caption);
+				// As Exit saves when temporary groups are not restored: the fixed groups only, in place of the file's.
+				store.SaveGroupOption(back, true);
+				Assert.Equal(new[] { "仕事" }, Array.ConvertAll(store.LoadGroupOption(), g => g.Caption));
 			} finally {
 				File.Delete(path);
 			}

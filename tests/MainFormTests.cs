@@ -156,8 +156,17 @@ static class D {
 				"// ==UserScript==\n// @name excluded\n// @include file://*\n// @exclude */page.html\n// ==/UserScript==\n");
 			Directory.CreateDirectory(Path.Combine(profile, "Favorites"));
 			File.WriteAllText(Path.Combine(profile, "Favorites", "a.url"), "[InternetShortcut]\r\nURL=http://localhost/a\r\n");
+			Directory.CreateDirectory(Path.Combine(profile, "Favorites", "Links"));
+			File.WriteAllText(Path.Combine(profile, "Favorites", "Links", "l.url"), "[InternetShortcut]\r\nURL=http://localhost/l\r\n");
 			string page = Page("page.html", "<a href='doc/manual.pdf'>manual</a> <a href='next.html'>next</a>");
-			List<string[]> lines = Start(@"
+			// The Links folder by the name IE keeps for it.
+			const string toolbar = @"Software\Microsoft\Internet Explorer\Toolbar";
+			using (RegistryKey k = Registry.CurrentUser.CreateSubKey(toolbar)) {
+				k.SetValue("LinksFolderName", "Links");
+			}
+			List<string[]> lines;
+			try {
+			lines = Start(@"
 			case 0:
 				Console.WriteLine(""start\t"" + Get(tab, ""URL"") + ""\t"" + count);
 				Console.WriteLine(""scripts\t"" + Get(tab, ""MatchedScriptNames"") + ""\t"" + ((ToolStripItem)Get(f, ""pnlExecScripts"")).ToolTipText);
@@ -207,6 +216,10 @@ static class D {
 				Console.WriteLine(""dropped\t"" + count + ""\t"" + Get(tab, ""URL""));
 				Control rebar = (Control)Get(f, ""reBar"");
 				Console.WriteLine(""filterbar\t"" + (((System.Drawing.Rectangle)Call(rebar, ""GetBandRect"", 1)).Right <= rebar.ClientSize.Width));
+				Call(f, ""OnCheckInput"", f, new KeyEventArgs(Keys.Shift | Keys.A));
+				ToolStripDropDown menu = (ToolStripDropDown)Get(Get(f, ""tbMain""), ""dropDownMenu"");
+				Console.WriteLine(""shifta\t"" + menu.Visible);
+				menu.Close();
 				Clipboard.Clear();
 				Call(f, ""MenuItem_Click"", ""OpenClipboard"", EventArgs.Empty);
 				Call(f, ""MenuItem_Click"", ""OperaKeyMode"", EventArgs.Empty);
@@ -219,12 +232,20 @@ static class D {
 				Console.WriteLine(""search\t"" + Call(Get(f, ""groupTab""), ""GetSelectedText"")); break;
 			case 11: {
 				TreeView tree = (TreeView)Get(Get(f, ""_FavoritesBar""), ""tvFavorites"");
-				tree.SelectedNode = tree.Nodes[0];
-				Call(Get(f, ""_FavoritesBar""), ""tvFavorites_AfterLabelEdit"", tree, new NodeLabelEditEventArgs(tree.Nodes[0], ""b""));
-				Console.WriteLine(""renamed\t"" + tree.Nodes[0].Tag);
+				foreach (TreeNode node in tree.Nodes) {
+					TreeNode n = node;
+					if (((string)n.Tag).EndsWith(""Links\\"")) { n.Expand(); n = n.Nodes[0]; }
+					tree.SelectedNode = n;
+					Call(Get(f, ""_FavoritesBar""), ""tvFavorites_AfterLabelEdit"", tree, new NodeLabelEditEventArgs(n, ((string)n.Tag).EndsWith(""l.url"") ? ""m"" : ""b""));
+					Console.WriteLine(""renamed\t"" + n.Tag);
+				}
 				object items = Get(Get(f, ""btnFavorites""), ""Items"");
 				for (int i = 0; i < (int)Get(items, ""Count""); i++) if ((string)Get(Call(items, ""get_Item"", i), ""Text"") == ""b"") Console.WriteLine(""menu\t"" + Get(Call(items, ""get_Item"", i), ""Path""));
+				foreach (ToolStripItem i in ((ToolStrip)Get(f, ""tbLink"")).Items) Console.WriteLine(""linkbar\t"" + i.Text);
 				break; }", page, "/manual");
+			} finally {
+				Registry.CurrentUser.DeleteSubKeyTree(toolbar, false);
+			}
 
 			string url = new Uri(page).AbsoluteUri;
 			// A first start makes no other profile folder; the page opens in its tab.
@@ -242,7 +263,9 @@ static class D {
 			Assert.Subset(new HashSet<string>(bands), new HashSet<string> { "Searchbar", "RSSbar" });
 			Assert.Subset(new HashSet<string>(panels), new HashSet<string> { "LinkSearchbar", "Historybar", "LinkGrepbar" });
 			Assert.Empty(bands.FindAll(panels.Contains));
-			lines.RemoveAll(l => l[0] == "scripts" || l[0] == "bars" || l[0] == "band" || l[0] == "panel");
+			// Shift+A drops down the favorites.
+			Assert.Equal(new[] { "shifta", "True" }, lines.Find(l => l[0] == "shifta"));
+			lines.RemoveAll(l => l[0] == "scripts" || l[0] == "bars" || l[0] == "band" || l[0] == "panel" || l[0] == "shifta");
 			Assert.Equal(new[] { "newtab", (count + 1).ToString() }, lines[1]);
 			Assert.Equal(new[] { "closetab", count.ToString(), url }, lines[2]);
 			// LinkSearchbar reads the active page through the host.
@@ -265,8 +288,10 @@ static class D {
 			Assert.Equal(new[] { "search", "manual" }, lines[10]);
 			// A renamed favorite keeps the path form of the folder's other entries, in the tree and the menu.
 			string renamed = prog + "\\default\\Favorites\\b.url";
-			Assert.Equal(new[] { "renamed", renamed }, lines[11]);
-			Assert.Equal(new[] { "menu", renamed }, lines[12]);
+			Assert.Contains(renamed, lines.FindAll(l => l[0] == "renamed").ConvertAll(l => l[1]));
+			Assert.Equal(new[] { "menu", renamed }, lines.Find(l => l[0] == "menu"));
+			// A renamed favorite of the Links folder is renamed on the link bar.
+			Assert.Equal(new[] { "linkbar", "m" }, lines.Find(l => l[0] == "linkbar"));
 		}
 
 		[Fact]

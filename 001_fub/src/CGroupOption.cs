@@ -120,15 +120,10 @@ namespace fub
   /// グループ設定を保存する。
   /// </summary>
   /// <param name="gos">グループ設定。</param>
-  /// <param name="append">ファイルにあるグループの後に追加するか。</param>
-  public void SaveGroupOption(GroupOption[] gos, bool append) {
-   if(append) {
-    GroupOption[] old = LoadGroupOption();
-    if(old != null) {
-     ArrayList all = new ArrayList(old);
-     all.AddRange(gos);
-     gos = (GroupOption[])all.ToArray(typeof(GroupOption));
-    }
+  /// <param name="fixedOnly">固定グループだけを保存するか。</param>
+  public void SaveGroupOption(GroupOption[] gos, bool fixedOnly) {
+   if(fixedOnly) {
+    gos = Array.FindAll(gos, delegate(GroupOption go) { return go.Fixed; });
    }
    XmlTextWriter xmlwriter = new XmlTextWriter(this._FilePath, Encoding.UTF8);
    try {

@@ -19,9 +19,9 @@ namespace fub
 		{
 			// Alt, Shift and Ctrl are tested as bits of KeyData, so several modifiers can be held
 			// at once; keyCode strips them so comparisons see only the bare key.
-			bool isAlt   = ( 0x00020000 == ((int)e.KeyData & 0x00020000));
-			bool isCtrl  = ( _PC_53     == ((int)e.KeyData & _PC_53));
-			bool isShift = ( 0x00040000 == ((int)e.KeyData & 0x00040000));
+			bool isAlt   = ( Keys.Alt     == (e.KeyData & Keys.Alt));
+			bool isCtrl  = ( Keys.Control == (e.KeyData & Keys.Control));
+			bool isShift = ( Keys.Shift   == (e.KeyData & Keys.Shift));
 			Keys keyCode = e.KeyData & Keys.KeyCode;
 
 			// F5 reloads the page, so the stored script error text is cleared first and only

@@ -340,7 +340,7 @@ namespace fub
 			{
 				return;
 			}
-			string folder = Path.GetDirectoryName(paths[0]);
+			string folder = paths[0].Substring(0, paths[0].LastIndexOf('\\'));
 			CommandBarItem item = SearchMenuItem(btnFavorites.Items, paths[0]);
 			if (item != null)
 			{

@@ -119,7 +119,7 @@ namespace callaLio
 				int width = widths[i];
 				rest -= width;
 				if (i == row.Count - 1)
-					width = Math.Max(width, ClientSize.Width - left);
+					width = Math.Max(GripperWidth, ClientSize.Width - left);
 				else // squeezed so the bands after it keep their own width
 					width = Math.Max(GripperWidth, Math.Min(width, ClientSize.Width - left - rest));
 				band.Bounds = new Rectangle(left, top, width, height);
