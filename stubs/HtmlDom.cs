@@ -1,8 +1,10 @@
-// Stand-in for Internet Explorer's document object model: a page parsed with HtmlAgilityPack behind the fubhtml and mshtml interfaces; no script, no layout (sizes and positions are 0).
+// Stand-in for Internet Explorer's document object model: a page parsed with HtmlAgilityPack behind the fubhtml and mshtml interfaces; no script, no layout: sizes, positions and scrolling are those of the browser's text view.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using HtmlAgilityPack;
@@ -188,6 +190,7 @@ namespace fubhtml
                 else Body.AppendChild(n);
             }
             foreach (Seg g in m.Segs.Where(g => g.Start >= start && g.End <= end)) g.Node.Remove();
+            Changed();
             return start + list.Sum(n => TextOf(n).Length);
         }
 
@@ -239,6 +242,124 @@ namespace fubhtml
             if (block) sb.Append("\r\n");
             foreach (HtmlNode c in n.ChildNodes) Plain(c, sb);
             if (block) sb.Append("\r\n");
+        }
+        #endregion
+
+        #region view
+        /// <summary>The browser's text view, which shows the title and the page's text; where a job needs geometry, the page answers what it shows.</summary>
+        internal System.Windows.Forms.TextBox View;
+        TextModel shown;        // the body's text as the view shows it
+        int[] at;               // where each of its characters shows in the view's text, -1 where a space is left out
+        bool stale;
+
+        /// <summary>Shows the title and the page's text in the view.</summary>
+        internal void Render()
+        {
+            stale = false;
+            shown = Model();
+            string t = shown.Text.ToString(), head = (title != "" ? title : address) + "\r\n\r\n", v = head + PlainText();
+            Scroll = Point.Empty;   // Mono's text box fails on a shorter text while scrolled
+            View.Text = v;
+            at = new int[t.Length];
+            for (int i = 0, j = head.Length; i < t.Length; i++)
+            {
+                while (j < v.Length && v[j] != t[i] && (v[j] == '\r' || v[j] == '\n')) j++;
+                at[i] = j < v.Length && v[j] == t[i] ? j++ : -1;
+            }
+        }
+
+        /// <summary>A change of the DOM: the view shows the page again once the message loop runs, or before geometry is read.</summary>
+        internal void Changed()
+        {
+            if (View == null || stale) return;
+            stale = true;
+            System.Windows.Forms.Timer next = new System.Windows.Forms.Timer { Interval = 1 };
+            next.Tick += delegate { next.Dispose(); Layout(); };
+            next.Start();
+        }
+
+        /// <summary>Shows a changed page again at the same scroll position and selection.</summary>
+        void Layout()
+        {
+            if (!stale) return;
+            Point o = Scroll;
+            int s = View.SelectionStart, l = View.SelectionLength;
+            Render();
+            View.Select(s, l);
+            Scroll = o;
+        }
+
+        static readonly FieldInfo[] bars = { typeof(System.Windows.Forms.TextBoxBase).GetField("hscroll", BindingFlags.NonPublic | BindingFlags.Instance), typeof(System.Windows.Forms.TextBoxBase).GetField("vscroll", BindingFlags.NonPublic | BindingFlags.Instance) };
+
+        /// <summary>The view's scroll position (Mono's scroll bars of the text box).</summary>
+        internal Point Scroll
+        {
+            get { return View == null ? Point.Empty : new Point(((System.Windows.Forms.ScrollBar)bars[0].GetValue(View)).Value, ((System.Windows.Forms.ScrollBar)bars[1].GetValue(View)).Value); }
+            set
+            {
+                if (View == null) return;
+                int[] v = { value.X, value.Y };
+                for (int i = 0; i < 2; i++)
+                {
+                    System.Windows.Forms.ScrollBar b = (System.Windows.Forms.ScrollBar)bars[i].GetValue(View);
+                    b.Value = Math.Max(b.Minimum, Math.Min(v[i], b.Maximum - b.LargeChange + 1));
+                }
+            }
+        }
+
+        internal Size ClientSize { get { return View == null ? Size.Empty : View.ClientSize; } }
+        internal Size ScrollSize { get { return View == null ? Size.Empty : new Size(View.ClientSize.Width, Pos(View.TextLength).Y + View.Font.Height); } }
+
+        /// <summary>Where a character of the view's text shows, from the text's start.</summary>
+        Point Pos(int i)
+        {
+            return View.GetPositionFromCharIndex(i) - (Size)View.GetPositionFromCharIndex(0);
+        }
+
+        /// <summary>Where the view shows the text of a node, [start, end) in the view's text (the body and the document element: all of it); null if nowhere.</summary>
+        int[] Shown(HtmlNode n)
+        {
+            int[] s;
+            if (View == null) return null;
+            Layout();
+            if (n == Body || n == Top) return new int[] { 0, View.TextLength };
+            if (!shown.Spans.TryGetValue(n, out s)) return null;
+            List<int> v = at.Skip(s[0]).Take(s[1] - s[0]).Where(x => 0 <= x).ToList();
+            return v.Count == 0 ? null : new int[] { v[0], v[v.Count - 1] + 1 };
+        }
+
+        /// <summary>The lines where the view shows a node's text, relative to the view's client area as IE's client rects are; none if it shows no text.</summary>
+        internal List<HTMLRectClass> Rects(HtmlNode n)
+        {
+            List<HTMLRectClass> list = new List<HTMLRectClass>();
+            int[] r = Shown(n);
+            if (r == null) return list;
+            Point p = Pos(r[0]), q = Pos(r[1]), o = Scroll;
+            int h = View.Font.Height;
+            for (int y = p.Y; y <= q.Y; y += h)
+            {
+                int left = y == p.Y ? p.X : 0, right = y == q.Y ? q.X : View.ClientSize.Width;
+                if (left < right) list.Add(new HTMLRectClass { left = left - o.X, top = y - o.Y, right = right - o.X, bottom = y + h - o.Y });
+            }
+            return list;
+        }
+
+        /// <summary>Where the view shows a character of the body's text, relative to its client area.</summary>
+        internal Point ClientPoint(int i)
+        {
+            if (View == null) return Point.Empty;
+            Layout();
+            int v = at.Skip(i).FirstOrDefault(x => 0 <= x);
+            return Pos(v) - (Size)Scroll;
+        }
+
+        /// <summary>The address of the link whose text the view shows at a point of its client area; null if none.</summary>
+        internal string LinkAt(Point p)
+        {
+            if (View == null) return null;
+            int i = View.GetCharIndexFromPosition(p + (Size)Scroll);     // Mono's text box takes the point from the text's start
+            HtmlNode a = AllNodes.Where(n => n.Name == "a" && n.Attributes["href"] != null).FirstOrDefault(n => { int[] r = Shown(n); return r != null && r[0] <= i && i < r[1]; });
+            return a == null ? null : Element(a).href;
         }
         #endregion
 
@@ -348,6 +469,7 @@ namespace fubhtml
             HtmlNode n = ((HTMLDOMNodeClass)newChild).Node;
             if (n.ParentNode != null) n.Remove();
             Node.AppendChild(n);
+            Doc.Changed();
             return newChild;
         }
 
@@ -360,6 +482,7 @@ namespace fubhtml
         public IHTMLDOMNode removeChild(IHTMLDOMNode oldChild)
         {
             Node.RemoveChild(((HTMLDOMNodeClass)oldChild).Node);
+            Doc.Changed();
             return oldChild;
         }
     }
@@ -390,6 +513,7 @@ namespace fubhtml
                 case "afterend": for (int i = list.Count - 1; 0 <= i; i--) Node.ParentNode.InsertAfter(list[i], Node); break;
                 default: throw new ArgumentException(where);
             }
+            Doc.Changed();
         }
 
         public object all { get { return Doc.Elements(Descendants); } }
@@ -407,14 +531,14 @@ namespace fubhtml
         public object document { get { return Doc; } }
         public object getAttribute(string strAttributeName, int lFlags) { string n = strAttributeName.ToLowerInvariant(); return Attr(n == "classname" ? "class" : n == "htmlfor" ? "for" : n); }
         public string id { get { return Attr("id") ?? ""; } set { Node.SetAttributeValue("id", value); } }
-        public string innerHTML { get { return Node.InnerHtml; } set { Node.InnerHtml = value ?? ""; } }
+        public string innerHTML { get { return Node.InnerHtml; } set { Node.InnerHtml = value ?? ""; Doc.Changed(); } }
         public string innerText { get { return Doc.TextOf(Node); } }
         public void insertAdjacentHTML(string where, string html) { Insert(where, Doc.Fragment(html)); }
-        public int offsetHeight { get { return 0; } }
-        public int offsetLeft { get { return 0; } }
+        public int offsetHeight { get { HTMLRectClass b = Bounds(false); return b.bottom - b.top; } }
+        public int offsetLeft { get { return Bounds(true).left; } }
         public IHTMLElement offsetParent { get { return null; } }
-        public int offsetTop { get { return 0; } }
-        public int offsetWidth { get { return 0; } }
+        public int offsetTop { get { return Bounds(true).top; } }
+        public int offsetWidth { get { HTMLRectClass b = Bounds(false); return b.right - b.left; } }
         public string outerHTML
         {
             get { return Node.OuterHtml; }
@@ -428,11 +552,22 @@ namespace fubhtml
         public void setAttribute(string strAttributeName, object AttributeValue, int lFlags) { Node.SetAttributeValue(strAttributeName.ToLowerInvariant(), Convert.ToString(AttributeValue)); }
         public string tagName { get { return Node.Name.ToUpperInvariant(); } }
 
-        public int clientHeight { get { return 0; } }
-        public int clientWidth { get { return 0; } }
+        /// <summary>The body and the document element: their client size is the view's, their scroll size and position the view's text's.</summary>
+        bool Page { get { return Node == Doc.Body || Node == Doc.Top; } }
+
+        /// <summary>The bounds of the element's client rects, in the page's coordinates (scrolled) if page; empty if it shows no text.</summary>
+        HTMLRectClass Bounds(bool page)
+        {
+            List<HTMLRectClass> r = Doc.Rects(Node);
+            Point o = page ? Doc.Scroll : Point.Empty;
+            return r.Count == 0 ? new HTMLRectClass() : new HTMLRectClass { left = r.Min(x => x.left) + o.X, top = r.Min(x => x.top) + o.Y, right = r.Max(x => x.right) + o.X, bottom = r.Max(x => x.bottom) + o.Y };
+        }
+
+        public int clientHeight { get { return Page ? Doc.ClientSize.Height : 0; } }
+        public int clientWidth { get { return Page ? Doc.ClientSize.Width : 0; } }
         public void focus() { Doc.Active = this; }
-        public IHTMLRect getBoundingClientRect() { return new HTMLRectClass(); }
-        public IHTMLRectCollection getClientRects() { return new HTMLElementCollectionClass(new object[] { new HTMLRectClass() }); }
+        public IHTMLRect getBoundingClientRect() { return Bounds(false); }
+        public IHTMLRectCollection getClientRects() { List<HTMLRectClass> r = Doc.Rects(Node); return new HTMLElementCollectionClass(r.Count == 0 ? new object[] { new HTMLRectClass() } : r.ToArray()); }
         public IHTMLElementCollection getElementsByTagName(string v) { return Doc.Elements(Descendants.Where(n => v == "*" || string.Equals(n.Name, v, StringComparison.OrdinalIgnoreCase))); }
         public IHTMLElement insertAdjacentElement(string where, IHTMLElement insertedElement)
         {
@@ -441,9 +576,10 @@ namespace fubhtml
             Insert(where, new List<HtmlNode> { n });
             return insertedElement;
         }
-        public int scrollHeight { get { return 0; } }
-        public int scrollLeft { get { return 0; } }
-        public int scrollTop { get { return 0; } set { } }
+        public int scrollHeight { get { return Page ? Doc.ScrollSize.Height : 0; } }
+        public int scrollWidth { get { return Page ? Doc.ScrollSize.Width : 0; } }
+        public int scrollLeft { get { return Page ? Doc.Scroll.X : 0; } set { if (Page) Doc.Scroll = new Point(value, Doc.Scroll.Y); } }
+        public int scrollTop { get { return Page ? Doc.Scroll.Y : 0; } set { if (Page) Doc.Scroll = new Point(Doc.Scroll.X, value); } }
 
         public bool isContentEditable
         {
@@ -664,9 +800,9 @@ namespace fubhtml
         public void select() { ((HTMLSelectionObjectClass)doc.selection).Range = (HTMLTxtRangeClass)duplicate(); }
         public string text { get { string t = Text(); return t.Substring(Start, End - Start); } }
 
-        public int boundingLeft { get { return 0; } }
-        public int boundingTop { get { return 0; } }
-        public int offsetTop { get { return 0; } }
+        public int boundingLeft { get { Text(); return doc.ClientPoint(Start).X; } }
+        public int boundingTop { get { Text(); return doc.ClientPoint(Start).Y; } }
+        public int offsetTop { get { return boundingTop; } }
     }
 
     /// <summary>The page's window (and its frames collection, which holds no frames). No script runs: script calls do nothing.</summary>
@@ -714,9 +850,9 @@ namespace fubhtml
         public IHTMLWindow2 parent { get { return this; } }
         public object prompt(string message, string defstr) { return null; }
         public IHTMLScreen screen { get { return null; } }
-        public void scroll(int x, int y) { }
-        public void scrollBy(int x, int y) { }
-        public void scrollTo(int x, int y) { }
+        public void scroll(int x, int y) { doc.Scroll = new Point(x, y); }
+        public void scrollBy(int x, int y) { doc.Scroll += new Size(x, y); }
+        public void scrollTo(int x, int y) { scroll(x, y); }
         public IHTMLWindow2 self { get { return this; } }
         public int setInterval(string expression, int msec, ref object language) { return 0; }
         public int setTimeout(string expression, int msec, ref object language) { return 0; }

@@ -1,4 +1,4 @@
-// Stand-in for Internet Explorer's browser object: loads a file, an http(s) address or about:blank into the DOM stand-in, keeps the history (and answers it as IE's travel log), raises IE's events, shows the page as plain text, saves it, zooms its text and drags its selection out.
+// Stand-in for Internet Explorer's browser object: loads a file, an http(s) address or about:blank into the DOM stand-in, keeps the history (and answers it as IE's travel log), raises IE's events, shows the page as plain text (the page's geometry), follows a focused link on Enter, saves it, zooms its text and drags its selection or a link out.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -32,6 +32,8 @@ namespace SHDocVw
             text.ScrollBars = ScrollBars.Vertical;
             text.BackColor = System.Drawing.SystemColors.Window;
             text.Dock = DockStyle.Fill;
+            text.Link = delegate(Point p) { return document == null ? null : document.LinkAt(p); };
+            text.KeyDown += delegate(object sender, KeyEventArgs e) { if (e.KeyCode == Keys.Return && document != null && document.Active != null) document.Active.click(); };
             view.Controls.Add(text);
         }
 
@@ -41,7 +43,7 @@ namespace SHDocVw
         /// <summary>Connects the event sink (one, as the control has).</summary>
         public void Advise(DWebBrowserEvents2 sink) { this.sink = sink; }
 
-        /// <summary>Raised as a drag of the page's selection starts, with what is dragged ("Text").</summary>
+        /// <summary>Raised as a drag out of the page starts, with what is dragged ("Text", or "URL" for a link).</summary>
         public event Action<string> DragStart { add { text.DragStart += value; } remove { text.DragStart -= value; } }
 
         /// <summary>This object as IE's control hands it out: a COM object that answers IServiceProvider.</summary>
@@ -213,7 +215,8 @@ namespace SHDocVw
                 shown = false;
             }
             document = new HTMLDocumentClass(address, html, charset, delegate(string url, bool blank) { if (blank) NewWindow(url); else Go(url, null, null, null, null, -1); });
-            text.Text = LocationName + "\r\n\r\n" + document.PlainText();
+            document.View = text;
+            document.Render();
             return shown;
         }
 
@@ -289,19 +292,23 @@ namespace SHDocVw
         #endregion
 
         /// <summary>
-        /// The page's text. A drag of the selection (the left button pressed in it, then moved
-        /// out of the drag rectangle) is reported by DragStart and then started (DoDragDrop).
+        /// The page's text. A drag of the selection, or else of a link's text (the left button
+        /// pressed in it, then moved out of the drag rectangle) is reported by DragStart and then
+        /// started (DoDragDrop): the text, or the link's address as Text and UniformResourceLocator.
         /// </summary>
         class TextView : TextBox
         {
             public event Action<string> DragStart;
+            public Func<Point, string> Link;    // the link's address at a point
             Rectangle from;
+            string link;
 
             protected override void OnMouseDown(MouseEventArgs e)
             {
                 int i = GetCharIndexFromPosition(e.Location);
                 Size s = SystemInformation.DragSize;
-                if (e.Button == MouseButtons.Left && SelectionStart <= i && i < SelectionStart + SelectionLength) from = new Rectangle(e.X - s.Width / 2, e.Y - s.Height / 2, s.Width, s.Height);
+                link = SelectionStart <= i && i < SelectionStart + SelectionLength ? null : Link(e.Location);
+                if (e.Button == MouseButtons.Left && (link != null || SelectionStart <= i && i < SelectionStart + SelectionLength)) from = new Rectangle(e.X - s.Width / 2, e.Y - s.Height / 2, s.Width, s.Height);
                 else base.OnMouseDown(e);
             }
 
@@ -310,11 +317,17 @@ namespace SHDocVw
                 if (from.IsEmpty) base.OnMouseMove(e);
                 if (from.IsEmpty || from.Contains(e.Location)) return;
                 from = Rectangle.Empty;
-                if (DragStart != null) DragStart("Text");
-                DoDragDrop(SelectedText, DragDropEffects.Copy);
+                if (DragStart != null) DragStart(link == null ? "Text" : "URL");
+                if (link == null) DoDragDrop(SelectedText, DragDropEffects.Copy);
+                else
+                {
+                    DataObject data = new DataObject(DataFormats.Text, link);
+                    data.SetData("UniformResourceLocator", link);
+                    DoDragDrop(data, DragDropEffects.Copy | DragDropEffects.Link);
+                }
             }
 
-            /// <summary>A click in the selection, not dragged, puts the caret there.</summary>
+            /// <summary>A click in the selection or on a link, not dragged, puts the caret there.</summary>
             protected override void OnMouseUp(MouseEventArgs e)
             {
                 if (!from.IsEmpty) Select(GetCharIndexFromPosition(e.Location), 0);

@@ -367,6 +367,51 @@ static class D {
 			Assert.Equal(File.ReadAllText(Path.Combine(dir, "next.html")), File.ReadAllText(Path.Combine(dir, "downloads", "next.html")));
 		}
 
+		// More links than the window shows, one a line; link 1 opens a new window.
+		string Links()
+		{
+			StringBuilder sb = new StringBuilder();
+			for (int i = 0; i < 100; i++) sb.Append("<p><a id='l" + i + "' href='p" + i + ".html'" + (i == 1 ? " target='_blank'" : "") + ">link " + i + "</a></p>");
+			return Page("links.html", sb.ToString());
+		}
+
+		[Fact]
+		public void Hit_a_Hint_numbers_the_links_in_view_and_a_number_with_Enter_follows_one()
+		{
+			List<string[]> lines = Start(@"
+			case 0: Call(f, ""MenuItem_Click"", ""StartKey"", EventArgs.Empty); break;
+			case 1:
+				Console.WriteLine(""hints\t"" + Get(Call(Call(tab, ""getDocument""), ""querySelectorAll"", ""span.fub_hints""), ""length"") + ""\t"" + view.Text.Contains(""\n0link 0""));
+				Call(f, ""OnCheckInput"", f, new KeyEventArgs(Keys.D1)); Call(f, ""OnCheckInput"", f, new KeyEventArgs(Keys.Return)); break;
+			case 2: Console.WriteLine(""tabs"" + Urls(tabs, count)); break;", Links());
+			// Numbers beside the links the window shows, not the others; link 1's opens its new window.
+			Assert.InRange(int.Parse(lines[0][1]), 2, 99);
+			Assert.Equal("True", lines[0][2]);
+			Assert.Contains(new Uri(Path.Combine(dir, "p1.html")).AbsoluteUri, lines.Find(l => l[0] == "tabs"));
+		}
+
+		[Fact]
+		public void Focus_moves_by_position_scrolling_moves_the_page_and_Enter_follows_the_focused_link()
+		{
+			List<string[]> lines = Start(@"
+			case 0:
+				foreach (string c in new[] { ""MoveFocusDown"", ""MoveFocusDown"", ""MoveFocusUp"", ""PageBottom"", ""PageTop"", ""ScrollDown"" }) {
+					Call(f, ""MenuItem_Click"", c, EventArgs.Empty);
+					Console.WriteLine(c + ""\t"" + Get(Get(Call(tab, ""getDocument""), ""activeElement""), ""id"") + ""\t"" + view.GetPositionFromCharIndex(0).Y);
+				}
+				row = view.PointToScreen(new Point(5, 5)); Mouse(row, 1); Mouse(row, -1); break;
+			case 1: Run(""xdotool"", ""key Return""); break;
+			case 2: Console.WriteLine(""enter\t"" + Get(tab, ""URL"")); break;", Links());
+			// The links one under the other; the page's end, top and a step down (Mono's text box
+			// counts a position from the scroll position); a click in the page, Enter.
+			Assert.Equal(new[] { "l0", "l1", "l0" }, lines.GetRange(0, 3).ConvertAll(l => l[1]));
+			int top = int.Parse(lines[0][2]);
+			Assert.True(int.Parse(lines[3][2]) > top + 500);
+			Assert.Equal(top, int.Parse(lines[4][2]));
+			Assert.Equal(top + 40, int.Parse(lines[5][2]));
+			Assert.Equal(new[] { "enter", new Uri(Path.Combine(dir, "p0.html")).AbsoluteUri }, lines[6]);
+		}
+
 		[Fact]
 		public void The_tab_search_finds_a_tab_by_its_text_in_the_memory_database()
 		{
