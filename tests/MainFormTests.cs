@@ -413,6 +413,28 @@ static class D {
 		}
 
 		[Fact]
+		public void A_link_dragged_out_of_the_page_offers_the_engines_for_addresses_and_opens_one()
+		{
+			string results = new Uri(Path.Combine(dir, "results.html")).AbsoluteUri + "?u=";
+			File.WriteAllText(Path.Combine(profile, "search.xml"), "<Search><Engine Caption=\"text\">" + results + "</Engine><Engine Caption=\"url\">" + results + "$URL</Engine></Search>");
+			List<string[]> lines = Start(@"
+			case 0: {
+				Point p = view.PointToScreen(view.GetPositionFromCharIndex(view.Text.IndexOf(""link 0"") + 2));
+				p.Offset(0, view.Font.Height / 2);
+				Mouse(p, 1); Mouse(p + new Size(20, 20), 0); break; }
+			case 1: {
+				TreeView rows = (TreeView)Get(drop, ""tvDrop"");
+				foreach (TreeNode n in rows.Nodes) Console.WriteLine(""row\t"" + n.Text);
+				row = rows.PointToScreen(new Point(rows.Nodes[0].Bounds.X + 5, rows.Nodes[0].Bounds.Y + rows.Nodes[0].Bounds.Height / 2));
+				Mouse(row, 0); break; }
+			case 2: Mouse(row + new Size(2, 0), 0); break;
+			case 3: Mouse(row + new Size(2, 0), -1); break;
+			case 4: Console.WriteLine(""tabs"" + Urls(tabs, count)); break;", Links());
+			Assert.Equal(new[] { "url", "フィルタをかけて開く" }, lines.FindAll(l => l[0] == "row").ConvertAll(l => l[1]));
+			Assert.Contains(lines.Find(l => l[0] == "tabs"), u => u.StartsWith(results) && u.Contains("p0.html"));
+		}
+
+		[Fact]
 		public void The_tab_search_finds_a_tab_by_its_text_in_the_memory_database()
 		{
 			File.WriteAllText(Path.Combine(profile, "config.xml"), "<FubConfig><TabOption><MemoryTabDocument>true</MemoryTabDocument></TabOption></FubConfig>");
