@@ -281,7 +281,7 @@ namespace fubhtml
         /// <summary>Shows a changed page again at the same scroll position and selection.</summary>
         void Layout()
         {
-            if (!stale) return;
+            if (!stale || View == null) return;
             Point o = Scroll;
             int s = View.SelectionStart, l = View.SelectionLength;
             Render();
@@ -324,8 +324,10 @@ namespace fubhtml
             Layout();
             if (n == Body || n == Top) return new int[] { 0, View.TextLength };
             if (!shown.Spans.TryGetValue(n, out s)) return null;
-            List<int> v = at.Skip(s[0]).Take(s[1] - s[0]).Where(x => 0 <= x).ToList();
-            return v.Count == 0 ? null : new int[] { v[0], v[v.Count - 1] + 1 };
+            int a = s[0], b = s[1];
+            while (a < b && at[a] < 0) a++;
+            while (a < b && at[b - 1] < 0) b--;
+            return a == b ? null : new int[] { at[a], at[b - 1] + 1 };
         }
 
         /// <summary>The lines where the view shows a node's text, relative to the view's client area as IE's client rects are; none if it shows no text.</summary>
@@ -349,8 +351,8 @@ namespace fubhtml
         {
             if (View == null) return Point.Empty;
             Layout();
-            int v = at.Skip(i).FirstOrDefault(x => 0 <= x);
-            return Pos(v) - (Size)Scroll;
+            while (i < at.Length && at[i] < 0) i++;
+            return Pos(i < at.Length ? at[i] : View.TextLength) - (Size)Scroll;
         }
 
         /// <summary>The address of the link whose text the view shows at a point of its client area; null if none.</summary>

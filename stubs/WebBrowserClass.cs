@@ -214,6 +214,7 @@ namespace SHDocVw
                 html = "<html><body><p>" + HTMLDocumentClass.Escape(e.Message) + "</p></body></html>";
                 shown = false;
             }
+            if (document != null) document.View = null;
             document = new HTMLDocumentClass(address, html, charset, delegate(string url, bool blank) { if (blank) NewWindow(url); else Go(url, null, null, null, null, -1); });
             document.View = text;
             document.Render();
