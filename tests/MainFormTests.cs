@@ -430,6 +430,7 @@ static class D {
 			case 2: Mouse(row + new Size(2, 0), 0); break;
 			case 3: Mouse(row + new Size(2, 0), -1); break;
 			case 4: Console.WriteLine(""tabs"" + Urls(tabs, count)); break;", Links());
+			// The drop menu lists the engines that take an address; the first opens with the link's.
 			Assert.Equal(new[] { "url", "フィルタをかけて開く" }, lines.FindAll(l => l[0] == "row").ConvertAll(l => l[1]));
 			Assert.Contains(lines.Find(l => l[0] == "tabs"), u => u.StartsWith(results) && u.Contains("p0.html"));
 		}
