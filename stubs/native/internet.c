@@ -1,15 +1,13 @@
-/* Stand-in for shlwapi, wininet, urlmon and shdocvw's DoFileDownload: URL escaping, offline state, and downloads by file copy or plain HTTP. */
+/* Stand-in for shlwapi, wininet, urlmon and shdocvw's DoFileDownload: URL escaping, offline state, and downloads by file copy or libcurl. */
 #define _GNU_SOURCE
 #include "winapi.h"
 #include <ctype.h>
-#include <netdb.h>
+#include <curl/curl.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <strings.h>
-#include <sys/socket.h>
 #include <sys/stat.h>
-#include <unistd.h>
 
 /* The characters UrlEscape escapes with no flags (besides controls and U+0080-U+00FF). */
 static int unsafe(unsigned c)
@@ -96,41 +94,23 @@ WINAPI_EXPORT HRESULT CoInternetSetFeatureEnabled(int feature, int flags, BOOL e
 	return S_OK;
 }
 
-/* Body of an HTTP/1.0 GET; 0 when the server answered 200. */
+/* An http(s) address's body through libcurl, which follows redirects; 0 on success. */
 static int http_get(const char *url, FILE *out)
 {
-	char host[256] = "", port[8] = "80", buf[8192], *p;
-	const char *h = url + 7, *path = strchr(h, '/'), *colon;
-	struct addrinfo hints = { .ai_socktype = SOCK_STREAM }, *ai;
-	size_t hl = path ? (size_t)(path - h) : strlen(h);
-	int fd = -1, status = 0, in_body = 0;
-	ssize_t n;
-	FILE *in;
+	CURL *curl = curl_easy_init();
+	int r = -1;
 
-	if ((colon = memchr(h, ':', hl)) != NULL) {
-		snprintf(port, sizeof(port), "%.*s", (int)(h + hl - colon - 1), colon + 1);
-		hl = colon - h;
-	}
-	snprintf(host, sizeof(host), "%.*s", (int)hl, h);
-	if (getaddrinfo(host, port, &hints, &ai) != 0) return -1;
-	if ((fd = socket(ai->ai_family, ai->ai_socktype, ai->ai_protocol)) >= 0 && connect(fd, ai->ai_addr, ai->ai_addrlen) != 0) {
-		close(fd);
-		fd = -1;
-	}
-	freeaddrinfo(ai);
-	if (fd < 0 || !(in = fdopen(fd, "r+"))) return -1;
-	fprintf(in, "GET %s HTTP/1.0\r\nHost: %s\r\nConnection: close\r\n\r\n", path ? path : "/", host);
-	fflush(in);
-	if (fgets(buf, sizeof(buf), in) && (p = strchr(buf, ' ')) != NULL) status = atoi(p + 1);
-	while (!in_body && fgets(buf, sizeof(buf), in))
-		in_body = buf[0] == '\r' || buf[0] == '\n';
-	while (status == 200 && (n = fread(buf, 1, sizeof(buf), in)) > 0)
-		fwrite(buf, 1, n, out);
-	fclose(in);
-	return status == 200 ? 0 : -1;
+	if (!curl) return -1;
+	curl_easy_setopt(curl, CURLOPT_URL, url);
+	curl_easy_setopt(curl, CURLOPT_WRITEDATA, out);
+	curl_easy_setopt(curl, CURLOPT_FOLLOWLOCATION, 1L);
+	curl_easy_setopt(curl, CURLOPT_FAILONERROR, 1L);
+	if (curl_easy_perform(curl) == CURLE_OK) r = 0;
+	curl_easy_cleanup(curl);
+	return r;
 }
 
-/* Saves a file: or http: URL (or a local path) to a file; S_OK on success. */
+/* Saves a file:, http: or https: URL (or a local path) to a file; S_OK on success. */
 WINAPI_EXPORT HRESULT URLDownloadToFile(void *caller, const char *url, const char *file, int reserved, void *callback)
 {
 	char *dest = unix_path(file), *src = NULL, buf[8192];
@@ -139,7 +119,7 @@ WINAPI_EXPORT HRESULT URLDownloadToFile(void *caller, const char *url, const cha
 	int r = -1;
 
 	if (!url || !(out = fopen(dest, "wb"))) { free(dest); return E_FAIL; }
-	if (strncasecmp(url, "http://", 7) == 0) {
+	if (strncasecmp(url, "http://", 7) == 0 || strncasecmp(url, "https://", 8) == 0) {
 		r = http_get(url, out);
 	} else {
 		src = unix_path(strncasecmp(url, "file://", 7) == 0 ? url + 7 : url);

@@ -1,27 +1,10 @@
-/* Stand-in for user32, imm32, uxtheme, ole32, shell32 and shdocvw: the answers of a desktop with no Windows services (messages, hot keys and key state: x11.c). */
+/* Stand-in for user32, imm32, uxtheme, ole32, shell32 and shdocvw: the answers of a desktop with no Windows services (messages, hot keys, key state, mouse hooks and the foreground window: x11.c). */
 #define _GNU_SOURCE
 #include "winapi.h"
 #include <dlfcn.h>
 #include <string.h>
 #include <sys/syscall.h>
 #include <unistd.h>
-
-/* Hooks are accepted and never called. */
-WINAPI_EXPORT int SetWindowsHookEx(int id, void *proc, void *instance, int thread)
-{
-	static int next_hook;
-	return proc ? ++next_hook : 0;
-}
-
-WINAPI_EXPORT BOOL UnhookWindowsHookEx(int hook)
-{
-	return hook != 0;
-}
-
-WINAPI_EXPORT int CallNextHookEx(int hook, int code, intptr_t wparam, intptr_t lparam)
-{
-	return 0;
-}
 
 /* MAPVK_VK_TO_CHAR (2) on a US layout: the unshifted character of a virtual key, 0 for none. */
 WINAPI_EXPORT int MapVirtualKey(int code, int type)
@@ -46,20 +29,6 @@ WINAPI_EXPORT int MapVirtualKey(int code, int type)
 WINAPI_EXPORT BOOL MessageBeep(int type)
 {
 	return 1;
-}
-
-/* The foreground window is the one last brought forward through SetForegroundWindow. */
-static void *foreground;
-
-WINAPI_EXPORT void *GetForegroundWindow(void)
-{
-	return foreground;
-}
-
-WINAPI_EXPORT BOOL SetForegroundWindow(void *hwnd)
-{
-	foreground = hwnd;
-	return hwnd != NULL;
 }
 
 /* Every window of the program belongs to its UI thread. */

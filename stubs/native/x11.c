@@ -1,9 +1,10 @@
-/* Stand-in for user32's messages, hot keys and key state, done through the X server ($DISPLAY) that Mono's windows live on. */
+/* Stand-in for user32's messages, hot keys, key state, mouse hooks and foreground window, done through the X server ($DISPLAY) that Mono's windows live on. */
 #define _GNU_SOURCE
 #include "winapi.h"
 #include <X11/Xlib.h>
 #include <X11/keysym.h>
 #include <X11/extensions/XRes.h>
+#include <X11/extensions/XInput2.h>
 #include <ctype.h>
 #include <poll.h>
 #include <pthread.h>
@@ -12,21 +13,22 @@
 #include <sys/mman.h>
 #include <sys/socket.h>
 #include <sys/un.h>
-#include <time.h>
 #include <unistd.h>
 
 #define WM_COPYDATA 0x004A
 #define WM_HOTKEY 0x0312
+#define WH_MOUSE 7
 
 /*
  * The library's own connection, opened when it loads and shared by the threads (Xlib locks it).
  * Its listener thread takes WM_COPYDATA from other processes on a socket named after this
- * process, and the key presses of the hot keys grabbed here.
+ * process, the key presses of the hot keys grabbed here, and the mouse buttons (XInput2's raw
+ * events, which come whoever grabs the pointer) for a WH_MOUSE hook.
  */
 static Display *dpy;
 static Window requestor;
 static Atom post_atom, sync_atom, targets_atom;
-static int listener = -1;
+static int listener = -1, xi_opcode = -1;
 static XErrorHandler next_handler;
 
 typedef struct { Window hwnd; int id, vk, modifiers; KeyCode code; unsigned mask; } hotkey;
@@ -37,6 +39,11 @@ static pthread_mutex_t hotkey_lock = PTHREAD_MUTEX_INITIALIZER;
 /* What another process sends: the message, then data_size bytes of COPYDATASTRUCT.lpData. */
 typedef struct { uint32_t hwnd, msg; int64_t wparam, data; uint32_t data_size; } sent_message;
 typedef struct { intptr_t dwData; int cbData; void *lpData; } COPYDATASTRUCT;
+typedef struct { int x, y; void *hwnd; unsigned wHitTestCode; uintptr_t dwExtraInfo; } MOUSEHOOKSTRUCT;
+
+/* The procedure of the WH_MOUSE hook, while one is set. */
+static int (*mouse_proc)(int, intptr_t, MOUSEHOOKSTRUCT *);
+static int mouse_hook;
 
 /* Errors on this connection (a window gone before its message comes) pass; Xlib's own handler would end the process. */
 static int ignore_own_errors(Display *d, XErrorEvent *e)
@@ -65,9 +72,35 @@ static int post(Window hwnd, long msg, long wparam, long lparam)
 	return r != 0;
 }
 
+static int window_pid(Window hwnd);
+
+/* A button (left, middle, right) pressed or released over a window of this process goes to the mouse hook as its message. */
+static void mouse_button(int button, int press)
+{
+	static const int messages[] = { 0x201, 0x207, 0x204 };
+	int (*proc)(int, intptr_t, MOUSEHOOKSTRUCT *) = mouse_proc;
+	MOUSEHOOKSTRUCT m = { 0 };
+	Window root, child = DefaultRootWindow(dpy), w;
+	int x, y;
+	unsigned mask;
+
+	if (!proc || button < 1 || button > 3) return;
+	do {
+		w = child;
+	} while (XQueryPointer(dpy, w, &root, &child, &m.x, &m.y, &x, &y, &mask) && child != None);
+	m.hwnd = (void *)w;
+	/* HC_ACTION (0); WM_xBUTTONUP follows WM_xBUTTONDOWN. */
+	if (window_pid(w) == getpid()) proc(0, messages[button - 1] + !press, &m);
+}
+
 static void handle(XEvent *e)
 {
 	int i;
+	if (e->type == GenericEvent && e->xcookie.extension == xi_opcode && XGetEventData(dpy, &e->xcookie)) {
+		int button = ((XIRawEvent *)e->xcookie.data)->detail, press = e->xcookie.evtype == XI_RawButtonPress;
+		XFreeEventData(dpy, &e->xcookie);
+		mouse_button(button, press);
+	}
 	if (e->type != KeyPress) return;
 	pthread_mutex_lock(&hotkey_lock);
 	for (i = 0; i < hotkey_count; i++) {
@@ -79,19 +112,18 @@ static void handle(XEvent *e)
 }
 
 /*
- * Waits up to 30 s for the answer to a SelectionRequest sent to the window (every X client
- * answers one), handling other events meanwhile; 0 once the window is gone.
+ * Waits for the answer to a SelectionRequest sent to the window (every X client answers one),
+ * handling other events meanwhile; 0 once the window is gone.
  */
 static int answered(Window hwnd)
 {
 	XEvent e = { .xselectionrequest = { .type = SelectionRequest, .owner = hwnd, .requestor = requestor,
 		.selection = sync_atom, .target = targets_atom, .property = sync_atom, .time = CurrentTime } };
 	struct pollfd p = { ConnectionNumber(dpy), POLLIN };
-	time_t end = time(NULL) + 30;
 
 	XSendEvent(dpy, hwnd, False, NoEventMask, &e);
 	XFlush(dpy);
-	while (time(NULL) < end) {
+	for (;;) {
 		while (XPending(dpy)) {
 			XNextEvent(dpy, &e);
 			if (e.type == SelectionNotify && e.xselection.selection == sync_atom) return 1;
@@ -100,7 +132,6 @@ static int answered(Window hwnd)
 		}
 		poll(&p, 1, 200);
 	}
-	return 0;
 }
 
 /*
@@ -156,6 +187,7 @@ __attribute__((constructor)) static void start(void)
 {
 	struct sockaddr_un a;
 	pthread_t thread;
+	int major, minor;
 
 	XInitThreads();
 	if (!(dpy = XOpenDisplay(NULL))) return;
@@ -164,6 +196,14 @@ __attribute__((constructor)) static void start(void)
 	sync_atom = XInternAtom(dpy, "_LIBWINAPI_SYNC", False);
 	targets_atom = XInternAtom(dpy, "TARGETS", False);
 	requestor = XCreateSimpleWindow(dpy, DefaultRootWindow(dpy), 0, 0, 1, 1, 0, 0, 0);
+	/* XInput 2.1 and later send raw events regardless of grabs. */
+	if (XQueryExtension(dpy, "XInputExtension", &xi_opcode, &major, &minor) && (major = 2, minor = 2, XIQueryVersion(dpy, &major, &minor) == Success)) {
+		unsigned char bits[XIMaskLen(XI_LASTEVENT)] = { 0 };
+		XIEventMask mask = { XIAllMasterDevices, sizeof(bits), bits };
+		XISetMask(bits, XI_RawButtonPress);
+		XISetMask(bits, XI_RawButtonRelease);
+		XISelectEvents(dpy, DefaultRootWindow(dpy), &mask, 1);
+	}
 	socket_name(&a, getpid());
 	listener = socket(AF_UNIX, SOCK_STREAM | SOCK_CLOEXEC, 0);
 	if (listener < 0 || bind(listener, (struct sockaddr *)&a, sizeof(a)) != 0 || listen(listener, 8) != 0
@@ -302,4 +342,86 @@ WINAPI_EXPORT short GetKeyState(int vk)
 		if (code && (keys[code >> 3] & (1 << (code & 7)))) return (short)0x8000;
 	}
 	return 0;
+}
+
+/* A WH_MOUSE hook gets the mouse buttons of the program's windows; other hooks are accepted and never called. */
+WINAPI_EXPORT int SetWindowsHookEx(int id, void *proc, void *instance, int thread)
+{
+	static int next_hook;
+	if (!proc) return 0;
+	if (id == WH_MOUSE) {
+		mouse_proc = proc;
+		mouse_hook = next_hook + 1;
+	}
+	return ++next_hook;
+}
+
+WINAPI_EXPORT BOOL UnhookWindowsHookEx(int hook)
+{
+	if (hook != 0 && hook == mouse_hook) mouse_proc = NULL;
+	return hook != 0;
+}
+
+WINAPI_EXPORT int CallNextHookEx(int hook, int code, intptr_t wparam, intptr_t lparam)
+{
+	return 0;
+}
+
+/* The top-level window of this process that holds the window: its highest ancestor made here. */
+static Window top_level(Window w)
+{
+	Window root, parent, *children;
+	unsigned n;
+
+	while (XQueryTree(dpy, w, &root, &parent, &children, &n)) {
+		if (children) XFree(children);
+		if (parent == root || window_pid(parent) != getpid()) break;
+		w = parent;
+	}
+	return w;
+}
+
+/*
+ * The program's top-level window that holds the input focus, by the handle Mono gives a form
+ * (the client window inside the top-level one); 0 when another program's window has it.
+ */
+WINAPI_EXPORT void *GetForegroundWindow(void)
+{
+	Window focus, root, parent, *children = NULL, w = 0;
+	int revert;
+	unsigned n;
+
+	if (!dpy) return NULL;
+	XGetInputFocus(dpy, &focus, &revert);
+	if (focus == None || focus == PointerRoot || window_pid(focus) != getpid()) return NULL;
+	if (XQueryTree(dpy, top_level(focus), &root, &parent, &children, &n) && n > 0) w = children[0];
+	if (children) XFree(children);
+	return (void *)w;
+}
+
+/* Activates the window: through the window manager's _NET_ACTIVE_WINDOW where one runs, else raised and given the focus. */
+WINAPI_EXPORT BOOL SetForegroundWindow(void *hwnd)
+{
+	Window root, w;
+	Atom type;
+	int format;
+	unsigned long n, left;
+	unsigned char *wm = NULL;
+
+	if (!dpy || !hwnd) return 0;
+	root = DefaultRootWindow(dpy);
+	w = top_level((Window)hwnd);
+	XGetWindowProperty(dpy, root, XInternAtom(dpy, "_NET_SUPPORTING_WM_CHECK", False), 0, 1, False, AnyPropertyType, &type, &format, &n, &left, &wm);
+	if (wm) {
+		/* Source 2, as a pager asks: window managers do not refuse it. */
+		XEvent e = { .xclient = { .type = ClientMessage, .window = w, .message_type = XInternAtom(dpy, "_NET_ACTIVE_WINDOW", False), .format = 32,
+			.data.l = { 2, CurrentTime } } };
+		XSendEvent(dpy, root, False, SubstructureRedirectMask | SubstructureNotifyMask, &e);
+		XFree(wm);
+	} else {
+		XRaiseWindow(dpy, w);
+		XSetInputFocus(dpy, w, RevertToParent, CurrentTime);
+	}
+	XFlush(dpy);
+	return 1;
 }
