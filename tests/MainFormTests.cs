@@ -299,14 +299,27 @@ static class D {
 		{
 			string other = Page("other.html", "other");
 			List<string[]> lines = Start(@"
-			case 0: other = Process.Start(""mono"", Application.StartupPath + ""/fub.exe "" + arg); break;
+			case 0: other = Process.Start(""mono"", Application.StartupPath + ""/fub.exe "" + arg); System.Threading.Thread.Sleep(33000); break;
 			case 1:
 				if (!other.HasExited) { step--; break; }
 				Console.WriteLine(""tabs"" + Urls(tabs, count));
 				Console.WriteLine(""temp\t"" + Directory.GetFiles(Application.StartupPath + ""/~fub_TemporaryFiles"", ""*.TMP"").Length); break;", Page("page.html", "page"), other);
-			// SendMessage returns once the running copy has opened the page and deleted the file.
+			// SendMessage returns once the running copy, busy past 30 s, has opened the page and deleted the file.
 			Assert.Contains(new Uri(other).AbsoluteUri, lines.Find(l => l[0] == "tabs"));
 			Assert.Equal(new[] { "temp", "0" }, lines.Find(l => l[0] == "temp"));
+		}
+
+		[Fact]
+		public void A_drag_out_of_the_page_released_on_it_hides_the_drop_menu()
+		{
+			List<string[]> lines = Start(@"
+			case 0:
+				view.Select(view.Text.IndexOf(""word""), 4);
+				row = view.PointToScreen(view.GetPositionFromCharIndex(view.SelectionStart + 2)) + new Size(0, view.Font.Height / 2);
+				Mouse(row, 1); Mouse(row + new Size(20, 20), 0); break;
+			case 1: Console.WriteLine(""drop\t"" + ((Control)drop).Visible); Mouse(row, -1); break;
+			case 2: Console.WriteLine(""drop\t"" + ((Control)drop).Visible); break;", Page("page.html", "word"));
+			Assert.Equal(new[] { "drop\tTrue", "drop\tFalse" }, lines.ConvertAll(l => string.Join("\t", l)));
 		}
 
 		[Fact]
@@ -316,9 +329,9 @@ static class D {
 			File.WriteAllText(Path.Combine(profile, "config.xml"), "<FubConfig><GeneralOption><HotkeyMod>6</HotkeyMod><Hotkey>123</Hotkey></GeneralOption></FubConfig>");
 			List<string[]> lines = Start(@"
 			case 0: Application.AddMessageFilter(new HotKey()); Run(""xdotool"", ""key ctrl+shift+F12""); break;
-			case 1: Console.WriteLine(""hotkey\t"" + hotkey); break;", Page("page.html", "page"));
-			// WM_HOTKEY with MainForm's id.
-			Assert.Equal(new[] { "hotkey", "111" }, lines[0]);
+			case 1: Console.WriteLine(""hotkey\t"" + hotkey + ""\t"" + (Form.ActiveForm == f)); break;", Page("page.html", "page"));
+			// WM_HOTKEY with MainForm's id, which brings the window forward.
+			Assert.Equal(new[] { "hotkey", "111", "True" }, lines[0]);
 		}
 
 		[Fact]
@@ -359,12 +372,30 @@ static class D {
 		[Fact]
 		public void Save_with_a_link_focused_downloads_it_into_the_download_folder()
 		{
-			Page("next.html", "next");
-			List<string[]> lines = Start(@"
+			// The link's address redirects to b.txt, on a server on this machine that answers twice.
+			System.Net.Sockets.TcpListener server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			server.Start();
+			string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)server.LocalEndpoint).Port + "/";
+			System.Threading.ThreadPool.QueueUserWorkItem(delegate {
+				try {
+					foreach (string answer in new[] { "302 Found\r\nLocation: " + url + "b.txt\r\n\r\n", "200 OK\r\n\r\nb" })
+						using (System.Net.Sockets.TcpClient c = server.AcceptTcpClient()) {
+							StreamReader r = new StreamReader(c.GetStream());
+							while (!string.IsNullOrEmpty(r.ReadLine())) { }
+							byte[] b = Encoding.ASCII.GetBytes("HTTP/1.0 " + answer);
+							c.GetStream().Write(b, 0, b.Length);
+						}
+				} catch (Exception) { }
+			});
+			try {
+				Start(@"
 			case 0:
 				Call(Call(Call(tab, ""getDocument""), ""getElementById"", ""next""), ""focus"");
-				Call(f, ""MenuItem_Click"", ""SaveTab"", EventArgs.Empty); break;", Page("page.html", "<a id='next' href='next.html'>next</a>"));
-			Assert.Equal(File.ReadAllText(Path.Combine(dir, "next.html")), File.ReadAllText(Path.Combine(dir, "downloads", "next.html")));
+				Call(f, ""MenuItem_Click"", ""SaveTab"", EventArgs.Empty); break;", Page("page.html", "<a id='next' href='" + url + "a.txt'>next</a>"));
+			} finally {
+				server.Stop();
+			}
+			Assert.Equal("b", File.ReadAllText(Path.Combine(dir, "downloads", "a.txt")));
 		}
 
 		[Fact]

@@ -74,23 +74,35 @@ static int post(Window hwnd, long msg, long wparam, long lparam)
 
 static int window_pid(Window hwnd);
 
-/* A button (left, middle, right) pressed or released over a window of this process goes to the mouse hook as its message. */
+/* A call of the mouse hook: the procedure, the message and its MOUSEHOOKSTRUCT. */
+typedef struct { int (*proc)(int, intptr_t, MOUSEHOOKSTRUCT *); intptr_t msg; MOUSEHOOKSTRUCT m; } hook_call;
+
+static void *call_hook(void *arg)
+{
+	hook_call *c = arg;
+	c->proc(0, c->msg, &c->m);
+	return NULL;
+}
+
+/* A button (left, middle, right) pressed or released over a window of this process goes to the mouse hook as its message (HC_ACTION). */
 static void mouse_button(int button, int press)
 {
 	static const int messages[] = { 0x201, 0x207, 0x204 };
-	int (*proc)(int, intptr_t, MOUSEHOOKSTRUCT *) = mouse_proc;
-	MOUSEHOOKSTRUCT m = { 0 };
+	hook_call c = { mouse_proc };
 	Window root, child = DefaultRootWindow(dpy), w;
+	pthread_t thread;
 	int x, y;
 	unsigned mask;
 
-	if (!proc || button < 1 || button > 3) return;
+	if (!c.proc || button < 1 || button > 3) return;
 	do {
 		w = child;
-	} while (XQueryPointer(dpy, w, &root, &child, &m.x, &m.y, &x, &y, &mask) && child != None);
-	m.hwnd = (void *)w;
-	/* HC_ACTION (0); WM_xBUTTONUP follows WM_xBUTTONDOWN. */
-	if (window_pid(w) == getpid()) proc(0, messages[button - 1] + !press, &m);
+	} while (XQueryPointer(dpy, w, &root, &child, &c.m.x, &c.m.y, &x, &y, &mask) && child != None);
+	/* WM_xBUTTONUP follows WM_xBUTTONDOWN. */
+	c.msg = messages[button - 1] + !press;
+	c.m.hwnd = (void *)w;
+	/* The procedure runs on a thread that ends after it: Mono waits at its exit for a thread that ran managed code and lives on. */
+	if (window_pid(w) == getpid() && pthread_create(&thread, NULL, call_hook, &c) == 0) pthread_join(thread, NULL);
 }
 
 static void handle(XEvent *e)
@@ -399,25 +411,20 @@ WINAPI_EXPORT void *GetForegroundWindow(void)
 	return (void *)w;
 }
 
-/* Activates the window: through the window manager's _NET_ACTIVE_WINDOW where one runs, else raised and given the focus. */
+/* Activates the window: through the window manager's _NET_ACTIVE_WINDOW where one runs (owns WM_Sn), else raised and given the focus. */
 WINAPI_EXPORT BOOL SetForegroundWindow(void *hwnd)
 {
-	Window root, w;
-	Atom type;
-	int format;
-	unsigned long n, left;
-	unsigned char *wm = NULL;
+	Window w;
+	char wm[16];
 
 	if (!dpy || !hwnd) return 0;
-	root = DefaultRootWindow(dpy);
 	w = top_level((Window)hwnd);
-	XGetWindowProperty(dpy, root, XInternAtom(dpy, "_NET_SUPPORTING_WM_CHECK", False), 0, 1, False, AnyPropertyType, &type, &format, &n, &left, &wm);
-	if (wm) {
+	snprintf(wm, sizeof(wm), "WM_S%d", DefaultScreen(dpy));
+	if (XGetSelectionOwner(dpy, XInternAtom(dpy, wm, False)) != None) {
 		/* Source 2, as a pager asks: window managers do not refuse it. */
 		XEvent e = { .xclient = { .type = ClientMessage, .window = w, .message_type = XInternAtom(dpy, "_NET_ACTIVE_WINDOW", False), .format = 32,
 			.data.l = { 2, CurrentTime } } };
-		XSendEvent(dpy, root, False, SubstructureRedirectMask | SubstructureNotifyMask, &e);
-		XFree(wm);
+		XSendEvent(dpy, DefaultRootWindow(dpy), False, SubstructureRedirectMask | SubstructureNotifyMask, &e);
 	} else {
 		XRaiseWindow(dpy, w);
 		XSetInputFocus(dpy, w, RevertToParent, CurrentTime);
