@@ -318,8 +318,15 @@ static class D {
 				row = view.PointToScreen(view.GetPositionFromCharIndex(view.SelectionStart + 2)) + new Size(0, view.Font.Height / 2);
 				Mouse(row, 1); Mouse(row + new Size(20, 20), 0); break;
 			case 1: Console.WriteLine(""drop\t"" + ((Control)drop).Visible); Mouse(row, -1); break;
-			case 2: Console.WriteLine(""drop\t"" + ((Control)drop).Visible); break;", Page("page.html", "word"));
-			Assert.Equal(new[] { "drop\tTrue", "drop\tFalse" }, lines.ConvertAll(l => string.Join("\t", l)));
+			case 2:
+				Console.WriteLine(""drop\t"" + ((Control)drop).Visible);
+				other = Process.Start(""xmessage"", ""-geometry 200x100-0-0 other"");
+				Run(""sh"", ""-c 'xdotool search --sync --onlyvisible --class Xmessage >/dev/null'""); break;
+			case 3: view.Select(view.Text.IndexOf(""word""), 4); Mouse(row, 1); Mouse(row + new Size(20, 20), 0); break;
+			case 4: Console.WriteLine(""drop\t"" + ((Control)drop).Visible); Mouse(new Point(Screen.PrimaryScreen.Bounds.Right - 100, Screen.PrimaryScreen.Bounds.Bottom - 50), -1); break;
+			case 5: Console.WriteLine(""drop\t"" + ((Control)drop).Visible); other.Kill(); break;", Page("page.html", "word"));
+			// The second drag is released on another program's window.
+			Assert.Equal(new[] { "drop\tTrue", "drop\tFalse", "drop\tTrue", "drop\tFalse" }, lines.ConvertAll(l => string.Join("\t", l)));
 		}
 
 		[Fact]

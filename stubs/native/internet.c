@@ -8,6 +8,8 @@
 #include <string.h>
 #include <strings.h>
 #include <sys/stat.h>
+#include <fcntl.h>
+#include <unistd.h>
 
 /* The characters UrlEscape escapes with no flags (besides controls and U+0080-U+00FF). */
 static int unsafe(unsigned c)
@@ -110,15 +112,24 @@ static int http_get(const char *url, FILE *out)
 	return r;
 }
 
-/* Saves a file:, http: or https: URL (or a local path) to a file; S_OK on success. */
+/* Saves a file:, http: or https: URL (or a local path) to a file, written only once the transfer has succeeded; S_OK on success. */
 WINAPI_EXPORT HRESULT URLDownloadToFile(void *caller, const char *url, const char *file, int reserved, void *callback)
 {
-	char *dest = unix_path(file), *src = NULL, buf[8192];
-	FILE *out, *in;
+	char *dest = unix_path(file), *part = NULL, *src = NULL, buf[8192];
+	FILE *out = NULL, *in;
 	size_t n;
-	int r = -1;
+	int r = -1, fd = -1;
+	static int serial;
 
-	if (!url || !(out = fopen(dest, "wb"))) { free(dest); return E_FAIL; }
+	/* The transfer goes into a new file beside the target, which replaces the target at its end. */
+	if (url && asprintf(&part, "%s.%d.%d", dest, (int)getpid(), __sync_add_and_fetch(&serial, 1)) >= 0
+	    && (fd = open(part, O_WRONLY | O_CREAT | O_EXCL | O_CLOEXEC, 0666)) >= 0) out = fdopen(fd, "wb");
+	if (!out) {
+		if (fd >= 0) { close(fd); remove(part); }
+		free(part);
+		free(dest);
+		return E_FAIL;
+	}
 	if (strncasecmp(url, "http://", 7) == 0 || strncasecmp(url, "https://", 8) == 0) {
 		r = http_get(url, out);
 	} else {
@@ -130,7 +141,9 @@ WINAPI_EXPORT HRESULT URLDownloadToFile(void *caller, const char *url, const cha
 		}
 	}
 	if (fclose(out) != 0) r = -1;
-	if (r != 0) remove(dest);
+	if (r == 0 && rename(part, dest) != 0) r = -1;
+	if (r != 0) remove(part);
+	free(part);
 	free(dest);
 	free(src);
 	return r == 0 ? S_OK : E_FAIL;

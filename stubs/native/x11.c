@@ -84,25 +84,38 @@ static void *call_hook(void *arg)
 	return NULL;
 }
 
-/* A button (left, middle, right) pressed or released over a window of this process goes to the mouse hook as its message (HC_ACTION). */
+static int handled(Window hwnd);
+
+/*
+ * A button (left, middle, right) pressed over a window of this process, and its release wherever
+ * it is (the window holds the mouse capture), go to the mouse hook as its message (HC_ACTION).
+ */
 static void mouse_button(int button, int press)
 {
 	static const int messages[] = { 0x201, 0x207, 0x204 };
-	hook_call c = { mouse_proc };
+	static Window pressed[3];
+	hook_call c = { NULL };
 	Window root, child = DefaultRootWindow(dpy), w;
 	pthread_t thread;
-	int x, y;
+	int x, y, i;
 	unsigned mask;
 
-	if (!c.proc || button < 1 || button > 3) return;
+	if (button < 1 || button > 3) return;
 	do {
 		w = child;
 	} while (XQueryPointer(dpy, w, &root, &child, &c.m.x, &c.m.y, &x, &y, &mask) && child != None);
+	if (press) pressed[button - 1] = window_pid(w) == getpid() ? w : 0;
 	/* WM_xBUTTONUP follows WM_xBUTTONDOWN. */
 	c.msg = messages[button - 1] + !press;
-	c.m.hwnd = (void *)w;
-	/* The procedure runs on a thread that ends after it: Mono waits at its exit for a thread that ran managed code and lives on. */
-	if (window_pid(w) == getpid() && pthread_create(&thread, NULL, call_hook, &c) == 0) pthread_join(thread, NULL);
+	c.m.hwnd = (void *)(w = pressed[button - 1]);
+	/*
+	 * The procedure runs once the window's process has handled the X events up to the button's,
+	 * then what it sent itself on handling them (a drag's drop), on a thread that ends after it:
+	 * Mono waits at its exit for a thread that ran managed code and lives on.
+	 */
+	for (i = 0; w && mouse_proc && i < 2 && handled(w); i++);
+	if (i == 2 && (c.proc = mouse_proc) && pthread_create(&thread, NULL, call_hook, &c) == 0)
+		pthread_join(thread, NULL);
 }
 
 static void handle(XEvent *e)
@@ -123,35 +136,41 @@ static void handle(XEvent *e)
 	pthread_mutex_unlock(&hotkey_lock);
 }
 
-/*
- * Waits for the answer to a SelectionRequest sent to the window (every X client answers one),
- * handling other events meanwhile; 0 once the window is gone.
- */
-static int answered(Window hwnd)
+/* The answer to this library's SelectionRequest, or the window's end. */
+static Bool sync_event(Display *d, XEvent *e, XPointer hwnd)
 {
-	XEvent e = { .xselectionrequest = { .type = SelectionRequest, .owner = hwnd, .requestor = requestor,
-		.selection = sync_atom, .target = targets_atom, .property = sync_atom, .time = CurrentTime } };
-	struct pollfd p = { ConnectionNumber(dpy), POLLIN };
+	return (e->type == SelectionNotify && e->xselection.selection == sync_atom)
+		|| (e->type == DestroyNotify && e->xdestroywindow.window == *(Window *)hwnd);
+}
 
+/*
+ * Waits until the window's process has handled what was sent to the window before: Mono reads X
+ * events only while it has no message left to handle, answers a SelectionRequest (every X client
+ * answers one) as it reads it, and stops reading at a key event. So a key release (of no key) goes
+ * ahead of the request, and the answer comes once all before it is handled. Other events stay
+ * queued here, in their order. 0 once the window is gone.
+ */
+static int handled(Window hwnd)
+{
+	XEvent e = { .xkey = { .type = KeyRelease, .window = hwnd, .root = DefaultRootWindow(dpy), .same_screen = True } };
+	struct pollfd p = { ConnectionNumber(dpy), POLLIN };
+	XWindowAttributes a;
+
+	XSelectInput(dpy, hwnd, StructureNotifyMask);
+	if (!XGetWindowAttributes(dpy, hwnd, &a)) return 0;
+	XSendEvent(dpy, hwnd, False, NoEventMask, &e);
+	e = (XEvent){ .xselectionrequest = { .type = SelectionRequest, .owner = hwnd, .requestor = requestor,
+		.selection = sync_atom, .target = targets_atom, .property = sync_atom, .time = CurrentTime } };
 	XSendEvent(dpy, hwnd, False, NoEventMask, &e);
 	XFlush(dpy);
-	for (;;) {
-		while (XPending(dpy)) {
-			XNextEvent(dpy, &e);
-			if (e.type == SelectionNotify && e.xselection.selection == sync_atom) return 1;
-			if (e.type == DestroyNotify && e.xdestroywindow.window == hwnd) return 0;
-			handle(&e);
-		}
-		poll(&p, 1, 200);
-	}
+	while (!XCheckIfEvent(dpy, &e, sync_event, (XPointer)&hwnd)) poll(&p, 1, 200);
+	return e.type == SelectionNotify;
 }
 
 /*
  * A WM_COPYDATA from another process: its data goes into this process's memory below 2 GB (a
  * ClientMessage carries 32 bits a value) behind a COPYDATASTRUCT, and the message is posted to
- * the window. Mono reads X events only once the messages it read before are handled, so the
- * answer to a second SelectionRequest, sent after the first is answered, comes once the message
- * is handled; then the sender is told.
+ * the window; once it is handled, the sender is told.
  */
 static void serve(int fd)
 {
@@ -168,8 +187,7 @@ static void serve(int fd)
 		cds->dwData = m.data;
 		cds->cbData = m.data_size;
 		cds->lpData = cds + 1;
-		XSelectInput(dpy, m.hwnd, StructureNotifyMask);
-		if (post(m.hwnd, m.msg, m.wparam, (long)cds) && answered(m.hwnd)) answered(m.hwnd);
+		if (post(m.hwnd, m.msg, m.wparam, (long)cds)) handled(m.hwnd);
 	}
 	if (cds != MAP_FAILED) munmap(cds, size);
 	send(fd, &result, sizeof(result), MSG_NOSIGNAL);
