@@ -86,20 +86,28 @@ static void *call_hook(void *arg)
 
 static int handled(Window hwnd);
 
+/* The buttons noted for the mouse hook and not yet passed to it, oldest first. */
+static hook_call noted[16];
+static int noted_count, calling;
+
 /*
  * A button (left, middle, right) pressed over a window of this process, and its release wherever
- * it is (the window holds the mouse capture), go to the mouse hook as its message (HC_ACTION).
+ * it is (the window holds the mouse capture), are noted for the mouse hook as its message
+ * (HC_ACTION) as they come, with the window under the pointer then.
  */
-static void mouse_button(int button, int press)
+static void mouse_button(XEvent *e)
 {
 	static const int messages[] = { 0x201, 0x207, 0x204 };
 	static Window pressed[3];
 	hook_call c = { NULL };
 	Window root, child = DefaultRootWindow(dpy), w;
-	pthread_t thread;
-	int x, y, i;
+	int x, y, button, press;
 	unsigned mask;
 
+	if (!XGetEventData(dpy, &e->xcookie)) return;
+	button = ((XIRawEvent *)e->xcookie.data)->detail;
+	press = e->xcookie.evtype == XI_RawButtonPress;
+	XFreeEventData(dpy, &e->xcookie);
 	if (button < 1 || button > 3) return;
 	do {
 		w = child;
@@ -107,24 +115,38 @@ static void mouse_button(int button, int press)
 	if (press) pressed[button - 1] = window_pid(w) == getpid() ? w : 0;
 	/* WM_xBUTTONUP follows WM_xBUTTONDOWN. */
 	c.msg = messages[button - 1] + !press;
-	c.m.hwnd = (void *)(w = pressed[button - 1]);
-	/*
-	 * The procedure runs once the window's process has handled the X events up to the button's,
-	 * then what it sent itself on handling them (a drag's drop), on a thread that ends after it:
-	 * Mono waits at its exit for a thread that ran managed code and lives on.
-	 */
-	for (i = 0; w && mouse_proc && i < 2 && handled(w); i++);
-	if (i == 2 && (c.proc = mouse_proc) && pthread_create(&thread, NULL, call_hook, &c) == 0)
-		pthread_join(thread, NULL);
+	c.m.hwnd = (void *)pressed[button - 1];
+	if (c.m.hwnd && mouse_proc && noted_count < (int)(sizeof(noted) / sizeof(*noted))) noted[noted_count++] = c;
+}
+
+/*
+ * Passes the buttons noted to the mouse hook in turn, each once the window's process has handled
+ * the X events up to the button's, then what it sent itself on handling them (a drag's drop). The
+ * procedure runs on a thread that ends after it: Mono waits at its exit for a thread that ran
+ * managed code and lives on.
+ */
+static void call_hooks(void)
+{
+	pthread_t thread;
+	hook_call c;
+	int i;
+
+	if (calling) return;
+	for (calling = 1; noted_count > 0; ) {
+		c = noted[0];
+		memmove(noted, noted + 1, --noted_count * sizeof(*noted));
+		for (i = 0; i < 2 && handled((Window)c.m.hwnd); i++);
+		if (i == 2 && (c.proc = mouse_proc) && pthread_create(&thread, NULL, call_hook, &c) == 0) pthread_join(thread, NULL);
+	}
+	calling = 0;
 }
 
 static void handle(XEvent *e)
 {
 	int i;
-	if (e->type == GenericEvent && e->xcookie.extension == xi_opcode && XGetEventData(dpy, &e->xcookie)) {
-		int button = ((XIRawEvent *)e->xcookie.data)->detail, press = e->xcookie.evtype == XI_RawButtonPress;
-		XFreeEventData(dpy, &e->xcookie);
-		mouse_button(button, press);
+	if (e->type == GenericEvent && e->xcookie.extension == xi_opcode) {
+		mouse_button(e);
+		call_hooks();
 	}
 	if (e->type != KeyPress) return;
 	pthread_mutex_lock(&hotkey_lock);
@@ -136,11 +158,12 @@ static void handle(XEvent *e)
 	pthread_mutex_unlock(&hotkey_lock);
 }
 
-/* The answer to this library's SelectionRequest, or the window's end. */
+/* The answer to this library's SelectionRequest, the window's end, or a mouse button. */
 static Bool sync_event(Display *d, XEvent *e, XPointer hwnd)
 {
 	return (e->type == SelectionNotify && e->xselection.selection == sync_atom)
-		|| (e->type == DestroyNotify && e->xdestroywindow.window == *(Window *)hwnd);
+		|| (e->type == DestroyNotify && e->xdestroywindow.window == *(Window *)hwnd)
+		|| (e->type == GenericEvent && e->xcookie.extension == xi_opcode);
 }
 
 /*
@@ -148,7 +171,7 @@ static Bool sync_event(Display *d, XEvent *e, XPointer hwnd)
  * events only while it has no message left to handle, answers a SelectionRequest (every X client
  * answers one) as it reads it, and stops reading at a key event. So a key release (of no key) goes
  * ahead of the request, and the answer comes once all before it is handled. Other events stay
- * queued here, in their order. 0 once the window is gone.
+ * queued here, in their order, but mouse buttons. 0 once the window is gone.
  */
 static int handled(Window hwnd)
 {
@@ -163,8 +186,12 @@ static int handled(Window hwnd)
 		.selection = sync_atom, .target = targets_atom, .property = sync_atom, .time = CurrentTime } };
 	XSendEvent(dpy, hwnd, False, NoEventMask, &e);
 	XFlush(dpy);
-	while (!XCheckIfEvent(dpy, &e, sync_event, (XPointer)&hwnd)) poll(&p, 1, 200);
-	return e.type == SelectionNotify;
+	for (;;) {
+		while (!XCheckIfEvent(dpy, &e, sync_event, (XPointer)&hwnd)) poll(&p, 1, 200);
+		if (e.type != GenericEvent) return e.type == SelectionNotify;
+		/* A button is noted as it comes, the pointer being where it was pressed. */
+		mouse_button(&e);
+	}
 }
 
 /*
@@ -208,6 +235,7 @@ static void *listen_loop(void *unused)
 		if (poll(p, 2, 200) > 0 && (p[0].revents & POLLIN)) {
 			int fd = accept4(listener, NULL, NULL, SOCK_CLOEXEC);
 			if (fd >= 0) serve(fd);
+			call_hooks();
 		}
 	}
 	return NULL;
