@@ -291,18 +291,18 @@ namespace fubhtml
 
         static readonly FieldInfo[] bars = { typeof(System.Windows.Forms.TextBoxBase).GetField("hscroll", BindingFlags.NonPublic | BindingFlags.Instance), typeof(System.Windows.Forms.TextBoxBase).GetField("vscroll", BindingFlags.NonPublic | BindingFlags.Instance) };
 
-        /// <summary>The view's scroll position (Mono's scroll bars of the text box).</summary>
+        /// <summary>The view's scroll position (Mono's scroll bars of the text box), within 0 and the scroll size less the client size.</summary>
         internal Point Scroll
         {
             get { return View == null ? Point.Empty : new Point(((System.Windows.Forms.ScrollBar)bars[0].GetValue(View)).Value, ((System.Windows.Forms.ScrollBar)bars[1].GetValue(View)).Value); }
             set
             {
                 if (View == null) return;
-                int[] v = { value.X, value.Y };
+                int[] v = { value.X, value.Y }, max = { ScrollSize.Width - ClientSize.Width, ScrollSize.Height - ClientSize.Height };
                 for (int i = 0; i < 2; i++)
                 {
                     System.Windows.Forms.ScrollBar b = (System.Windows.Forms.ScrollBar)bars[i].GetValue(View);
-                    b.Value = Math.Max(b.Minimum, Math.Min(v[i], b.Maximum - b.LargeChange + 1));
+                    b.Value = Math.Max(b.Minimum, Math.Min(Math.Min(v[i], max[i]), b.Maximum - b.LargeChange + 1));
                 }
             }
         }
@@ -567,7 +567,14 @@ namespace fubhtml
 
         public int clientHeight { get { return Page ? Doc.ClientSize.Height : 0; } }
         public int clientWidth { get { return Page ? Doc.ClientSize.Width : 0; } }
-        public void focus() { Doc.Active = this; }
+        /// <summary>Focuses the element and, as IE, scrolls the view so that it shows when it is outside.</summary>
+        public void focus()
+        {
+            HTMLRectClass b = Bounds(false);
+            int h = Doc.ClientSize.Height;
+            Doc.Active = this;
+            if (b.top < b.bottom && (b.top < 0 || b.bottom > h)) Doc.Scroll = new Point(Doc.Scroll.X, Doc.Scroll.Y + (b.top < 0 ? b.top : Math.Min(b.top, b.bottom - h)));
+        }
         public IHTMLRect getBoundingClientRect() { return Bounds(false); }
         public IHTMLRectCollection getClientRects() { List<HTMLRectClass> r = Doc.Rects(Node); return new HTMLElementCollectionClass(r.Count == 0 ? new object[] { new HTMLRectClass() } : r.ToArray()); }
         public IHTMLElementCollection getElementsByTagName(string v) { return Doc.Elements(Descendants.Where(n => v == "*" || string.Equals(n.Name, v, StringComparison.OrdinalIgnoreCase))); }

@@ -34,6 +34,12 @@ namespace SHDocVw
             text.Dock = DockStyle.Fill;
             text.Link = delegate(Point p) { return document == null ? null : document.LinkAt(p); };
             text.KeyDown += delegate(object sender, KeyEventArgs e) { if (e.KeyCode == Keys.Return && document != null && document.Active != null) document.Active.click(); };
+            // The page is a drop target, as IE's window: nothing dropped on it reaches the controls around it.
+            text.AllowDrop = true;
+            DragEventHandler accept = delegate(object sender, DragEventArgs e) { e.Effect = Dropped(e.Data) == null ? DragDropEffects.None : (e.AllowedEffect & DragDropEffects.Link) != 0 ? DragDropEffects.Link : e.AllowedEffect & DragDropEffects.Copy; };
+            text.DragEnter += accept;
+            text.DragOver += accept;
+            text.DragDrop += delegate(object sender, DragEventArgs e) { string url = Dropped(e.Data); if (url != null) Go(url, null, null, null, null, -1); };
             view.Controls.Add(text);
         }
 
@@ -175,6 +181,22 @@ namespace SHDocVw
             sink.NewWindow2(ref disp, ref cancel);
             if (!cancel) sink.NewWindow3(ref disp, ref cancel, 0, LocationURL, url);
             if (!cancel && disp is IWebBrowser2) ((IWebBrowser2)disp).Navigate(url, ref none, ref none, ref none, ref none);
+        }
+
+        /// <summary>
+        /// What a drop opens on the page, as IE takes one while RegisterAsDropTarget is on: a link's
+        /// address, the target of a .url file, or another file; plain text, and anything while it
+        /// is off, is refused (null).
+        /// </summary>
+        string Dropped(IDataObject data)
+        {
+            if (!RegisterAsDropTarget) return null;
+            if (data.GetDataPresent("UniformResourceLocator")) return Convert.ToString(data.GetData("UniformResourceLocator"));
+            string[] files = data.GetData(DataFormats.FileDrop) as string[];
+            if (files == null || files.Length == 0) return null;
+            if (!files[0].EndsWith(".url", StringComparison.OrdinalIgnoreCase)) return files[0];
+            Match m = Regex.Match(File.ReadAllText(files[0]), @"^URL=(.+?)\r?$", RegexOptions.Multiline | RegexOptions.IgnoreCase);
+            return m.Success ? m.Groups[1].Value : null;
         }
 
         /// <summary>A path becomes a file: URL; an address whose scheme is not http, https or file gets http://, as IE.</summary>

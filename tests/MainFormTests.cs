@@ -41,7 +41,7 @@ static class D {
 	static void Run(string file, string args) { Process.Start(file, args).WaitForExit(); }
 	static void Name(Control c, string file) { foreach (Control k in c.Controls) { ComboBox b = k as ComboBox; if (b != null && b.DropDownStyle == ComboBoxStyle.DropDown) b.Text = file; Name(k, file); } }
 	static Point row;
-	static int step, hotkey;
+	static int step, hotkey, waits;
 	// Ends a run that hangs, as in a dialog nobody answers.
 	public static System.Threading.Timer Watchdog = new System.Threading.Timer(delegate { Console.WriteLine(""timeout\t"" + step); Environment.Exit(2); }, null, 60000, -1);
 	static Process other;
@@ -314,19 +314,28 @@ static class D {
 		{
 			List<string[]> lines = Start(@"
 			case 0:
+				Console.WriteLine(""tabs\t"" + count);
 				view.Select(view.Text.IndexOf(""word""), 4);
 				row = view.PointToScreen(view.GetPositionFromCharIndex(view.SelectionStart + 2)) + new Size(0, view.Font.Height / 2);
 				Mouse(row, 1); Mouse(row + new Size(20, 20), 0); break;
-			case 1: Console.WriteLine(""drop\t"" + ((Control)drop).Visible); Mouse(row, -1); break;
-			case 2:
+			case 1: Console.WriteLine(""drop\t"" + ((Control)drop).Visible); Mouse(row, 0); break;
+			case 2: Mouse(row + new Size(1, 0), 0); break;
+			case 3: Mouse(row + new Size(1, 0), -1); break;
+			case 4:
+				// The hook hides the menu once the program has handled the release.
+				if (((Control)drop).Visible && waits++ < 50) { step--; break; }
 				Console.WriteLine(""drop\t"" + ((Control)drop).Visible);
+				Console.WriteLine(""tabs\t"" + count);
 				other = Process.Start(""xmessage"", ""-geometry 200x100-0-0 other"");
 				Run(""sh"", ""-c 'xdotool search --sync --onlyvisible --class Xmessage >/dev/null'""); break;
-			case 3: view.Select(view.Text.IndexOf(""word""), 4); Mouse(row, 1); Mouse(row + new Size(20, 20), 0); break;
-			case 4: Console.WriteLine(""drop\t"" + ((Control)drop).Visible); Mouse(new Point(Screen.PrimaryScreen.Bounds.Right - 100, Screen.PrimaryScreen.Bounds.Bottom - 50), -1); break;
-			case 5: Console.WriteLine(""drop\t"" + ((Control)drop).Visible); other.Kill(); break;", Page("page.html", "word"));
-			// The second drag is released on another program's window.
-			Assert.Equal(new[] { "drop\tTrue", "drop\tFalse", "drop\tTrue", "drop\tFalse" }, lines.ConvertAll(l => string.Join("\t", l)));
+			case 5: waits = 0; view.Select(view.Text.IndexOf(""word""), 4); Mouse(row, 1); Mouse(row + new Size(20, 20), 0); break;
+			case 6: Console.WriteLine(""drop\t"" + ((Control)drop).Visible); Mouse(new Point(Screen.PrimaryScreen.Bounds.Right - 100, Screen.PrimaryScreen.Bounds.Bottom - 50), -1); break;
+			case 7:
+				if (((Control)drop).Visible && waits++ < 50) { step--; break; }
+				Console.WriteLine(""drop\t"" + ((Control)drop).Visible); other.Kill(); break;", Page("page.html", "word"));
+			// The page refuses the text released on it; the second drag is released on another program's window.
+			Assert.Equal(new[] { "drop\tTrue", "drop\tFalse", "drop\tTrue", "drop\tFalse" }, lines.FindAll(l => l[0] == "drop").ConvertAll(l => string.Join("\t", l)));
+			Assert.Equal(lines[0], lines.FindLast(l => l[0] == "tabs"));
 		}
 
 		[Fact]
@@ -433,21 +442,28 @@ static class D {
 		{
 			List<string[]> lines = Start(@"
 			case 0:
-				foreach (string c in new[] { ""MoveFocusDown"", ""MoveFocusDown"", ""MoveFocusUp"", ""PageBottom"", ""PageTop"", ""ScrollDown"" }) {
+				foreach (string c in new[] { ""MoveFocusDown"", ""MoveFocusDown"", ""MoveFocusUp"", ""ScrollRight"", ""PageRight"", ""PageBottom"", ""MoveFocusDown"", ""MoveFocusUp"", ""PageTop"", ""ScrollDown"" }) {
 					Call(f, ""MenuItem_Click"", c, EventArgs.Empty);
-					Console.WriteLine(c + ""\t"" + Get(Get(Call(tab, ""getDocument""), ""activeElement""), ""id"") + ""\t"" + view.GetPositionFromCharIndex(0).Y);
+					object a = Get(Call(tab, ""getDocument""), ""activeElement""), r = Call(a, ""getBoundingClientRect"");
+					Console.WriteLine(c + ""\t"" + Get(a, ""id"") + ""\t"" + view.GetPositionFromCharIndex(0).Y + ""\t"" + view.GetPositionFromCharIndex(0).X + ""\t"" + ((int)Get(r, ""top"") >= 0 && (int)Get(r, ""bottom"") <= view.ClientSize.Height));
 				}
 				row = view.PointToScreen(new Point(5, 5)); Mouse(row, 1); Mouse(row, -1); break;
 			case 1: Run(""xdotool"", ""key Return""); break;
 			case 2: Console.WriteLine(""enter\t"" + Get(tab, ""URL"")); break;", Links());
-			// The links one under the other; the page's end, top and a step down (Mono's text box
-			// counts a position from the scroll position); a click in the page, Enter.
+			// The links one under the other; no sideways scrolling of wrapped text; the page's end,
+			// the first link in view, the one above it focused and scrolled to, the page's top and a
+			// step down (Mono's text box counts a position from the scroll position); a click in the
+			// page, Enter.
 			Assert.Equal(new[] { "l0", "l1", "l0" }, lines.GetRange(0, 3).ConvertAll(l => l[1]));
 			int top = int.Parse(lines[0][2]);
-			Assert.True(int.Parse(lines[3][2]) > top + 500);
-			Assert.Equal(top, int.Parse(lines[4][2]));
-			Assert.Equal(top + 40, int.Parse(lines[5][2]));
-			Assert.Equal(new[] { "enter", new Uri(Path.Combine(dir, "p0.html")).AbsoluteUri }, lines[6]);
+			Assert.Equal(new[] { lines[0][2], lines[0][3], lines[0][2], lines[0][3] }, new[] { lines[3][2], lines[3][3], lines[4][2], lines[4][3] });
+			int bottom = int.Parse(lines[5][2]);
+			Assert.True(bottom > top + 500);
+			Assert.Equal("True", lines[7][4]);
+			Assert.True(int.Parse(lines[7][2]) < bottom);
+			Assert.Equal(top, int.Parse(lines[8][2]));
+			Assert.Equal(top + 40, int.Parse(lines[9][2]));
+			Assert.Equal(new[] { "enter", new Uri(Path.Combine(dir, "p" + lines[7][1].Substring(1) + ".html")).AbsoluteUri }, lines[10]);
 		}
 
 		[Fact]
