@@ -45,7 +45,7 @@ namespace SHDocVw
 		}
 
 		// The URL= line of the [InternetShortcut] section.
-		private static string ReadUrl(string file)
+		internal static string ReadUrl(string file)
 		{
 			bool section = false;
 			foreach (string line in File.ReadAllLines(file))

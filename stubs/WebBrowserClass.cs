@@ -194,9 +194,7 @@ namespace SHDocVw
             if (data.GetDataPresent("UniformResourceLocator")) return Convert.ToString(data.GetData("UniformResourceLocator"));
             string[] files = data.GetData(DataFormats.FileDrop) as string[];
             if (files == null || files.Length == 0) return null;
-            if (!files[0].EndsWith(".url", StringComparison.OrdinalIgnoreCase)) return files[0];
-            Match m = Regex.Match(File.ReadAllText(files[0]), @"^URL=(.+?)\r?$", RegexOptions.Multiline | RegexOptions.IgnoreCase);
-            return m.Success ? m.Groups[1].Value : null;
+            return files[0].EndsWith(".url", StringComparison.OrdinalIgnoreCase) ? ShellFavoritesNameSpace.ReadUrl(files[0]) : files[0];
         }
 
         /// <summary>A path becomes a file: URL; an address whose scheme is not http, https or file gets http://, as IE.</summary>
