@@ -42,6 +42,7 @@ static class D {
 	static void Name(Control c, string file) { foreach (Control k in c.Controls) { ComboBox b = k as ComboBox; if (b != null && b.DropDownStyle == ComboBoxStyle.DropDown) b.Text = file; Name(k, file); } }
 	static Point row;
 	static int step, hotkey, waits;
+	static bool shown;
 	// Ends a run that hangs, as in a dialog nobody answers.
 	public static System.Threading.Timer Watchdog = new System.Threading.Timer(delegate { Console.WriteLine(""timeout\t"" + step); Environment.Exit(2); }, null, 60000, -1);
 	static Process other;
@@ -310,8 +311,10 @@ static class D {
 		}
 
 		[Fact]
-		public void A_drag_out_of_the_page_released_on_it_hides_the_drop_menu()
+		public void A_drag_out_of_the_page_released_on_it_hides_the_drop_menu_and_files_dropped_on_the_tabs_open()
 		{
+			string target = Page("target.html", "target"), url = Path.Combine(dir, "target.url");
+			File.WriteAllText(url, "[InternetShortcut]\r\nURL=" + new Uri(target).AbsoluteUri + "\r\n");
 			List<string[]> lines = Start(@"
 			case 0:
 				Console.WriteLine(""tabs\t"" + count);
@@ -328,14 +331,35 @@ static class D {
 				Console.WriteLine(""tabs\t"" + count);
 				other = Process.Start(""xmessage"", ""-geometry 200x100-0-0 other"");
 				Run(""sh"", ""-c 'xdotool search --sync --onlyvisible --class Xmessage >/dev/null'""); break;
-			case 5: waits = 0; view.Select(view.Text.IndexOf(""word""), 4); Mouse(row, 1); Mouse(row + new Size(20, 20), 0); break;
-			case 6: Console.WriteLine(""drop\t"" + ((Control)drop).Visible); Mouse(new Point(Screen.PrimaryScreen.Bounds.Right - 100, Screen.PrimaryScreen.Bounds.Bottom - 50), -1); break;
-			case 7:
-				if (((Control)drop).Visible && waits++ < 50) { step--; break; }
-				Console.WriteLine(""drop\t"" + ((Control)drop).Visible); other.Kill(); break;", Page("page.html", "word"));
-			// The page refuses the text released on it; the second drag is released on another program's window.
+			case 5:
+				// Released on another program's window while the program is busy: the release is read before the hook is set.
+				waits = 0; view.Select(view.Text.IndexOf(""word""), 4);
+				((Control)drop).VisibleChanged += delegate { if (((Control)drop).Visible) { shown = true; Console.WriteLine(""drop\tTrue""); } };
+				Mouse(row, 1); Mouse(row + new Size(20, 20), 0); System.Threading.Thread.Sleep(500);
+				Mouse(new Point(Screen.PrimaryScreen.Bounds.Right - 100, Screen.PrimaryScreen.Bounds.Bottom - 50), -1);
+				System.Threading.Thread.Sleep(500); break;
+			case 6:
+				if ((!shown || ((Control)drop).Visible) && waits++ < 50) { step--; break; }
+				Console.WriteLine(""drop\t"" + ((Control)drop).Visible); other.Kill();
+				view.Select(0, 0); Mouse(view.PointToScreen(new Point(5, view.Height - 5)), 1); break;
+			case 7: {
+				// Files dragged onto the tab strip: the shortcut opens its address, the page itself.
+				DataObject data = new DataObject(DataFormats.FileDrop, arg.Split('|'));
+				view.BeginInvoke((MethodInvoker)delegate { view.DoDragDrop(data, DragDropEffects.Copy); });
+				Rectangle r = (Rectangle)((ArrayList)Get(tabs, ""_tabRects""))[0];
+				row = ((Control)tabs).PointToScreen(r.Location + new Size(r.Width / 2, r.Height / 2));
+				waits = 0; Mouse(row, 0); break; }
+			case 8: Mouse(row + new Size(1, 0), 0); break;
+			case 9: Mouse(row + new Size(1, 0), -1); break;
+			case 10:
+				if (!Urls(tabs, count).Contains(""other.html"") && waits++ < 50) { step--; break; }
+				Console.WriteLine(""files"" + Urls(tabs, count)); break;", Page("page.html", "word"), url + "|" + Page("other.html", "other"));
+			// The page refuses the text released on it; the second drag is released on another program's window while the program is busy.
 			Assert.Equal(new[] { "drop\tTrue", "drop\tFalse", "drop\tTrue", "drop\tFalse" }, lines.FindAll(l => l[0] == "drop").ConvertAll(l => string.Join("\t", l)));
 			Assert.Equal(lines[0], lines.FindLast(l => l[0] == "tabs"));
+			string[] files = lines.Find(l => l[0] == "files");
+			Assert.Contains(new Uri(target).AbsoluteUri, files);
+			Assert.Contains(new Uri(Path.Combine(dir, "other.html")).AbsoluteUri, files);
 		}
 
 		[Fact]

@@ -247,6 +247,14 @@ namespace fub
 				if(0 <= dest){
 					MoveTab(GetTabIndex((Tab)e.Data.GetData(typeof(BrowserTabPage))), dest);
 				}
+			}else if(e.Data.GetDataPresent(DataFormats.FileDrop)){
+				string[] strList = (string[])e.Data.GetData(DataFormats.FileDrop);
+				for(int i=0; i<strList.Length; i++){
+					if(strList[i].EndsWith(".url")){
+						strList[i] = Common.GetUrlFromFile(strList[i]);
+					}
+				}
+				InsertTabs(strList, false, Config.Instance.TabOption.ActiveCommandline);
 			}else if(e.Data.GetDataPresent(DataFormats.Text)){
 				InsertTab(e.Data.GetData(DataFormats.Text).ToString(), false, Config.Instance.TabOption.ActiveCommandline);
 			}

@@ -93,7 +93,8 @@ static int noted_count, calling;
 /*
  * A button (left, middle, right) pressed over a window of this process, and its release wherever
  * it is (the window holds the mouse capture), are noted for the mouse hook as its message
- * (HC_ACTION) as they come, with the window under the pointer then.
+ * (HC_ACTION) as they come, with the window under the pointer then, whether a hook is set yet or
+ * not: the hook set when the program handles an earlier event sees it, as on Windows.
  */
 static void mouse_button(XEvent *e)
 {
@@ -116,7 +117,7 @@ static void mouse_button(XEvent *e)
 	/* WM_xBUTTONUP follows WM_xBUTTONDOWN. */
 	c.msg = messages[button - 1] + !press;
 	c.m.hwnd = (void *)pressed[button - 1];
-	if (c.m.hwnd && mouse_proc && noted_count < (int)(sizeof(noted) / sizeof(*noted))) noted[noted_count++] = c;
+	if (c.m.hwnd && noted_count < (int)(sizeof(noted) / sizeof(*noted))) noted[noted_count++] = c;
 }
 
 /*
