@@ -328,8 +328,9 @@ namespace SHDocVw
             {
                 int i = GetCharIndexFromPosition(e.Location);
                 Size s = SystemInformation.DragSize;
-                link = SelectionStart <= i && i < SelectionStart + SelectionLength ? null : Link(e.Location);
-                if (e.Button == MouseButtons.Left && (link != null || SelectionStart <= i && i < SelectionStart + SelectionLength)) from = new Rectangle(e.X - s.Width / 2, e.Y - s.Height / 2, s.Width, s.Height);
+                bool selected = SelectionStart <= i && i < SelectionStart + SelectionLength;
+                link = selected ? null : Link(e.Location);
+                if (e.Button == MouseButtons.Left && (link != null || selected)) from = new Rectangle(e.X - s.Width / 2, e.Y - s.Height / 2, s.Width, s.Height);
                 else base.OnMouseDown(e);
             }
 
