@@ -497,10 +497,14 @@ static class D {
 			File.WriteAllText(Path.Combine(profile, "search.xml"), "<Search><Engine Caption=\"text\">" + results + "</Engine><Engine Caption=\"url\">" + results + "$URL</Engine></Search>");
 			List<string[]> lines = Start(@"
 			case 0: {
-				Point p = view.PointToScreen(view.GetPositionFromCharIndex(view.Text.IndexOf(""link 0"") + 2));
+				// The address bar clicked and the link pressed while the program is busy: the click's release is not the drag's.
+				Point p = ((Control)Get(Get(f, ""tbAddress""), ""cmbAddress"")).PointToScreen(new Point(10, 10));
+				Mouse(p, 1); Mouse(p, -1); System.Threading.Thread.Sleep(700);
+				p = view.PointToScreen(view.GetPositionFromCharIndex(view.Text.IndexOf(""link 0"") + 2));
 				p.Offset(0, view.Font.Height / 2);
-				Mouse(p, 1); Mouse(p + new Size(20, 20), 0); break; }
+				Mouse(p, 1); Mouse(p + new Size(20, 20), 0); System.Threading.Thread.Sleep(500); break; }
 			case 1: {
+				if (!((Control)drop).Visible && waits++ < 50) { step--; break; }
 				TreeView rows = (TreeView)Get(drop, ""tvDrop"");
 				foreach (TreeNode n in rows.Nodes) Console.WriteLine(""row\t"" + n.Text);
 				row = rows.PointToScreen(new Point(rows.Nodes[0].Bounds.X + 5, rows.Nodes[0].Bounds.Y + rows.Nodes[0].Bounds.Height / 2));

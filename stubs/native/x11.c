@@ -130,14 +130,16 @@ static void call_hooks(void)
 {
 	pthread_t thread;
 	hook_call c;
-	int i;
+	int i, j;
 
 	if (calling) return;
 	for (calling = 1; noted_count > 0; ) {
 		c = noted[0];
 		memmove(noted, noted + 1, --noted_count * sizeof(*noted));
 		for (i = 0; i < 2 && handled((Window)c.m.hwnd); i++);
-		if (i == 2 && (c.proc = mouse_proc) && pthread_create(&thread, NULL, call_hook, &c) == 0) pthread_join(thread, NULL);
+		/* A release with a newer press of its button noted belongs to a click handled before the hook was set. */
+		for (j = 0; j < noted_count && noted[j].msg != c.msg - 1; j++);
+		if (i == 2 && j == noted_count && (c.proc = mouse_proc) && pthread_create(&thread, NULL, call_hook, &c) == 0) pthread_join(thread, NULL);
 	}
 	calling = 0;
 }
