@@ -62,6 +62,15 @@ namespace fub
 						psi.WorkingDirectory = Path.GetDirectoryName(path);
 						Process.Start(psi);
 					}
+					else
+					{
+						// パラメータが無ければ、そのまま実行
+						String path = CommandLine.Trim('"');
+						ProcessStartInfo psi = new ProcessStartInfo(path);
+						psi.ErrorDialog = true;
+						psi.WorkingDirectory = Path.GetDirectoryName(path);
+						Process.Start(psi);
+					}
 				}
 			}
 			catch { }
@@ -212,6 +221,9 @@ namespace fub
             }
         }
 
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         public static Icon GetIcon(string strPath)
         {
             Icon 		 SmallIcon;
@@ -223,7 +235,11 @@ namespace fub
                 Win32API.SHGFI flags =  Win32API.SHGFI.SHGFI_ICON | Win32API.SHGFI.SHGFI_SMALLICON | Win32API.SHGFI.SHGFI_SYSICONINDEX;
                 Win32API.SHGetFileInfo( strPath, 0, out it, (uint)cbFileInfo,  flags);
                 hIcon = it.hIcon; 
-                SmallIcon = Icon.FromHandle(hIcon);
+                using (Icon tmpIcon = Icon.FromHandle(hIcon))
+                {
+                    SmallIcon = (Icon)tmpIcon.Clone();
+                }
+                DestroyIcon(hIcon);
                 return SmallIcon;
             }
             catch

@@ -121,6 +121,17 @@ WINAPI_EXPORT intptr_t SHGetFileInfo(const char *path, unsigned attributes, void
 	return *info != NULL;
 }
 
+/* An HICON from SHGetFileInfo above is a libgdiplus image, so destroying it disposes that image. */
+WINAPI_EXPORT BOOL DestroyIcon(void *icon)
+{
+	static int (*dispose)(void *);
+	void *gdiplus;
+
+	if (!dispose && (gdiplus = dlopen("libgdiplus.so.0", RTLD_LAZY)) != NULL)
+		dispose = dlsym(gdiplus, "GdipDisposeImage");
+	return icon && dispose && dispose(icon) == 0;
+}
+
 /* Internet Explorer's favorites dialog is not there. */
 WINAPI_EXPORT BOOL DoOrganizeFavDlg(void *hwnd, const char *root)
 {
