@@ -1173,6 +1173,7 @@ namespace fub
                     foreach (KeyValuePair<string, object> pair in Instance.ScriptEnv) // ディクショナリ保存ループ
                     {
                         string type;
+                        if (pair.Value == null) continue;
                         // Only string, int and bool values are written; any other type is skipped
                         // and is gone after the next load.
                         switch (pair.Value.GetType().ToString())
