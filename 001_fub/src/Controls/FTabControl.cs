@@ -318,6 +318,7 @@ namespace fub.Controls
 				if (_textColor != value)
 				{
 					_textColor = value;
+					_activeTextBrush.Color = value;
 					_recalculate = true;
 					Invalidate();
 				}
@@ -387,6 +388,7 @@ namespace fub.Controls
 				if (_textColor != value)
 				{
 					_textColor = value;
+					_activeTextBrush.Color = value;
 					_recalculate = true;
 					Invalidate();
 				}
@@ -2078,9 +2080,9 @@ namespace fub.Controls
 		private void RemoveTabPage(Tab page)
 		{
 			if (page.Control != null)
-				ControlHelper.Remove(this.Controls, page.Control);
+				ControlHelper.Remove(this._hostPanel.Controls, page.Control);
 			else
-				ControlHelper.Remove(this.Controls, page);
+				ControlHelper.Remove(this._hostPanel.Controls, page);
 		}
 
 		private void OnPagePropertyChanged(Tab page, Tab.Property prop, object oldValue)
