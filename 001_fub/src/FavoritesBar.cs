@@ -392,6 +392,7 @@ namespace fub
 				}
 				//フォルダの場合、配下に存在するアイテムの情報をどう渡したものか・・・
 				//処理しない！
+				UpdateChildTags(tvFavorites.SelectedNode,oldfile + @"\",path + @"\");
 				tvFavorites.SelectedNode.Tag=path + @"\";
 				if(null!=RenameFavoritesItem)
 				{
@@ -429,6 +430,19 @@ namespace fub
 				{
 					RenameFavoritesItem(sender,new Common.fubRequestDataEvent(oldfile + ">" + path));
 				}
+			}
+		}
+
+		private void UpdateChildTags(TreeNode node,string oldprefix,string newprefix)
+		{
+			foreach(TreeNode child in node.Nodes)
+			{
+				string tag=child.Tag as string;
+				if(tag!=null && tag.StartsWith(oldprefix,StringComparison.Ordinal))
+				{
+					child.Tag=newprefix + tag.Substring(oldprefix.Length);
+				}
+				UpdateChildTags(child,oldprefix,newprefix);
 			}
 		}
 
@@ -589,6 +603,7 @@ namespace fub
 				for(int i=0;i<filenames.Length;i++)
 				{
 					string filename=System.IO.Path.GetFileName(filenames[i]);
+					if(System.IO.Directory.Exists(filenames[i])){continue;}
 					//重複チェック
 					if(System.IO.File.Exists(path+@"\"+ System.IO.Path.GetFileName(filenames[i])))
 					{
@@ -744,11 +759,12 @@ namespace fub
 					break;
 				}
                 // If the selection was moved off the hits, IndexOf returns -1. Down then goes to
-                // the first hit, while Up uses index -1 as it stands.
+                // the first hit, and Up also goes to the first hit.
                 int now = _searchNode.IndexOf(tvFavorites.SelectedNode);
                 if (Keys.Up == e.KeyData)
                 {
                     if (0<now) { now--; }
+                    else { now = 0; }
                 }
                 else
                 {
