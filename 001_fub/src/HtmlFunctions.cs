@@ -2369,7 +2369,7 @@ namespace fub
                         int newPos;
                         if (bottom)
                         {
-                            newPos = ((IHTMLElement2)el).scrollHeight;
+                            newPos = ((IHTMLElement2)el).scrollHeight - ((IHTMLElement2)el).clientHeight;
                         }
                         else
                         {
@@ -2871,8 +2871,8 @@ namespace fub
         }
 
         /// <summary>
-        /// Finds the document whose window hash code as text equals tag. The recursive result is
-        /// not used, so only the top document and its direct frames can match.
+        /// Finds the document whose window hash code as text equals tag, searching nested frames
+        /// recursively.
         /// </summary>
         public static IHTMLDocument2 DocumentFromWindowHash(IHTMLDocument2 doc, string tag)
         {
@@ -2906,9 +2906,15 @@ namespace fub
                         {
                             if (retDoc.parentWindow.GetHashCode().ToString() == tag)
                             {
-                                return retDoc;
+                                IHTMLDocument2 found = retDoc;
+                                retDoc = null;
+                                return found;
                             }
-                            DocumentFromWindowHash(retDoc, tag);
+                            IHTMLDocument2 nested = DocumentFromWindowHash(retDoc, tag);
+                            if (nested != null)
+                            {
+                                return nested;
+                            }
                         }
                     }
                     finally
