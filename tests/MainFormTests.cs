@@ -532,6 +532,21 @@ static class D {
 			Assert.Equal(new[] { "after", new Uri(page).AbsoluteUri }, lines.Find(l => l[0] == "after"));
 		}
 
+		[Fact]
+		public void Tabs_saved_at_exit_come_back_in_their_groups_and_a_group_without_saved_tabs_gets_a_blank_one()
+		{
+			File.WriteAllText(Path.Combine(profile, "config.xml"), "<FubConfig><GroupTabOption><UseGroupTab>true</UseGroupTab></GroupTabOption></FubConfig>");
+			File.WriteAllText(Path.Combine(profile, "group.xml"), "<Groups><Group Caption=\"saved\"/><Group Caption=\"later\"/></Groups>");
+			string saved = Page("saved.html", "saved");
+			File.WriteAllText(Path.Combine(profile, "resume.dat"), new Uri(saved).AbsoluteUri + "\r\n###\r\n");
+			List<string[]> lines = Start(@"
+			case 0:
+				object g = Get(f, ""groupTab"");
+				for (int i = 0; i < (int)Get(Get(g, ""TabPages""), ""Count""); i++) { object b = Call(g, ""GetTabControl"", i); Console.WriteLine(""group"" + Urls(b, (int)Get(Get(b, ""TabPages""), ""Count""))); } break;", Page("page.html", "page"));
+			// resume.dat holds one group's tabs; the second group of group.xml starts blank, the page given opens in a group of its own.
+			Assert.Equal(new[] { new[] { "group", new Uri(saved).AbsoluteUri }, new[] { "group", "about:blank" }, new[] { "group", new Uri(Path.Combine(dir, "page.html")).AbsoluteUri } }, lines.FindAll(l => l[0] == "group"));
+		}
+
 		// An IE Order value: 20-byte header ending in the count, then entries led by their length.
 		static byte[] Order(params string[] names)
 		{

@@ -524,10 +524,12 @@ namespace fub {
                         if (Common.IsNull(gp[i].AutoDataName)) gp[i].AutoDataName = Common.CreateRandomFileName(logFolder, "log", ".dat");
                         if (Common.IsNull(gp[i].AutoHTMLName)) gp[i].AutoHTMLName = Common.CreateRandomFileName(logFolder, "log", ".html");
                         BrowserTabControl btc = groupTab.OpenGroup(gp[i], true, true);
-                        // This assumes at least as many "###" blocks as loaded groups. Fewer
-                        // blocks make urlList[i] throw.
-                        string[] urls = urlList[i].Split('\n');
-                        btc.InsertTabs(urls, false, false);
+                        // A group without a matching "###" block gets no URLs and falls back to
+                        // about:blank below.
+                        if (i < urlList.Count) {
+                            string[] urls = urlList[i].Split('\n');
+                            btc.InsertTabs(urls, false, false);
+                        }
                         if (btc.TabPages.Count == 0) {
                             btc.InsertTab("about:blank", false, false);
                         }
