@@ -1813,16 +1813,15 @@ tc.InsertTabsWithoutCheck((string[])strList.ToArray(typeof(string)), noselected)
 								ArrayList strList = new ArrayList();
 								if(0 < engines.Count){
 									// The list is walked backwards so RemoveChild does not shift
-									// entries not yet visited. Insert(0) puts captioned entries
-									// back in document order. Uncaptioned ones are appended at the
-									// end.
+									// entries not yet visited. Insert(0) puts every entry, with or
+									// without a caption, back in document order.
 									for(int i=engines.Count-1; 0 <= i; i--){
 										if(null == engines[i].Attributes){// 不正なタグ
 											_searchDoc.DocumentElement.RemoveChild(engines[i]);
 										}else{
 											XmlAttribute att = engines[i].Attributes["Caption"];
 											if(null == att){
-												strList.Add("名称未設定");
+												strList.Insert(0, "名称未設定");
 											}else{
 												strList.Insert(0, att.InnerText);
 											}
@@ -1843,7 +1842,7 @@ tc.InsertTabsWithoutCheck((string[])strList.ToArray(typeof(string)), noselected)
 											}else{
 												XmlAttribute att = engines[i].Attributes["Caption"];
 												if(null == att){
-													strList.Add("名称未設定");
+													strList.Insert(0, "名称未設定");
 												}else{
 													strList.Insert(0, att.InnerText);
 												}
