@@ -214,10 +214,9 @@ namespace fub
 				}
 				else
 				{
-					// This takes the last image in the list. It matches the file's icon only when
-					// CreateFavoritesItem has just added it through GetIconIndex, so the item must
-					// be made before the node.
-					int image = _FavoritesBar.ilFavorites.Images.Count - 1;
+					// This looks up the file's icon through GetIconIndex, adding it when it is not
+					// cached yet.
+					int image = this.GetIconIndex(path, false);
 					node = new TreeNode(name, image, image);
 					node.Tag = path;
 				}
