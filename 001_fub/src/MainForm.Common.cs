@@ -141,15 +141,13 @@ namespace fub
             }
             catch (Exception e)
             {
-                // If the XML does not load, the method returns here, before the fallback buttons
-                // at the end are created. btnMenu, btnFavorites and btnClosedURL then stay null
-                // unless an earlier load set them.
+                // If the XML does not load, no items are read, but the fallback buttons at the
+                // end are still created so btnMenu, btnFavorites and btnClosedURL are not null.
                 MessageBox.Show(this, "ツールバー定義ファイルの読み込みに失敗しました\r\nXMLが間違っているか、仕様変更なのでご確認ください\r\n\r\n" + e.Message, "警告", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 doc = null;
-                return;
             }
 
-            XmlNodeList nodes = doc.DocumentElement.ChildNodes;
+            XmlNodeList nodes = (doc != null) ? doc.DocumentElement.ChildNodes : null;
             XmlAttribute attr;
 
             string tag, text, file;
@@ -158,7 +156,7 @@ namespace fub
 
             // Per element: Visible defaults to true, Image to -1, and Text/Tag/File to null; they
             // are reset on every pass so values never carry over from the previous element.
-            if (nodes.Count>0)
+            if (nodes != null && nodes.Count>0)
             {
                 // bindex counts only visible items. It is the position passed to ItemRectangle to
                 // place the Back, Forward and NewTab drop-downs, so it must match the order in
