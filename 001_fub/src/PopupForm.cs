@@ -391,6 +391,9 @@ namespace fub {
 			wb.TitleChange -= new AxSHDocVw.DWebBrowserEvents2_TitleChangeEventHandler(OnTitleChange);
 			wb.StatusTextChange -= new AxSHDocVw.DWebBrowserEvents2_StatusTextChangeEventHandler(OnStatusTextChange);
 			wb.NavigateComplete2 -= new AxSHDocVw.DWebBrowserEvents2_NavigateComplete2EventHandler(OnNavigateComplete2);
+			wb.CommandStateChange -= new AxSHDocVw.DWebBrowserEvents2_CommandStateChangeEventHandler(OnCommandStateChange);
+			wb.NewWindow2 -= new AxSHDocVw.DWebBrowserEvents2_NewWindow2EventHandler(OnNewWindow2);
+			wb.NewWindow3 -= new AxSHDocVw.DWebBrowserEvents2_NewWindow3EventHandler(OnNewWindow3);
 			wb.ScriptError -= new EventHandler(OnScriptError);
 			wb.SetSecureLockIcon -= new AxSHDocVw.DWebBrowserEvents2_SetSecureLockIconEventHandler(OnSetSecureLockIcon);
 			wb.WindowSetHeight -= new AxSHDocVw.DWebBrowserEvents2_WindowSetHeightEventHandler(OnWindowSetHeight);
