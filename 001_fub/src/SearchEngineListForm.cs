@@ -472,9 +472,14 @@ namespace fub
 
 			// マウス位置から（ドロップ先の）ノードを取得する
 			TreeNode destinationNode = tvList.GetNodeAt(tvList.PointToClient(System.Windows.Forms.Cursor.Position));
-			// Assumes the data is a TreeNode. DragEnter has already set Effect to None for other
-			// data.
+			// Data that is not a TreeNode gives null here, and no drop is offered for it.
+			// DragEnter has already set Effect to None for other data.
 			TreeNode nodeMove = (TreeNode) e.Data.GetData(typeof(TreeNode));
+			if(nodeMove == null)
+			{
+				e.Effect = DragDropEffects.None;
+				return;
+			}
 			int movLevel = nodeMove.Level;
 			int desLevel = 0;
 			if(destinationNode != null) 
@@ -766,8 +771,9 @@ namespace fub
 						// 対象フォルダの中身が追加先かチェック
 						// 対象フォルダの中身が追加先と違っていれば実行
 						string tag = allNode.Tag as string;
-						tn.Expand();
-						for(int i = 0 ; i < tn.Nodes.Count ; i++) 
+						nodes.Insert(int.Parse(map[map.Length - 1]), allNode);
+						if(tn != null) tn.Expand();
+						for(int i = 0 ; tn != null && i < tn.Nodes.Count ; i++) 
 						{
 							if((tn.Nodes[i].Tag as string) == tag)
 							{
@@ -775,6 +781,7 @@ namespace fub
 								break;
 							}
 						}
+						tvList.SelectedNode = allNode;
 						nodeMove.Remove();
 						return;
 					}
