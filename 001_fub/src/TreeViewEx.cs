@@ -12,7 +12,7 @@ namespace fub
                 case Keys.Up:
                     // Index is the position among the node's siblings, and the Count test keeps
                     // Nodes[Count - 1] in range.
-                    if(0<this.Nodes.Count && this.SelectedNode != null && this.SelectedNode.Index == 0)
+                    if(0<this.Nodes.Count && this.SelectedNode != null && this.SelectedNode.Parent == null && this.SelectedNode.Index == 0)
                     {
                         this.SelectedNode = this.Nodes[this.Nodes.Count - 1];
                         // Returning true marks the key as handled, so the base TreeView does not
@@ -21,7 +21,7 @@ namespace fub
                     }
                     break;
                 case Keys.Down:
-                    if(0<this.Nodes.Count && this.SelectedNode != null && this.Nodes.Count-1 == this.SelectedNode.Index)
+                    if(0<this.Nodes.Count && this.SelectedNode != null && this.SelectedNode.Parent == null && this.Nodes.Count-1 == this.SelectedNode.Index)
                     {
                         this.SelectedNode = this.Nodes[0];
                         return true;
