@@ -871,15 +871,14 @@ namespace fub
 			Config.Instance.GeneralOption.UseUrlMatching = chkEnableUrlMatching.Checked;
 
 			//保存
-			SaveURLMatchingXML();
-
 			btnApply.Enabled = false;
+			SaveURLMatchingXML();
 		}
 
 		/// <summary>
 		/// Writes one file per group into ConfigFilePath. A group with no rules has its file
-		/// deleted, so old rules are not loaded again. Any exception ends the save without a
-		/// message, and files after the one that failed stay as they were.
+		/// deleted, so old rules are not loaded again. Any exception ends the save with an error
+		/// message and leaves Apply enabled, and files after the one that failed stay as they were.
 		/// </summary>
 		private void SaveURLMatchingXML() {
 			try {
@@ -1029,7 +1028,13 @@ namespace fub
 						sw.Close();
 					}
 				}
-			} catch {
+			} catch (Exception ex) {
+				MessageBox.Show(this,
+					"設定の保存に失敗しました。\r\n" + ex.Message,
+					"URLマッチングの設定",
+					MessageBoxButtons.OK,
+					MessageBoxIcon.Error);
+				btnApply.Enabled = true;
 			}
 		}
 
