@@ -96,6 +96,14 @@ namespace fub.Tests
 			Found found = new Found();
 			new externalEx().evaluate("//div[@class='note']", Doc.body, 0, found);
 			Assert.Equal(new[] { "a note" }, found.Select(e => ((fubhtml.IHTMLElement)e).innerText));
+			// A child step keeps only the children that match; "//" below several elements finds what each holds.
+			found.Clear();
+			new externalEx().evaluate("div[@class='note']", Doc.body, 0, found);
+			Assert.Equal(new[] { "a note" }, found.Select(e => ((fubhtml.IHTMLElement)e).innerText));
+			Doc.body.innerHTML = "<div class='note'><a>one</a></div><div class='note'><a>two</a></div>";
+			found.Clear();
+			new externalEx().evaluate("//div[@class='note']//a", Doc.body, 0, found);
+			Assert.Equal(new[] { "one", "two" }, found.Select(e => ((fubhtml.IHTMLElement)e).innerText));
 		}
 
 		[Fact]

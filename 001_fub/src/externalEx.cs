@@ -195,6 +195,12 @@ namespace fub {
 								} else {
 									col = (el2 as IHTMLElement2).getElementsByTagName(res);
 								}
+								if (1 < parentNodeList.Count) {
+									for (Int32 k = 0; k < col.length; k++) {
+										AddNode(xmlNodeList, col.item(k, k) as IHTMLElement);
+									}
+									col = null;
+								}
 							} else {
 								col = el2.children as IHTMLElementCollection;
 								if(res != "*" && res != "node()") {
@@ -374,6 +380,7 @@ namespace fub {
 											el2 = col.item(n - 1, n - 1) as IHTMLElement;
 											xmlNodeList.Clear();           //動的に新規作成
 											xmlNodeList.Add(el2);
+											col = null;
 											continue;
 										}
 									}						
@@ -397,7 +404,7 @@ namespace fub {
 										}
 										if (0 > xpath.IndexOf("!=") && 0 <= xpath.IndexOf("=")) {
 											// 一文字でも多いといけないっぽい
-											xpath = xpath.Replace("=", "==");
+											xpath = Regex.Replace(xpath, @"(?<![<>])=", "==");
 										}
 										xpath = Regex.Replace(xpath, @"\band\b", " && ");
 										xpath = Regex.Replace(xpath, @"\bor\b", " || ");
@@ -456,6 +463,8 @@ namespace fub {
 														xmlNodeList.RemoveAt(i); // 動的に行数が削減される
 													}
 													col = null;
+												} else if ("true" != Evaluator.EvalToString("!!(" + xpath + ")")) {
+													xmlNodeList.RemoveAt(i);
 												}
 											}
 										}
@@ -479,7 +488,7 @@ namespace fub {
 										}
 										if (0 > xpath.IndexOf("!=") && 0 <= xpath.IndexOf("=")) {
 											// 一文字でも多いといけないっぽい
-											xpath = xpath.Replace("=", "==");
+											xpath = Regex.Replace(xpath, @"(?<![<>])=", "==");
 										}
 										xpath = Regex.Replace(xpath, @"\band\b", " && ");
 										xpath = Regex.Replace(xpath, @"\bor\b", " || ");
@@ -691,9 +700,11 @@ namespace fub {
 			IHTMLDOMChildrenCollection col;
 			List<Object> parentNodeList = new List<Object>();
 			parentNodeList.Add(contextNode);
+			Object rootNode = contextNode;
 			if(0<query.IndexOf(":last-of-type") ) {
 				String[] qs = query.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
 				for(Int32 i=0; i<qs.Length; i++) {
+					contextNode = rootNode;
 					if(qs[i].IndexOf(":last-of-type") < 0) {
 						col = null;
 						try {
@@ -714,6 +725,8 @@ namespace fub {
 						}
 						continue;
 					}
+					parentNodeList = new List<Object>();
+					parentNodeList.Add(rootNode);
 					while(0<qs[i].IndexOf(":last-of-type")) {
 						String[] def = qs[i].Split(new String[]{":last-of-type"}, 2, StringSplitOptions.None);
 						parentNodeList = querySelectorAllSub(parentNodeList, def[0], ":last-of-type");
