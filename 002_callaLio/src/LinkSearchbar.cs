@@ -245,6 +245,8 @@ namespace callaLio
                 {
                     for (int i = 0 ; i < nodes.Count ; i++)
                     {
+                        if (null == nodes[i].Attributes) { continue; }
+
                         FilterItem item = new FilterItem();
 
                         XmlAttribute attr = nodes[i].Attributes["Text"];
