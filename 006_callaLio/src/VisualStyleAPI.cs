@@ -31,6 +31,12 @@ namespace callaLio
 		[DllImport("kernel32", EntryPoint = "FreeLibrary")]
 		public static extern bool FreeLibrary(int hLibModule);
 
+		[DllImport("kernel32", EntryPoint = "LoadLibrary")]
+		static extern IntPtr LoadLibraryHandle(string lpLibFileName);
+
+		[DllImport("kernel32", EntryPoint = "FreeLibrary")]
+		static extern bool FreeLibrary(IntPtr hLibModule);
+
 		[StructLayout(LayoutKind.Sequential)]
 		public struct SIZE
 		{
@@ -159,8 +165,8 @@ namespace callaLio
 					// Loading uxtheme.dll first keeps IsThemeActive from being called where the
 					// library is absent; the module is freed at once, since only its presence
 					// matters here.
-					int hModule = LoadLibrary("uxtheme.dll");
-					if (0 < hModule) {
+					IntPtr hModule = LoadLibraryHandle("uxtheme.dll");
+					if (hModule != IntPtr.Zero) {
 						FreeLibrary(hModule);
 						// Only a return of exactly 1 counts as active; any other value leaves
 						// theming off.

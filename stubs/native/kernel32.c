@@ -207,17 +207,17 @@ WINAPI_EXPORT int GetCurrentThreadId(void)
 }
 
 /* The DLLs this library answers for load; anything else is not found. */
-WINAPI_EXPORT int LoadLibrary(const char *name)
+WINAPI_EXPORT intptr_t LoadLibrary(const char *name)
 {
 	static const char *const served[] = { "uxtheme", "kernel32", "user32", "shlwapi", "wininet", "urlmon", "ole32", "imm32", "shell32", "shdocvw" };
 	size_t i, n = name ? strcspn(name, ".") : 0;
 	for (i = 0; name && i < sizeof(served) / sizeof(*served); i++)
 		if (same(name, n, served[i]) && (!name[n] || strcasecmp(name + n, ".dll") == 0))
-			return (int)i + 1;
+			return (intptr_t)i + 1;
 	return 0;
 }
 
-WINAPI_EXPORT BOOL FreeLibrary(int module)
+WINAPI_EXPORT BOOL FreeLibrary(intptr_t module)
 {
 	return module > 0;
 }
