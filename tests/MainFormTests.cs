@@ -547,6 +547,17 @@ static class D {
 			Assert.Equal(new[] { new[] { "group", new Uri(saved).AbsoluteUri }, new[] { "group", "about:blank" }, new[] { "group", new Uri(Path.Combine(dir, "page.html")).AbsoluteUri } }, lines.FindAll(l => l[0] == "group"));
 		}
 
+		[Fact]
+		public void A_search_definition_with_one_engine_starts_the_search_bar_on_it()
+		{
+			string results = new Uri(Path.Combine(dir, "results.html")).AbsoluteUri + "?q=";
+			File.WriteAllText(Path.Combine(profile, "search.xml"), "<Search><Engine Caption=\"only\">" + results + "</Engine></Search>");
+			List<string[]> lines = Start(@"
+			case 0: object search = Plugin(f, ""Searchbar""); ((ComboBox)Get(search, ""cmbKeyword"")).Text = ""one""; Call(search, ""WebSearch""); break;
+			case 1: Console.WriteLine(""websearch\t"" + Get(tab, ""URL"")); break;", Page("page.html", "page"));
+			Assert.Equal(new[] { "websearch", results + "one" }, lines.Find(l => l[0] == "websearch"));
+		}
+
 		// An IE Order value: 20-byte header ending in the count, then entries led by their length.
 		static byte[] Order(params string[] names)
 		{

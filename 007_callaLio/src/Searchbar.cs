@@ -179,11 +179,11 @@ namespace callaLio {
                     CommandBarItem item = new CommandBarItem(caption,new EventHandler(OnMenuItemClick));
                     cmdbarMenu.Items.Insert(0,item);
                 }
-                // Count of 1 here means the document had no attribute-bearing children, so only
-                // the Items.Add done before this point remains. In that case the option items are
+                // Count of 0 here means the document had no attribute-bearing children, so no
+                // engine item was added. In that case the option items are
                 // never created, and the settings code below uses mnDirectSearch, mnHighlight and
                 // mnKeyword without a null check.
-                if (cmdbarMenu.Items.Count == 1) {
+                if (cmdbarMenu.Items.Count == 0) {
                     clearButton = true;
                     btnWebSearch.Style = CommandBarItemStyle.DropDownButton;
                 }
@@ -216,9 +216,9 @@ namespace callaLio {
             else {
                 engineIndex = GetProfileInt("Setting", "EngineIndex", 0, GetConfigPath() + @"\Searchbar.ini");
                 // Guards against an out-of-range index from the INI file, e.g. EngineIndex=7 with
-                // four engines falls back to 0. The menu count includes the separator and the
-                // options entry, so the two trailing indexes pass this check.
-                if (engineIndex < 0 || cmdbarMenu.Items.Count <= engineIndex) engineIndex = 0; // 指定値が不正だったらデフォルトは1番目
+                // four engines falls back to 0. The engine node count excludes the separator and
+                // the options entry, so their indexes are rejected too.
+                if (engineIndex < 0 || searchDoc.DocumentElement.ChildNodes.Count <= engineIndex) engineIndex = 0; // 指定値が不正だったらデフォルトは1番目
                 if (engineIndex < cmdbarMenu.Items.Count && !clearButton) {
                     cmdbarMenu.Items[engineIndex].Checked = true;
                     btnWebSearch.Text = cmdbarMenu.Items[engineIndex].Text;
@@ -244,10 +244,10 @@ namespace callaLio {
                 // index is reset to 0 on every button or Enter search.
                 WriteProfileString("Setting", "EngineIndex", engineIndex.ToString(), GetConfigPath() + @"\Searchbar.ini");
             }
-            if (mnHighlight.Checked) WriteProfileString("Setting", "HighlightVisible", "1", GetConfigPath() + @"\Searchbar.ini");
-            else WriteProfileString("Setting", "HighlightVisible", "0", GetConfigPath() + @"\Searchbar.ini");
-            if (mnKeyword.Checked) WriteProfileString("Setting", "KeywordVisible", "1", GetConfigPath() + @"\Searchbar.ini");
-            else WriteProfileString("Setting", "KeywordVisible", "0", GetConfigPath() + @"\Searchbar.ini");
+            if (mnHighlight != null && mnHighlight.Checked) WriteProfileString("Setting", "HighlightVisible", "1", GetConfigPath() + @"\Searchbar.ini");
+            else if (mnHighlight != null) WriteProfileString("Setting", "HighlightVisible", "0", GetConfigPath() + @"\Searchbar.ini");
+            if (mnKeyword != null && mnKeyword.Checked) WriteProfileString("Setting", "KeywordVisible", "1", GetConfigPath() + @"\Searchbar.ini");
+            else if (mnKeyword != null) WriteProfileString("Setting", "KeywordVisible", "0", GetConfigPath() + @"\Searchbar.ini");
             WriteProfileString("Setting", "KeywordBoxWidth", pnlKeyword.Width.ToString(), GetConfigPath() + @"\Searchbar.ini");
         }
         #endregion
