@@ -779,6 +779,10 @@ namespace fub
 				for ( int cntFile = 0; cntFile < files.Length; cntFile++ )
 				{
 					string fileName = Path.GetFileName(files[cntFile]);
+					if ( Directory.Exists(files[cntFile]) )
+					{
+						continue;
+					}
 
 					if ( File.Exists(linksFolder + "\\" + Path.GetFileName(files[cntFile])) )
 					{
