@@ -344,6 +344,7 @@ namespace fub
 			if (item != null)
 			{
 				item.Path = paths[1];
+				RenameChildPaths(item.Items, paths[0], paths[1]);
 				string text = Path.GetFileName(item.Path);
 				if (text.ToLower().EndsWith(".url") || text.ToLower().EndsWith(".lnk"))
 				{
@@ -363,6 +364,7 @@ namespace fub
 					{
 						item = tbLink.Items[i];
 						item.Path = paths[1];
+						RenameChildPaths(item.Items, paths[0], paths[1]);
 						string text = Path.GetFileName(item.Path);
 						if (text.ToLower().EndsWith(".url") || text.ToLower().EndsWith(".lnk"))
 						{
@@ -386,6 +388,21 @@ namespace fub
 					}
 					item.Text = text;
 				}
+			}
+		}
+
+		/// <summary>
+		/// Moves the items under a renamed folder, at any depth, from its old path to its new one.
+		/// </summary>
+		private void RenameChildPaths(CommandBarItemCollection items, string oldFolder, string newFolder)
+		{
+			for (int i = 0; i < items.Count; i++)
+			{
+				if (items[i].Path != null && items[i].Path.StartsWith(oldFolder + "\\"))
+				{
+					items[i].Path = newFolder + items[i].Path.Substring(oldFolder.Length);
+				}
+				RenameChildPaths(items[i].Items, oldFolder, newFolder);
 			}
 		}
 
