@@ -1,4 +1,4 @@
-// Stand-in for the plug-ins' MSHTML interop (namespace mshtml): the DOM interfaces and members plug-ins 002 and 005 use.
+// Stand-in for the plug-ins' MSHTML interop (namespace mshtml): the DOM interfaces and members plug-ins LinkSearchbar and LinkGrepbar use.
 using System.Collections;
 
 namespace mshtml
