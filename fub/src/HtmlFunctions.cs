@@ -946,12 +946,12 @@ namespace fub
                     }
                     pt.X -= active.offsetLeft;
                     pt.Y -= active.offsetTop;
-                    int dumm, scrollLeft;
-                    GetScrollPos(doc, out dumm, out scrollLeft);
+                    int scrollTop, scrollLeft;
+                    GetScrollPos(doc, out scrollTop, out scrollLeft);
                     // For an IFRAME the outer document's scroll position is added back. Unlike the
                     // FRAME branch, this does not recurse into nested frames.
                     pt.X += scrollLeft;
-                    pt.Y += dumm;
+                    pt.Y += scrollTop;
                     return GetIFrameDoc(doc, active);
                 }
                 return doc;

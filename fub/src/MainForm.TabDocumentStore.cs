@@ -84,17 +84,17 @@ namespace fub {
 		private delegate int HookProc(int nCode, IntPtr wParam, IntPtr lParam);
 
 
-		void dy(object sd, EventArgs ea) {
+		void ReloadActiveTab(object sender, EventArgs e) {
 			groupTab.ActiveTabControl.ReloadTab();
 		}
-		void dz(object sd, EventArgs ea) {
+		void ExecScriptInActiveTab(object sender, EventArgs e) {
 			if (!groupTab.ActiveTab.wb.EnableScript) {
 				MessageBox.Show("アクティブタブはスクリプトが有効になっておりません", "警告", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 				return;
 			}
 			
 			// The sender's string form is used as the script text.
-			HtmlFunctions.ExecScript(groupTab.ActiveFrameDocument, sd.ToString());
+			HtmlFunctions.ExecScript(groupTab.ActiveFrameDocument, sender.ToString());
 		}
 	}
 }
