@@ -85,7 +85,7 @@ namespace fub
 		public event EventHandler PanelAdd;
 		public event EventHandler PanelUpdate;
 
-        public event EventHandler FloatingModeCnaged;
+        public event EventHandler FloatingModeChanged;
         #endregion
         public ExplorerBar()
 		{
@@ -1298,7 +1298,7 @@ namespace fub
         {
             // The shared config setting is flipped first, so listeners read the new value.
             Config.Instance.SidebarOption.FloatingMode = !Config.Instance.SidebarOption.FloatingMode;
-            if (null != FloatingModeCnaged) FloatingModeCnaged(this, EventArgs.Empty);
+            if (null != FloatingModeChanged) FloatingModeChanged(this, EventArgs.Empty);
         }
 
     }

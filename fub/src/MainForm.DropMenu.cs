@@ -1123,13 +1123,13 @@ namespace fub
 		/// Wraps an existing browser in a new tab in the active group, copying its title, URL and
 		/// back/forward state, and selects it.
 		/// </summary>
-		public void AttachTab(CWebBrowser wb, bool enableForwrd, bool enableBack)
+		public void AttachTab(CWebBrowser wb, bool enableForward, bool enableBack)
 		{
 			BrowserTabPage page = this.groupTab.ActiveTabControl.CreateTab(wb);
 			page.Title = wb.LocationName;
 			page.URL = wb.LocationURL;
 
-			page.EnabledForward = enableForwrd;
+			page.EnabledForward = enableForward;
 			page.EnabledBack = enableBack;
 
 			this.groupTab.ActiveTabControl.InsertTab(page);

@@ -419,12 +419,12 @@ namespace fub {
 			}
 		}
 		private void cmnMergeX_Click(object sender, EventArgs e) {
-			MargeTab("cols");
+			MergeTab("cols");
 		}
 		private void cmnMergeY_Click(object sender, EventArgs e) {
-			MargeTab("rows");
+			MergeTab("rows");
 		}
-		private void MargeTab(string frameset) {
+		private void MergeTab(string frameset) {
 			BrowserTabPage tp = groupTab.ActiveTabControl.TabFromIndex(m_ContextIndex);
 			if(null != tp) {
 				try {

@@ -341,7 +341,7 @@ namespace fub {
                                     switch (gp[i].StartupType) {
                                     case 0:
                                         if (!Common.IsNull(gp[i].FolderPath)) {
-                                            string[] hrefs = this.ReadFavrotesFolder(gp[i].FolderPath);
+                                            string[] hrefs = this.ReadFavoritesFolder(gp[i].FolderPath);
                                             if (hrefs != null) {
                                                 Config.Instance.startUpNow = true;
                                                 btc.InsertTabs(hrefs, false, false);
@@ -394,7 +394,7 @@ namespace fub {
                     }
                 } else if (Config.Instance.StartupOption.OpenStartup) {           // シングルモード
                     if (Config.Instance.StartupOption.StartupType == 0 && !Common.IsNull(Config.Instance.StartupOption.FolderPath)) {
-                        string[] hrefs = this.ReadFavrotesFolder(Config.Instance.StartupOption.FolderPath);
+                        string[] hrefs = this.ReadFavoritesFolder(Config.Instance.StartupOption.FolderPath);
                         if (hrefs != null) {
                             Config.Instance.startUpNow = true;
                             btc = groupTab.OpenGroup("untitled", hrefs, true, true, true);

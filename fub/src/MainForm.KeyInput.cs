@@ -888,7 +888,7 @@ namespace fub
 				if (null == menu.Path)
 					return;
 
-				string[] urls = ReadFavrotesFolder(menu.Path);
+				string[] urls = ReadFavoritesFolder(menu.Path);
 				if (null == urls || 0 == urls.Length)		return;
 
 				// The first Refresh forces a repaint before the tabs open.
@@ -1036,7 +1036,7 @@ namespace fub
 		}
 
 		// フォルダ内のURLを読み込む
-		private string[] ReadFavrotesFolder(string path)
+		private string[] ReadFavoritesFolder(string path)
 		{
 			// A missing folder gives null, which the caller treats as nothing to open.
 			if (false == System.IO.Directory.Exists(path + "\\"))

@@ -906,7 +906,7 @@ tc.InsertTabsWithoutCheck((string[])strList.ToArray(typeof(string)), noselected)
 									{
 										break;
 									}
-									string[] urls = this.ReadFavrotesFolder(go.FolderPath);
+									string[] urls = this.ReadFavoritesFolder(go.FolderPath);
 									groupTab.ActiveTabControl.InsertTabs(urls, false, true);
 									break;
 								}
@@ -948,7 +948,7 @@ tc.InsertTabsWithoutCheck((string[])strList.ToArray(typeof(string)), noselected)
 								{
 									break;
 								}
-								string[] urls = this.ReadFavrotesFolder(Config.Instance.StartupOption.FolderPath);
+								string[] urls = this.ReadFavoritesFolder(Config.Instance.StartupOption.FolderPath);
 								groupTab.ActiveTabControl.InsertTabs(urls, false, true);
 								break;
 							}
@@ -1078,7 +1078,7 @@ tc.InsertTabsWithoutCheck((string[])strList.ToArray(typeof(string)), noselected)
 										// inner switch.
 										continue;
 									}
-									string[] urls = this.ReadFavrotesFolder(go.FolderPath);
+									string[] urls = this.ReadFavoritesFolder(go.FolderPath);
 									tc.InsertTabs(urls, false, true);
 									break;
 								}

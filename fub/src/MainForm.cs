@@ -359,7 +359,7 @@ namespace fub
 			explorerBar.Dock					= System.Windows.Forms.DockStyle.Fill;
 			explorerBar.PanelAdd				+= new System.EventHandler(OnPanelAdd);
 			explorerBar.PanelUpdate				+= new System.EventHandler(OnPanelUpdate);
-			explorerBar.FloatingModeCnaged		+= new System.EventHandler(OnFloatingModeCnaged);
+			explorerBar.FloatingModeChanged		+= new System.EventHandler(OnFloatingModeChanged);
 			explorerBar.TabLeftDoubleClick		+= new System.Windows.Forms.MouseEventHandler(OnPanelDoubleClick);
 			pnlExplorer.Controls.AddRange(new System.Windows.Forms.Control[] {explorerBar});
 			InitExplorerBar();

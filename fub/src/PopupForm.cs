@@ -37,7 +37,7 @@ namespace fub {
 		private System.Windows.Forms.ToolStripMenuItem mnMetaRefresh;
 		public CWebBrowser wb;
 		private MainForm frmMain;
-		private bool enableForwrd;
+		private bool enableForward;
 		private bool enableBack;
 
 		private void InitializeComponent() {
@@ -290,7 +290,7 @@ namespace fub {
 		private void OnCommandStateChange(object sender, AxSHDocVw.DWebBrowserEvents2_CommandStateChangeEvent e) {
 			switch (e.command) {
 				case CSC_NAVIGATEFORWARD: {
-						enableForwrd = e.enable;
+						enableForward = e.enable;
 						break;
 					}
 				case CSC_NAVIGATEBACK: {
@@ -372,7 +372,7 @@ namespace fub {
 			// Events go first so this form stops reacting to the browser. wb is then nulled so
 			// Dispose leaves the now-tabbed browser alone.
 			removeEvents();
-			this.frmMain.AttachTab(wb, enableForwrd, enableBack);
+			this.frmMain.AttachTab(wb, enableForward, enableBack);
 			wb = null;
 			this.Close();
 		}

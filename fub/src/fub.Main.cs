@@ -504,7 +504,7 @@ namespace fub
 			groupTab.ActiveTabControl.InsertTab(tab);
 		}
 
-		private void OnFloatingModeCnaged(object sender, EventArgs e)
+		private void OnFloatingModeChanged(object sender, EventArgs e)
 		{
 			// In floating mode the main panel is sent to the back so the explorer bar can lie over
 			// it; otherwise it is brought to the front.
