@@ -326,9 +326,9 @@ namespace fub
 				if ( 0 == hHook )
 				{
 					MouseHookProcedure = new HookProc(MouseHookProc);
-					// Hook type 7 is WH_MOUSE, on this UI thread only. If installation fails, the
+					// WH_MOUSE, on this UI thread only. If installation fails, the
 					// menu is not shown, since nothing would hide it.
-					hHook = SetWindowsHookEx( 7, MouseHookProcedure, (IntPtr)0, Win32API.GetCurrentThreadId() );
+					hHook = SetWindowsHookEx( WH_MOUSE, MouseHookProcedure, IntPtr.Zero, Win32API.GetCurrentThreadId() );
 
 					if ( 0 == hHook )
 					{

@@ -31,12 +31,12 @@ namespace fub {
                     return;
                 }
                 break;
-            case 0x0011:
+            case WM_QUERYENDSESSION:
                 // On end-session, mark the close as real. MainForm_Closing then shuts down instead
                 // of minimizing to the tray.
                 this._Closing = true;
                 break;
-            case 0x004A:
+            case Win32API.WM_COPYDATA:
                 Win32API.COPYDATASTRUCT copyData = (Win32API.COPYDATASTRUCT)msg.GetLParam(typeof(Win32API.COPYDATASTRUCT));
                 // The literal "exit" closes the window and marks it to resume. Closing then writes
                 // resume data and keeps resume.dat for the next start.

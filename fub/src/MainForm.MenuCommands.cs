@@ -37,7 +37,7 @@ namespace fub
 
 				// Escape is ignored while the explorer bar has focus, so that it does not run a
 				// browser command while the sidebar is in use.
-				if((int)Keys.Escape == (int)cmdbar.Shortcut
+				if(Keys.Escape == cmdbar.Shortcut
 					 && explorerBar.ContainsFocus){
 					return;
 				}
