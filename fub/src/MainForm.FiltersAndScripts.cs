@@ -43,10 +43,9 @@ namespace fub {
 							filter.UseTarget = true;
 							filter.AlwaysLock = false;
 							filter.DeterPopup = 0;
-							// 112 is the sum of the image, video and sound bits (16 + 32 + 64)
-							// that the tab context menu toggles, so a new filter starts with all
-							// three set; cmnAllCheck uses the same value.
-							filter.Download = 112u;
+							// A new filter starts with the image, video and sound bits that the
+							// tab context menu toggles all set; cmnAllCheck uses the same value.
+							filter.Download = (uint)(tagDOWNLOADF.DLCTL_DLIMAGES | tagDOWNLOADF.DLCTL_VIDEOS | tagDOWNLOADF.DLCTL_BGSOUNDS);
 							filter.UserAgent = "";
 							FilterOptionForm.Instance.FilterOption = filter;
 							if(DialogResult.OK == FilterOptionForm.Instance.ShowDialog(this)) {
@@ -334,25 +333,25 @@ namespace fub {
 		/// set bit enables the content, for the second a set bit blocks it.
 		/// </summary>
 		private void cmnImage_Click(object sender, System.EventArgs e) {
-			ChangeFilter(16u, !cmnImage.Checked);
+			ChangeFilter((uint)tagDOWNLOADF.DLCTL_DLIMAGES, !cmnImage.Checked);
 		}
 		private void cmnVideo_Click(object sender, System.EventArgs e) {
-			ChangeFilter(32u, !cmnVideo.Checked);
+			ChangeFilter((uint)tagDOWNLOADF.DLCTL_VIDEOS, !cmnVideo.Checked);
 		}
 		private void cmnSound_Click(object sender, System.EventArgs e) {
-			ChangeFilter(64u, !cmnSound.Checked);
+			ChangeFilter((uint)tagDOWNLOADF.DLCTL_BGSOUNDS, !cmnSound.Checked);
 		}
 		private void cmnScript_Click(object sender, System.EventArgs e) {
-			ChangeFilter(128u, cmnScript.Checked);
+			ChangeFilter((uint)tagDOWNLOADF.DLCTL_NO_SCRIPTS, cmnScript.Checked);
 		}
 		private void cmnActiveX_Click(object sender, System.EventArgs e) {
-			ChangeFilter(1536u, cmnActiveX.Checked);
+			ChangeFilter((uint)(tagDOWNLOADF.DLCTL_NO_RUNACTIVEXCTLS | tagDOWNLOADF.DLCTL_NO_DLACTIVEXCTLS), cmnActiveX.Checked);
 		}
 		private void cmnJava_Click(object sender, System.EventArgs e) {
-			ChangeFilter(256u, cmnJava.Checked);
+			ChangeFilter((uint)tagDOWNLOADF.DLCTL_NO_JAVA, cmnJava.Checked);
 		}
 		private void cmnMetaRefresh_Click(object sender, System.EventArgs e) {
-			ChangeFilter(536870912u, cmnMetaRefresh.Checked);
+			ChangeFilter((uint)tagDOWNLOADF.DLCTL_NO_CLIENTPULL, cmnMetaRefresh.Checked);
 		}
 		private void cmnPopup_Click(object sender, System.EventArgs e) {
 			BrowserTabPage tp = groupTab.ActiveTabControl.TabFromIndex(m_ContextIndex);
@@ -360,9 +359,9 @@ namespace fub {
 			if(cmnPopup.Checked) {
 				tp.DeterPopup = 2;
 			} else {
-				// Turning popup deterrence off also removes the 128 script bit.
-				if((tp.wb.DownloadControl & 128u) != 0) {
-					tp.wb.DownloadControl -= 128u;
+				// Turning popup deterrence off also removes the script bit.
+				if((tp.wb.DownloadControl & (uint)tagDOWNLOADF.DLCTL_NO_SCRIPTS) != 0) {
+					tp.wb.DownloadControl -= (uint)tagDOWNLOADF.DLCTL_NO_SCRIPTS;
 				}
 				tp.DeterPopup = 0;
 			}
@@ -371,7 +370,7 @@ namespace fub {
 		private void cmnAllCheck_Click(object sender, System.EventArgs e) {
 			BrowserTabPage tp = groupTab.ActiveTabControl.TabFromIndex(m_ContextIndex);
 			tp.DisposePopup();
-			tp.wb.DownloadControl = 112u;
+			tp.wb.DownloadControl = (uint)(tagDOWNLOADF.DLCTL_DLIMAGES | tagDOWNLOADF.DLCTL_VIDEOS | tagDOWNLOADF.DLCTL_BGSOUNDS);
 			tp.DeterPopup = 0;
 			groupTab.ActiveTabControl.ReloadTab(tp);
 		}

@@ -264,7 +264,7 @@ namespace fub
 				dummyFilter.UseTarget					= true;
 				dummyFilter.AlwaysLock					= false;
 				dummyFilter.DeterPopup					= 0;
-				dummyFilter.Download					= 112u;
+				dummyFilter.Download					= (uint)(tagDOWNLOADF.DLCTL_DLIMAGES | tagDOWNLOADF.DLCTL_VIDEOS | tagDOWNLOADF.DLCTL_BGSOUNDS);
 				dummyFilter.UserAgent					= "";
 				filterItem				= new CommandBarItem(dummyFilter.Caption,
 					new EventHandler(Filter_Click),

@@ -409,9 +409,9 @@ namespace fub {
 		}
 
 		private void btnFilter_ButtonClick(object sender, EventArgs e) {
-			// 0x70 is the image, video and BGM bits together (0x10|0x20|0x40), with every other
-			// flag cleared. The refresh reloads the page under it.
-			wb.DownloadControl = 0x00000070;
+			// The image, video and BGM bits together, with every other flag cleared. The refresh
+			// reloads the page under it.
+			wb.DownloadControl = (uint)(tagDOWNLOADF.DLCTL_DLIMAGES | tagDOWNLOADF.DLCTL_VIDEOS | tagDOWNLOADF.DLCTL_BGSOUNDS);
 			try {
 				Object flags = 0;
 				wb.Refresh2(ref flags);
@@ -420,15 +420,15 @@ namespace fub {
 		}
 
 		private void mnImage_Click(object sender, EventArgs e) {
-			ChangeFilter(0x00000010, !mnImage.Checked);
+			ChangeFilter((uint)tagDOWNLOADF.DLCTL_DLIMAGES, !mnImage.Checked);
 		}
 
 		private void mnVideo_Click(object sender, EventArgs e) {
-			ChangeFilter(0x00000020, !mnVideo.Checked);
+			ChangeFilter((uint)tagDOWNLOADF.DLCTL_VIDEOS, !mnVideo.Checked);
 		}
 
 		private void mnBGM_Click(object sender, EventArgs e) {
-			ChangeFilter(0x00000040, !mnBGM.Checked);
+			ChangeFilter((uint)tagDOWNLOADF.DLCTL_BGSOUNDS, !mnBGM.Checked);
 		}
 
 		/// <summary>
@@ -436,18 +436,18 @@ namespace fub {
 		/// checked (allowed) item therefore sets the bit.
 		/// </summary>
 		private void mnScript_Click(object sender, EventArgs e) {
-			ChangeFilter(0x00000080, mnScript.Checked);
+			ChangeFilter((uint)tagDOWNLOADF.DLCTL_NO_SCRIPTS, mnScript.Checked);
 		}
 		private void mnActiveX_Click(object sender, EventArgs e) {
-			ChangeFilter(0x00000200 | 0x00000400, mnActiveX.Checked);
+			ChangeFilter((uint)(tagDOWNLOADF.DLCTL_NO_RUNACTIVEXCTLS | tagDOWNLOADF.DLCTL_NO_DLACTIVEXCTLS), mnActiveX.Checked);
 		}
 		
 		private void mnJava_Click(object sender, EventArgs e) {
-			ChangeFilter(0x00000100, mnJava.Checked);
+			ChangeFilter((uint)tagDOWNLOADF.DLCTL_NO_JAVA, mnJava.Checked);
 		}
 
 		private void mnMetaRefresh_Click(object sender, EventArgs e) {
-			ChangeFilter(0x20000000, mnMetaRefresh.Checked);
+			ChangeFilter((uint)tagDOWNLOADF.DLCTL_NO_CLIENTPULL, mnMetaRefresh.Checked);
 		}
 
 		/// <summary>
@@ -473,13 +473,13 @@ namespace fub {
 		/// </summary>
 		private void btnFilter_DropDownOpening(object sender, EventArgs e) {
 			uint flag = wb.DownloadControl;
-			mnImage.Checked = 0x00000010 == (flag & 0x00000010);
-			mnVideo.Checked = 0x00000020 == (flag & 0x00000020);
-			mnBGM.Checked = 0x00000040 == (flag & 0x00000040);
-			mnScript.Checked = 0x00000000 == (flag & 0x00000080);
-			mnActiveX.Checked = 0x00000000 == (flag & (0x00000200 | 0x00000400));
-			mnJava.Checked = 0x00000000 == (flag & 0x00000100);
-			mnMetaRefresh.Checked = 0x00000000 == (flag & 0x20000000);
+			mnImage.Checked = (uint)tagDOWNLOADF.DLCTL_DLIMAGES == (flag & (uint)tagDOWNLOADF.DLCTL_DLIMAGES);
+			mnVideo.Checked = (uint)tagDOWNLOADF.DLCTL_VIDEOS == (flag & (uint)tagDOWNLOADF.DLCTL_VIDEOS);
+			mnBGM.Checked = (uint)tagDOWNLOADF.DLCTL_BGSOUNDS == (flag & (uint)tagDOWNLOADF.DLCTL_BGSOUNDS);
+			mnScript.Checked = 0 == (flag & (uint)tagDOWNLOADF.DLCTL_NO_SCRIPTS);
+			mnActiveX.Checked = 0 == (flag & (uint)(tagDOWNLOADF.DLCTL_NO_RUNACTIVEXCTLS | tagDOWNLOADF.DLCTL_NO_DLACTIVEXCTLS));
+			mnJava.Checked = 0 == (flag & (uint)tagDOWNLOADF.DLCTL_NO_JAVA);
+			mnMetaRefresh.Checked = 0 == (flag & (uint)tagDOWNLOADF.DLCTL_NO_CLIENTPULL);
 		}
 	}
 }

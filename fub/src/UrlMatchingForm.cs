@@ -167,7 +167,7 @@ namespace fub
 			filter.UseTarget = true;
 			filter.AlwaysLock = false;
 			filter.DeterPopup = 0;
-			filter.Download = 112;
+			filter.Download = (uint)(tagDOWNLOADF.DLCTL_DLIMAGES | tagDOWNLOADF.DLCTL_VIDEOS | tagDOWNLOADF.DLCTL_BGSOUNDS);
 			filter.UserAgent = "";
 			FilterOptionForm.Instance.FilterOption = filter;
 			// FilterOptionForm is a shared instance, so this checkbox is greyed out only while
