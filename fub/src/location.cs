@@ -1,4 +1,4 @@
-namespace WBTest {
+namespace fub {
     /// <summary>
     /// The page's location as unsafeObjects hands it to page scripts, beside its window wrapper.
     /// </summary>
