@@ -23,9 +23,9 @@ namespace fub
 {
 	public partial class MainForm : System.Windows.Forms.Form
 	{
-		#region Member Variables
+		#region ドロップメニュー
 		/// <summary>
-		/// Low-level mouse hook (type 7, installed in OnElementDrag) that dismisses the drop menu
+		/// Mouse hook (WH_MOUSE, installed in OnElementDrag) that dismisses the drop menu
 		/// when a button is released away from it. It unhooks itself on the first left or right
 		/// button-up, so it fires at most once per install.
 		/// </summary>
@@ -824,7 +824,7 @@ namespace fub
 		}
 		#endregion
 
-		#region マウスジェスチャ
+		#region お気に入りの登録・削除・名前変更
 		/// <summary>
 		/// お気に入りに登録する
 		/// </summary>
