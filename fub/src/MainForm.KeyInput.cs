@@ -775,7 +775,7 @@ namespace fub
 				{
 					byte[] tmpSize = (byte[])key.GetValue("IEFontSize");
 					if (null != tmpSize)
-						fontSize = Convert.ToInt32(tmpSize[0].ToString());
+						fontSize = tmpSize[0];
 
 					key.Close();
 				}
