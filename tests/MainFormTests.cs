@@ -452,6 +452,8 @@ static class D {
 			List<string[]> lines = Start(@"
 			case 0: Call(f, ""MenuItem_Click"", ""StartKey"", EventArgs.Empty); break;
 			case 1:
+				// The view shows the page's new text from the message loop.
+				if (!view.Text.Contains(""\n0link 0"") && waits++ < 50) { step--; break; }
 				Console.WriteLine(""hints\t"" + Get(Call(Call(tab, ""getDocument""), ""querySelectorAll"", ""span.fub_hints""), ""length"") + ""\t"" + view.Text.Contains(""\n0link 0""));
 				Call(f, ""OnCheckInput"", f, new KeyEventArgs(Keys.D1)); Call(f, ""OnCheckInput"", f, new KeyEventArgs(Keys.Return)); break;
 			case 2: Console.WriteLine(""tabs"" + Urls(tabs, count)); break;", Links());
