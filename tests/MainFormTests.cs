@@ -475,7 +475,10 @@ static class D {
 				}
 				row = view.PointToScreen(new Point(5, 5)); Mouse(row, 1); Mouse(row, -1); break;
 			case 1: Run(""xdotool"", ""key Return""); break;
-			case 2: Console.WriteLine(""enter\t"" + Get(tab, ""URL"")); break;", Links());
+			case 2:
+				// The key reaches the program from the X server, so the page may still be the list.
+				if (((string)Get(tab, ""URL"")).EndsWith(""links.html"") && waits++ < 50) { step--; break; }
+				Console.WriteLine(""enter\t"" + Get(tab, ""URL"")); break;", Links());
 			// The links one under the other; no sideways scrolling of wrapped text; the page's end,
 			// the first link in view, the one above it focused and scrolled to, the page's top and a
 			// step down (Mono's text box counts a position from the scroll position); a click in the
