@@ -369,7 +369,10 @@ static class D {
 			File.WriteAllText(Path.Combine(profile, "config.xml"), "<FubConfig><GeneralOption><HotkeyMod>6</HotkeyMod><Hotkey>123</Hotkey></GeneralOption></FubConfig>");
 			List<string[]> lines = Start(@"
 			case 0: Application.AddMessageFilter(new HotKey()); Run(""xdotool"", ""key ctrl+shift+F12""); break;
-			case 1: Console.WriteLine(""hotkey\t"" + hotkey + ""\t"" + (Form.ActiveForm == f)); break;", Page("page.html", "page"));
+			case 1:
+				// The key and the window's activation come through the X server.
+				if ((hotkey == 0 || Form.ActiveForm != f) && waits++ < 50) { step--; break; }
+				Console.WriteLine(""hotkey\t"" + hotkey + ""\t"" + (Form.ActiveForm == f)); break;", Page("page.html", "page"));
 			// WM_HOTKEY with MainForm's id, which brings the window forward.
 			Assert.Equal(new[] { "hotkey", "111", "True" }, lines[0]);
 		}
