@@ -390,8 +390,7 @@ namespace fub
 					tvFavorites.Focus();
 					return;
 				}
-				//フォルダの場合、配下に存在するアイテムの情報をどう渡したものか・・・
-				//処理しない！
+				//フォルダの場合、配下のアイテムのパスも新しいフォルダに付け替える
 				UpdateChildTags(tvFavorites.SelectedNode,oldfile + @"\",path + @"\");
 				tvFavorites.SelectedNode.Tag=path + @"\";
 				if(null!=RenameFavoritesItem)
