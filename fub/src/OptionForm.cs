@@ -1697,7 +1697,7 @@ namespace fub {
 			this.txtGroupTabWidth.Size = new System.Drawing.Size(88, 19);
 			this.txtGroupTabWidth.TabIndex = 6;
 			this.txtGroupTabWidth.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
-			this.txtGroupTabWidth.Validating += new System.ComponentModel.CancelEventHandler(this.txtGroupTabWidth_Validating);
+			this.txtGroupTabWidth.Validating += new System.ComponentModel.CancelEventHandler(this.txtTabWidth_Validating);
 			// 
 			// label12
 			// 
@@ -2873,7 +2873,7 @@ namespace fub {
 			Config.Instance.GroupTabOption.ShowGroupAllows = chkShowGroupAllows.Checked;
 			Config.Instance.GroupTabOption.ShowGroupClose = chkShowGroupClose.Checked;
 			Config.Instance.GroupTabOption.GroupTabPosition = cmbGroupTabPosition.SelectedIndex;
-			// txtGroupTabWidth is checked by its Validating handler, like the other width boxes.
+			// txtGroupTabWidth is checked by txtTabWidth's Validating handler, like the tab width box.
 			Config.Instance.GroupTabOption.GroupTabWidth = Convert.ToInt32(txtGroupTabWidth.Text);
 			Config.Instance.GroupTabOption.GroupTabWheel = chkGroupTabWheel.Checked;
 			Config.Instance.GroupTabOption.GroupTabLoop = chkGroupTabLoop.Checked;
@@ -3307,7 +3307,7 @@ namespace fub {
 		}
 
 		/// <summary>
-		/// タブの幅 Validatingイベント
+		/// タブの幅・グループタブの幅 Validatingイベント
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
@@ -3316,29 +3316,12 @@ namespace fub {
 			// non-numeric entry is rejected the same way as an out-of-range one.
 			int n = 0;
 			try {
-				n = Convert.ToInt32(txtTabWidth.Text);
+				n = Convert.ToInt32(((TextBox)sender).Text);
 			} catch {
 			};
-			// The allowed range is 10 to 200, matching the label. Cancelling keeps focus in the
+			// The allowed range is 10 to 200, matching the labels. Cancelling keeps focus in the
 			// box until a valid value is entered. This is also what stops btnOK_Click's
 			// Convert.ToInt32 from seeing bad text.
-			if(n < 10 || 200 < n) {
-				e.Cancel = true;
-			}
-		}
-
-		/// <summary>
-		/// グループタブの幅 Validatingイベント
-		/// </summary>
-		/// <param name="sender"></param>
-		/// <param name="e"></param>
-		private void txtGroupTabWidth_Validating(object sender, System.ComponentModel.CancelEventArgs e) {
-			int n = 0;
-			try {
-				n = Convert.ToInt32(txtGroupTabWidth.Text);
-			} catch {
-			};
-			// The allowed range is 10 to 200, matching the label.
 			if(n < 10 || 200 < n) {
 				e.Cancel = true;
 			}
