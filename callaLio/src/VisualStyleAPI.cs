@@ -26,13 +26,10 @@ namespace callaLio
 		static extern void DrawThemeBackground(IntPtr ht, IntPtr hd, int iPartId, int iStateId, ref RECT rect, ref RECT cliprect);
 
 		[DllImport("kernel32", EntryPoint = "LoadLibrary")]
-		static extern int LoadLibrary(string lpLibFileName);
+		static extern IntPtr LoadLibrary(string lpLibFileName);
 
 		[DllImport("kernel32", EntryPoint = "FreeLibrary")]
 		public static extern bool FreeLibrary(int hLibModule);
-
-		[DllImport("kernel32", EntryPoint = "LoadLibrary")]
-		static extern IntPtr LoadLibraryHandle(string lpLibFileName);
 
 		[DllImport("kernel32", EntryPoint = "FreeLibrary")]
 		static extern bool FreeLibrary(IntPtr hLibModule);
@@ -165,7 +162,7 @@ namespace callaLio
 					// Loading uxtheme.dll first keeps IsThemeActive from being called where the
 					// library is absent; the module is freed at once, since only its presence
 					// matters here.
-					IntPtr hModule = LoadLibraryHandle("uxtheme.dll");
+					IntPtr hModule = LoadLibrary("uxtheme.dll");
 					if (hModule != IntPtr.Zero) {
 						FreeLibrary(hModule);
 						// Only a return of exactly 1 counts as active; any other value leaves
