@@ -244,10 +244,8 @@ namespace callaLio {
                 // index is reset to 0 on every button or Enter search.
                 WriteProfileString("Setting", "EngineIndex", engineIndex.ToString(), GetConfigPath() + @"\Searchbar.ini");
             }
-            if (mnHighlight != null && mnHighlight.Checked) WriteProfileString("Setting", "HighlightVisible", "1", GetConfigPath() + @"\Searchbar.ini");
-            else if (mnHighlight != null) WriteProfileString("Setting", "HighlightVisible", "0", GetConfigPath() + @"\Searchbar.ini");
-            if (mnKeyword != null && mnKeyword.Checked) WriteProfileString("Setting", "KeywordVisible", "1", GetConfigPath() + @"\Searchbar.ini");
-            else if (mnKeyword != null) WriteProfileString("Setting", "KeywordVisible", "0", GetConfigPath() + @"\Searchbar.ini");
+            if (mnHighlight != null) WriteProfileString("Setting", "HighlightVisible", mnHighlight.Checked ? "1" : "0", GetConfigPath() + @"\Searchbar.ini");
+            if (mnKeyword != null) WriteProfileString("Setting", "KeywordVisible", mnKeyword.Checked ? "1" : "0", GetConfigPath() + @"\Searchbar.ini");
             WriteProfileString("Setting", "KeywordBoxWidth", pnlKeyword.Width.ToString(), GetConfigPath() + @"\Searchbar.ini");
         }
         #endregion
