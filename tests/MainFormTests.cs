@@ -566,6 +566,25 @@ static class D {
 			Assert.Equal(new[] { "websearch", results + "one" }, lines.Find(l => l[0] == "websearch"));
 		}
 
+		[Fact]
+		public void The_tab_menu_allows_ActiveX_again_on_a_filter_that_blocks_only_running_it()
+		{
+			FilterOption only = new FilterOption();
+			only.MetaRefresh = only.UseTarget = true;
+			only.Download = (uint)(DownloadFilter.Image | DownloadFilter.ActiveX);
+			new CFilterOption(Path.Combine(profile, "filter.xml")).SaveFilterOption(new[] { only });
+			// Shift+Down opens the tab's menu; a timer of its own clicks ActiveX there and closes it with a click beside it.
+			List<string[]> lines = Start(@"
+			case 0: {
+				Console.WriteLine(""flags\t"" + Get(Get(tab, ""wb""), ""DownloadControl""));
+				Timer click = new Timer(); click.Interval = 500;
+				click.Tick += delegate { click.Dispose(); MenuItem activeX = (MenuItem)Get(f, ""cmnActiveX""); Console.WriteLine(""activex\t"" + activeX.Checked); activeX.PerformClick(); Mouse(new Point(1, 1), 1); Mouse(new Point(1, 1), -1); };
+				click.Start();
+				Call(f, ""OnCheckInput"", f, new KeyEventArgs(Keys.Shift | Keys.Down)); break; }
+			case 1: Console.WriteLine(""flags\t"" + Get(Get(tab, ""wb""), ""DownloadControl"")); break;", Page("page.html", "page"));
+			Assert.Equal(new[] { new[] { "flags", "528" }, new[] { "activex", "False" }, new[] { "flags", "16" } }, lines.FindAll(l => l[0] == "flags" || l[0] == "activex"));
+		}
+
 		// An IE Order value: 20-byte header ending in the count, then entries led by their length.
 		static byte[] Order(params string[] names)
 		{

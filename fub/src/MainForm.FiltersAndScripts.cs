@@ -318,11 +318,10 @@ namespace fub {
 			if(bPlus) {
 				tp.wb.DownloadControl |= DownloadControl;
 			} else {
-				// The bits are cleared only when at least one is set, so subtraction cannot
-				// underflow. For the two-bit mask 1536 (512 + 1024) with only one of the two bits
-				// set, subtracting the whole mask would not clear the bits cleanly.
+				// The bits are cleared only when at least one is set; masking clears a two-bit mask
+				// such as 1536 (512 + 1024) cleanly when only one of its bits is set.
 				if((tp.wb.DownloadControl & DownloadControl) != 0) {
-					tp.wb.DownloadControl -= DownloadControl;
+					tp.wb.DownloadControl &= ~DownloadControl;
 				}
 			}
 			groupTab.ActiveTabControl.ReloadTab(tp);

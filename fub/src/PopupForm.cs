@@ -451,14 +451,14 @@ namespace fub {
 		}
 
 		/// <summary>
-		/// With bPlus the bits are OR-ed in. Otherwise they are subtracted when any is set. A
+		/// With bPlus the bits are OR-ed in. Otherwise they are cleared when any is set. A
 		/// refresh applies the change.
 		/// </summary>
 		private void ChangeFilter(uint DownloadControl, bool bPlus) {
 			if (bPlus) {
 				wb.DownloadControl |= DownloadControl;
 			} else if ((wb.DownloadControl & DownloadControl) != 0) {
-				wb.DownloadControl -= DownloadControl;
+				wb.DownloadControl &= ~DownloadControl;
 			}
 			try {
 				Object flags = 0;
